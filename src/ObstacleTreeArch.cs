@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// All behaviour comes from ObstacleObject.
+/// </summary>
+public class ObstacleTreeArch : ObstacleObject
+{
+}
