@@ -109,7 +109,7 @@ public class DailyChallengeManager
 			case eDailyChallengeType.REVERSED_SINGLE:	if( GameManager.instance != null ) return GameManager.instance.NumIceReversals; break;
 			case eDailyChallengeType.REVERSED_DAILY:	return PlayerManager.TodaysIceReversals;
 			// Stage progress counts only in normal game mode.
-			case eDailyChallengeType.STAGE_SINGLE:		if( GameManager.instance != null && GameManager.instance.GameMode == GameManager.GAMEMODE.NORMAL && PlatformTransitionManager.instance != null ) return (int)PlatformTransitionManager.instance.CurrentStageInGame; break;
+			case eDailyChallengeType.STAGE_SINGLE:		if( GameManager.instance != null && GameManager.instance.GameMode == eGameMode.NORMAL && PlatformTransitionManager.instance != null ) return (int)PlatformTransitionManager.instance.CurrentStageInGame; break;
 			case eDailyChallengeType.BONUS_LEAVES_SINGLE: if( GameManager.instance != null ) return GameManager.instance.NumBonusLeavesUnlocked; break;
 			case eDailyChallengeType.BONUS_LEAVES_DAILY: return PlayerManager.TodaysBonusLeavesUnlocked;
 			case eDailyChallengeType.HIGH_SCORE_DAILY: return PlayerManager.TodaysHighScores;
@@ -297,7 +297,7 @@ public class DailyChallengeManager
 			case eDailyChallengeType.TRICK_JUMP_DAILY:	if( PlayerManager.TodaysTrickJumps >= challenge.Target ) passed = true; break;
 			case eDailyChallengeType.REVERSED_SINGLE:	if( GameManager.instance != null && GameManager.instance.NumIceReversals >= challenge.Target ) passed = true; break;
 			case eDailyChallengeType.REVERSED_DAILY:	if( PlayerManager.TodaysIceReversals >= challenge.Target ) passed = true; break;
-			case eDailyChallengeType.STAGE_SINGLE:		if( GameManager.instance != null && GameManager.instance.GameMode == GameManager.GAMEMODE.NORMAL && PlatformTransitionManager.instance != null && PlatformTransitionManager.instance.CurrentStageInGame >= challenge.Target ) passed = true; break;
+			case eDailyChallengeType.STAGE_SINGLE:		if( GameManager.instance != null && GameManager.instance.GameMode == eGameMode.NORMAL && PlatformTransitionManager.instance != null && (int)PlatformTransitionManager.instance.CurrentStageInGame >= challenge.Target ) passed = true; break;
 			case eDailyChallengeType.BONUS_LEAVES_SINGLE: if( GameManager.instance != null && GameManager.instance.NumBonusLeavesUnlocked >= challenge.Target ) passed = true; break;
             case eDailyChallengeType.BONUS_LEAVES_DAILY: if (PlayerManager.TodaysBonusLeavesUnlocked >= challenge.Target) passed = true; break;
             case eDailyChallengeType.HIGH_SCORE_DAILY: if (PlayerManager.TodaysHighScores >= challenge.Target) passed = true; break;

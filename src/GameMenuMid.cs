@@ -1,5 +1,4 @@
 using UnityEngine;
-using HutongGames.PlayMaker;
 using Prime31;
 
 public class GameMenuMid : MonoBehaviour 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using com.ootii.Messages;
 
 [RequireComponent(typeof(Rigidbody))]
 [RequireComponent(typeof(CapsuleCollider))]

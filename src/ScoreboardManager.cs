@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Prime31;
-using JSON;
 
 /// <summary>
 /// Survives scene loads and drives Facebook sign-in, Playtomic score lists and Google Play

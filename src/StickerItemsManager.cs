@@ -121,9 +121,6 @@ public class StickerItemsManager
         return null;
     }
 
-    /// <summary>
-    /// Page is not checked here, so rows from every page are returned together.
-    /// </summary>
     static public List<StickerItemData> GetItemsByRow(int Row, int Page, eStickerType Type)
     {
         if (!isItemListLoaded)
@@ -135,7 +132,7 @@ public class StickerItemsManager
 
         foreach (StickerItemData itemData in itemList)
         {
-            if (itemData.type == Type && itemData.row == Row)
+            if (itemData.type == Type && itemData.row == Row && itemData.page == Page)
             {
                 items.Add(itemData);
             }
@@ -322,13 +319,13 @@ public class StickerItemsManager
         Int32          nFields          = 10;
         Int32          fieldIndex       = 0;
         Int32          itemIndex        = 0;
+        Int32          headerRows       = 0;
         Int32          startCharIndex   = 0;
         
         // make sure we don't have preceeding garbage
         Boolean        readyForParse = false;
         
-        // Skips the first six spreadsheet rows (headers); itemIndex counts them as it goes and is
-        // then reset below.
+        // Skips the header rows, up to the sixth "<Row" line.
         while (!readyForParse)
         {
             // split this line into columns
@@ -336,8 +333,8 @@ public class StickerItemsManager
 
             Int32 rowIdx = line.IndexOf ("<Row");
             if (rowIdx != -1)
-                ++itemIndex;
-            if (itemIndex == 6)
+                ++headerRows;
+            if (headerRows == 6)
                 readyForParse = true;
         }
         
@@ -367,8 +364,6 @@ public class StickerItemsManager
                     
                         // new item
                         itemList.Add( new StickerItemData() );
-                        // itemIndex would still be 6 after the header skip, so the first real item
-                        // needs itemIndex reset to 0 to match its list slot.
                         UpdateItemData(itemIndex, fieldIndex, token);
                         
                         newItem = true;

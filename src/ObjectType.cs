@@ -1,0 +1,6 @@
+public enum ObjectType
+{
+	Platform,
+	Scene,
+	PowerUp
+}

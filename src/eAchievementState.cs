@@ -1,0 +1,5 @@
+public enum eAchievementState
+{
+	NULL,
+	ACHIEVED
+}

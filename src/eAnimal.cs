@@ -1,0 +1,6 @@
+public enum eAnimal
+{
+	NULL,
+	BEAR,
+	OWL
+}

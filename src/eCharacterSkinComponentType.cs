@@ -1,0 +1,5 @@
+public enum eCharacterSkinComponentType
+{
+	Board,
+	Outfit
+}

@@ -1,0 +1,17 @@
+public enum eGameStage
+{
+	START = 0,
+	STAGE_01 = 1,
+	STAGE_02 = 2,
+	STAGE_03 = 3,
+	STAGE_04 = 4,
+	STAGE_05 = 5,
+	STAGE_06 = 6,
+	END,
+	NULL,
+	CITY = STAGE_01,
+	FOREST = STAGE_02,
+	COUNTRY = STAGE_03,
+	SNOW = STAGE_04,
+	COTTAGE = STAGE_05
+}

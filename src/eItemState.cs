@@ -1,0 +1,6 @@
+public enum eItemState
+{
+	NULL,
+	OWNED,
+	HIDDEN
+}

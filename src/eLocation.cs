@@ -1,0 +1,5 @@
+public enum eLocation
+{
+	MAIN_MENU,
+	IN_GAME
+}

@@ -1,0 +1,5 @@
+public enum eStickerType
+{
+	NORMAL,
+	REWARD
+}

@@ -1,0 +1,5 @@
+public enum eTutorialType
+{
+	NULL,
+	GOOD_LUCK
+}
