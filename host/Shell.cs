@@ -122,10 +122,25 @@ public class Shell
 		Console.WriteLine("hold " + side + " " + seconds.ToString(CultureInfo.InvariantCulture));
 	}
 
-	/// <summary>What a finger on the control does: the active control of that name takes a tap.</summary>
+	/// <summary>
+	/// What a finger on the control does: the active control of that name takes a tap. NAME may be
+	/// PARENT/NAME (a control under an object named PARENT) and may end in #N (the N-th such control,
+	/// from 0, in scene order), for the many copies a scroll list makes of one item prefab.
+	/// </summary>
 	public bool Tap(string name)
 	{
-		AutoSpriteControlBase control = UnityEngine.Object.FindObjectsOfType<AutoSpriteControlBase>().FirstOrDefault(c => c.name == name);
+		int index = 0;
+		int hash = name.LastIndexOf('#');
+		if (hash >= 0)
+		{
+			index = int.Parse(name.Substring(hash + 1));
+		}
+		string path = hash >= 0 ? name.Substring(0, hash) : name;
+		int slash = path.LastIndexOf('/');
+		string parent = slash >= 0 ? path.Substring(0, slash) : null;
+		string own = path.Substring(slash + 1);
+		AutoSpriteControlBase control = UnityEngine.Object.FindObjectsOfType<AutoSpriteControlBase>()
+			.Where(c => c.name == own && (parent == null || HasAncestor(c.transform, parent))).Skip(index).FirstOrDefault();
 		if (control == null)
 		{
 			Console.WriteLine("tap " + name + ": no active control of that name");
@@ -139,12 +154,28 @@ public class Shell
 		return true;
 	}
 
+	static bool HasAncestor(Transform t, string name)
+	{
+		for (Transform p = t.parent; p != null; p = p.parent)
+		{
+			if (p.name == name)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
 	public void Show()
 	{
 		Console.WriteLine("scene: " + Application.loadedLevelName);
 		foreach (SpriteText text in UnityEngine.Object.FindObjectsOfType<SpriteText>())
 		{
 			Console.WriteLine("  " + text.name + ": " + text.Text);
+		}
+		foreach (UIStateToggleBtn toggle in UnityEngine.Object.FindObjectsOfType<UIStateToggleBtn>())
+		{
+			Console.WriteLine("  " + toggle.name + ": state " + toggle.StateNum);
 		}
 	}
 }

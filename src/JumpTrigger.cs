@@ -13,7 +13,7 @@ public class JumpTrigger : MonoBehaviour
 		if ( other.gameObject.layer == LayerMask.NameToLayer("Player") )
 		{
 			// pass in true if there is a platform below the jump trigger
-			PlayerController.instance.jump( true );
+			PlayerController_EMS.instance.jump( true );
 		}
 	}
 }

@@ -258,6 +258,11 @@ public class PanelChangingRoomManager : MonoBehaviour
 	// Public Methods:
 	//----------------------------------------------
 
+	public void SetPanelActive( bool bActive )
+	{
+		SetPanelActive( bActive, true );
+	}
+
 	public void SetPanelActive( bool bActive, bool bOpenCurtain = true )
 	{
 		if (bActive)
@@ -372,7 +377,7 @@ public class PanelChangingRoomManager : MonoBehaviour
 		ShopItemData CharacterItemData = GetCharacterItem(m_SelectedCharacterInfo.id);
 		// The selection is persisted only for an owned character. Previewing a locked one must not
 		// become the saved choice that Start reloads next time.
-		if (CharacterItemData != null && PlayerManager.GetShopItemState(CharacterItemData.id) == ShopItemData.eState.Purchased)
+		if (CharacterItemData != null && PlayerManager.GetShopItemState(CharacterItemData.id) == eItemState.OWNED)
 		{
 			StoreSelectedCharacter();
 		}
@@ -547,7 +552,7 @@ public class PanelChangingRoomManager : MonoBehaviour
 		}
 		
 		// if it got bought, save instantly
-		if (PlayerManager.GetShopItemState(ItemData.id) == ShopItemData.eState.Purchased)
+		if (PlayerManager.GetShopItemState(ItemData.id) == eItemState.OWNED)
 		{
 			PlayerManager.BackupWornItemsList();
 			PlayerManager.SavePlayerData();
@@ -568,7 +573,7 @@ public class PanelChangingRoomManager : MonoBehaviour
 		if (SoundFXManager.instance != null) SoundFXManager.instance.PlaySound( "BtnSingleClick" );
 		
 		// outfit/board
-		if(PlayerManager.GetShopItemState(CharacterItemData.id) == ShopItemData.eState.Purchased)
+		if(PlayerManager.GetShopItemState(CharacterItemData.id) == eItemState.OWNED)
 		{
 			List<ShopItemData> ItemList = ShopItemsManager.GetItemsByCharacter(m_SelectedCharacterInfo.id, m_SelectedPage.ToString());
 			if ( m_SelectedItemIndex < 0 ) return;
@@ -704,7 +709,7 @@ public class PanelChangingRoomManager : MonoBehaviour
 				continue;
 			}
 			bool bLocked = true;
-			if (PlayerManager.GetShopItemState(CharacterItemData.id) == ShopItemData.eState.Purchased)
+			if (PlayerManager.GetShopItemState(CharacterItemData.id) == eItemState.OWNED)
 			{
 				bLocked = false;
 			}
@@ -795,7 +800,7 @@ public class PanelChangingRoomManager : MonoBehaviour
 			ShopItemData ItemData = ItemList[Idx];
 			
 			bool bLocked = true;
-			if (PlayerManager.GetShopItemState(ItemData.id) == ShopItemData.eState.Purchased)
+			if (PlayerManager.GetShopItemState(ItemData.id) == eItemState.OWNED)
 			{
 				bLocked = false;
 			}

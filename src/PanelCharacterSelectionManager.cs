@@ -755,7 +755,7 @@ public class PanelCharacterSelectionManager : MonoBehaviour {
 		for ( int i = 0; i < characterCostumes.Count; i++ )
 		{
 			ShopItemData DefaultCostume = characterCostumes[ i ];
-			if ( PlayerManager.GetShopItemState( DefaultCostume.id ) == PlayerManager.eShopItemState.Owned )
+			if ( PlayerManager.GetShopItemState( DefaultCostume.id ) == eItemState.OWNED )
 			{
 				bOwnsCharacter = true;
 				continue;

@@ -120,13 +120,10 @@ public class PanelExtraManager : MonoBehaviour
 
 		int numPages = StickerItemsManager.GetMaxPages();
 		UIListItemContainer lastContainer = null;
+		int listIndex = 0;
 		for(int pageIndex=0; pageIndex < numPages; ++pageIndex)
 		{
 			int numRows = StickerItemsManager.GetMaxRows(eStickerType.NORMAL, pageIndex);
-			// Counts stickers across the rows of one page and starts again at zero on each page,
-			// while m_StickerIDList keeps growing. On any page after the first, the index given to
-			// a callback points at an entry from an earlier page.
-			int listIndex = 0;
 			for(int index=0; index < numRows; ++index)
 			{
 				List<StickerItemData> items = StickerItemsManager.GetItemsByRow(index, pageIndex, eStickerType.NORMAL);

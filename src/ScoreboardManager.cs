@@ -408,6 +408,7 @@ public class ScoreboardManager : MonoBehaviour
     }
 
 	public enum eScoreTime{Newest,Today,Last7Days,Last30Days,AllTime};
+	public enum eScoreIndex{FRIEND,GLOBAL};
 
     public void GetScoreboard(int GameMode,bool bFriendsAndPlayerOnly=false,eScoreTime TimeDuration=eScoreTime.AllTime,
                               int Page = 1, int ScoresPerPage = 10,int StageFilter=-1, bool bAllowMultipleRequests = false)
@@ -470,7 +471,8 @@ public class ScoreboardManager : MonoBehaviour
 			        {"perpage", ScoresPerPage},
 					{"highest", true},
 					{"mode", TimeDuration.ToString().ToLower()},
-            		{"allowduplicates", false}
+            		{"allowduplicates", false},
+					{"filters", options}
 			    }, ScoreListComplete);
 				
 			}

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds the scoreboard manager prefab; its Awake currently does nothing.
+/// Holds the scoreboard manager prefab and makes the manager when none exists yet.
 /// </summary>
 public class ScoreboardManagerCreator : MonoBehaviour 
 {
@@ -10,7 +10,11 @@ public class ScoreboardManagerCreator : MonoBehaviour
 
 	void Awake ()
 	{
-				
+		// The manager keeps itself across scene loads, so only the first scene's creator makes one.
+		if (FindObjectOfType(typeof(ScoreboardManager)) == null)
+		{
+			Instantiate(pfbScoreboardManager);
+		}
 	}
 
 }

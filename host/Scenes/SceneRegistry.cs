@@ -7,6 +7,13 @@ public static class SceneRegistry
 {
 	static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>
 	{
+		{ "MainMenu", MainMenuScene.Build },
+		{ "CharacterSelection", CharacterSelectionScene.Build },
+		{ "ShopScene", ShopScene.Build },
+		{ "MFI_Test", MfiTestScene.Build },
+		{ "LoadingScreen", RunScene.Build },
+		{ "TutorialLoadingScreen", RunScene.Build },
+		{ "TutorialLoadingScreenTimeTrial", RunScene.Build },
 	};
 
 	public static void Build(string name)

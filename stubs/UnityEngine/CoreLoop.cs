@@ -290,6 +290,10 @@ namespace UnityEngine
 		/// <summary>Forgets every object, pending call and input: a fresh engine (for tests).</summary>
 		public static void Reset()
 		{
+			foreach (GameObject go in scene.Where(g => g.transform.parent == null && !g.isPrefab && !g.destroyed).ToList())
+			{
+				DestroyNow(go);
+			}
 			foreach (GameObject go in scene.ToList())
 			{
 				go.destroyed = true;
@@ -542,7 +546,8 @@ namespace UnityEngine
 			}
 			if (type.IsValueType || type.IsDefined(typeof(SerializableAttribute), false))
 			{
-				object copy = type.IsValueType ? value : Activator.CreateInstance(type, true);
+				object copy = type.IsValueType ? value : type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+					? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 				if (!type.IsValueType)
 				{
 					map[value] = copy;

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CoinObject : CollidableObject
+{
+	public void collectCoin()
+	{
+		deactivate();
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The appearance rules of scenery.
+/// </summary>
+public class SceneAppearanceRules : AppearanceRules
+{
+}
