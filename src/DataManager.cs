@@ -42,13 +42,16 @@ public class DataManager : MonoBehaviour
 		}
 	}
 
-	public float getDistance(bool wholeUnits)
+	/// <summary>
+	/// The distance run, in whole units unless asked for the exact figure.
+	/// </summary>
+	public float getDistance(bool exact)
 	{
-		if (wholeUnits)
+		if (exact)
 		{
-			return Mathf.Floor(distance);
+			return distance;
 		}
-		return distance;
+		return Mathf.Floor(distance);
 	}
 
 	public void obstacleCollision()

@@ -127,6 +127,400 @@ public static class CourseBuilder
 		fps.AddComponent<FPSCounterSetup>().m_txtFPS = Child(fps, "txtFPS").AddComponent<SpriteText>();
 	}
 
+	/// <summary>
+	/// The runner's sensor: what owls, bears and hoop-miss zones detect (layer ObstacleAnimated,
+	/// tag JumpHoop), the size of the runner.
+	/// </summary>
+	public static void AddRunnerParts(GameObject runner)
+	{
+		GameObject sensor = Child(runner, "CourseSensor");
+		sensor.layer = LayerMask.NameToLayer("ObstacleAnimated");
+		sensor.tag = "JumpHoop";
+		Box(sensor, new Vector3(0f, 1f, 0f), new Vector3(1f, 2f, 1f));
+	}
+
+	/// <summary>
+	/// The course's pieces for the generator: pickups and critters on platforms, obstacles among
+	/// the collidables (none deadly before distance 100), scenery beside the course, and bonus
+	/// leaves and a banner at each stage transition.
+	/// </summary>
+	public static void AddCourseObjects(InfiniteObjectGenerator generator)
+	{
+		generator.platforms = Append(generator.platforms,
+			Piece(TreeLeaves(), 0, 0.6f), Piece(LeafPiles(), 0, 0.4f), Piece(Hoops(), 0, 0.3f), Piece(Ramp(), 0, 0.3f),
+			Piece(Feathers(), 0, 0.5f), Piece(Stickers(), 0, 0.5f), Piece(Owl(), 0, 0.3f), Piece(Critters(), 100, 0.4f), Piece(Bridge(), 150, 0.3f));
+		generator.collidables = Append(generator.collidables,
+			Piece(AcornAnimal(), 100, 1f), Piece(Bear(), 100, 0.6f), Piece(Ice(), 100, 0.4f), Piece(TreeArch(), 100, 0.6f));
+		generator.scenes = Append(generator.scenes, Piece(Forest(), 0, 1f));
+		foreach (InfiniteObject transition in generator.stageTransitions)
+		{
+			TriggerTransitionManager gate = transition.GetComponentsInChildren<TriggerTransitionManager>(true)[0];
+			gate.bonusLeaves = BonusLeaves(transition.gameObject, gate.transform.localPosition.z);
+			Banner(transition.gameObject);
+		}
+	}
+
+	#region Pickups
+
+	// Leaves on tree nodes across the course; each falls and scores when the runner meets it.
+	static InfiniteObject TreeLeaves()
+	{
+		InfiniteObject piece = RunScene.Platform("pfbPlatformTreeLeaves", 20f);
+		LeafManager leaves = Child(piece.gameObject, "Trees").AddComponent<LeafManager>();
+		leaves.leaf01 = Prefab(LeafOnTree());
+		eLeftMidRight[] sides = { eLeftMidRight.LEFT, eLeftMidRight.MID, eLeftMidRight.RIGHT };
+		leaves.leafNodes = new Transform[sides.Length];
+		for (int i = 0; i < sides.Length; i++)
+		{
+			Transform node = At(leaves.gameObject, "LeafNode" + i, new Vector3((int)sides[i] * 2.5f, 1f, 5f + i * 5f));
+			node.gameObject.AddComponent<LeafNode>().AnimDirection = sides[i];
+			leaves.leafNodes[i] = node;
+		}
+		return piece;
+	}
+
+	static GameObject LeafOnTree()
+	{
+		GameObject leaf = new GameObject("pfbLeafOnTree");
+		Animated(leaf, ("OnTree", 1f), ("OnTree2", 1f), ("OnTree3", 1f), ("Falling", 1f), ("Falling2", 1f), ("Falling3", 1f));
+		LeafPickup(leaf, "LeafCollidable", 1).transform.localPosition = new Vector3(0f, 1f, 0f);
+		return leaf;
+	}
+
+	// A leaf pickup as LeafSnowCollidable wants it: its trigger, the leaf (child 0) and the leaf's
+	// blob shadow (its child 0).
+	static GameObject LeafPickup(GameObject parent, string name, int value)
+	{
+		GameObject pickup = parent != null ? Child(parent, name) : new GameObject(name);
+		Box(pickup, new Vector3(0f, 1f, 0f), new Vector3(1.5f, 2f, 1.5f));
+		GameObject leaf = Child(pickup, "Leaf");
+		Animated(leaf, ("FlyOffLeft", 0.5f), ("FlyOffRight", 0.5f), ("Still", 1f));
+		Child(leaf, "BlobShadow");
+		pickup.AddComponent<LeafSnowCollidable>().pickupValue = value;
+		return pickup;
+	}
+
+	// Piles of leaves worth five each.
+	static InfiniteObject LeafPiles()
+	{
+		InfiniteObject piece = RunScene.Platform("pfbPlatformLeafPiles", 20f);
+		LeafSnowflakeManager piles = Child(piece.gameObject, "LeafPiles").AddComponent<LeafSnowflakeManager>();
+		piles.prefabs = new[] { Prefab(LeafPickup(null, "pfbLeafPile", 5)) };
+		piles.nodes = new[] { At(piles.gameObject, "PileNode0", new Vector3(0f, 0f, 8f)), At(piles.gameObject, "PileNode1", new Vector3(2.5f, 0f, 14f)) };
+		return piece;
+	}
+
+	// A hoop up in the air: jumped through it counts, run under it the streak is lost.
+	static InfiniteObject Hoops()
+	{
+		InfiniteObject piece = RunScene.Platform("pfbPlatformHoop", 20f);
+		GameObject hoop = Child(piece.gameObject, "Hoop");
+		hoop.transform.localPosition = new Vector3(0f, 0f, 10f);
+		GameObject through = Child(hoop, "TriggerHoop");
+		Box(through, new Vector3(0f, 3.25f, 0f), new Vector3(4f, 1.5f, 1f));
+		through.AddComponent<TriggerHoop>();
+		GameObject under = Child(hoop, "TriggerHoopMissed");
+		Box(under, new Vector3(0f, 0.25f, 0f), new Vector3(4f, 0.5f, 1f));
+		under.AddComponent<TriggerHoopMissed>();
+		return piece;
+	}
+
+	// A ramp: a jump while on it is a trick.
+	static InfiniteObject Ramp()
+	{
+		InfiniteObject piece = RunScene.Platform("pfbPlatformRamp", 20f);
+		GameObject ramp = Child(piece.gameObject, "Ramp");
+		Box(ramp, new Vector3(0f, 1.5f, 10f), new Vector3(6f, 3f, 16f));
+		ramp.AddComponent<TriggerTrickJump>();
+		GameObject flare = Child(ramp, "TriggerFlare");
+		Box(flare, new Vector3(0f, 1.5f, 17f), new Vector3(6f, 3f, 1f));
+		Child(flare, "Sparkles").AddComponent<ParticleSystem>();
+		flare.AddComponent<TriggerParticleFlare>();
+		return piece;
+	}
+
+	static InfiniteObject Feathers()
+	{
+		InfiniteObject piece = RunScene.Platform("pfbPlatformFeather", 20f);
+		FeatherManager feathers = Child(piece.gameObject, "Feathers").AddComponent<FeatherManager>();
+		GameObject feather = new GameObject("pfbFeather");
+		GameObject pickup = Child(feather, "FeatherPickup");
+		Box(pickup, new Vector3(0f, 1f, 0f), new Vector3(1.5f, 2f, 1.5f));
+		Animation spin = Animated(pickup, ("Spin", 1f), ("Still", 1f));
+		pickup.AddComponent<TriggerBonusFeather>().parentAnimation = spin;
+		feathers.pfbFeather = Prefab(feather);
+		feathers.nodes = new[] { At(feathers.gameObject, "FeatherNode", new Vector3(0f, 0f, 10f)) };
+		return piece;
+	}
+
+	static InfiniteObject Stickers()
+	{
+		InfiniteObject piece = RunScene.Platform("pfbPlatformSticker", 20f);
+		StickerManager stickers = Child(piece.gameObject, "Stickers").AddComponent<StickerManager>();
+		stickers.pfbSticker = Prefab(Sticker("pfbSticker", typeof(TriggerSticker)));
+		stickers.pfbFreeLife = Prefab(Sticker("pfbFreeLife", typeof(TriggerFreeLife)));
+		stickers.nodes = new[] { At(stickers.gameObject, "StickerNode", new Vector3(0f, 0f, 10f)) };
+		return piece;
+	}
+
+	static GameObject Sticker(string name, System.Type trigger)
+	{
+		GameObject sticker = new GameObject(name);
+		Box(sticker, new Vector3(0f, 1f, 0f), new Vector3(1.5f, 2f, 1.5f));
+		Animation anim = Animated(sticker, ("Hit", 1f), ("Idle", 1f));
+		ParticleSystem particle = Child(sticker, "Particles").AddComponent<ParticleSystem>();
+		if (trigger == typeof(TriggerSticker))
+		{
+			TriggerSticker t = sticker.AddComponent<TriggerSticker>();
+			t.parentAnimation = anim;
+			t.patricle = particle;
+		}
+		else
+		{
+			TriggerFreeLife t = sticker.AddComponent<TriggerFreeLife>();
+			t.parentAnimation = anim;
+			t.patricle = particle;
+		}
+		return sticker;
+	}
+
+	static GameObject BonusLeaves(GameObject piece, float z)
+	{
+		GameObject leaves = Child(piece, "BonusLeaves");
+		for (int i = 0; i < 3; i++)
+		{
+			LeafPickup(leaves, "BonusLeaf" + i, 1).transform.localPosition = new Vector3(0f, 0f, z + 2f + i * 2.5f);
+		}
+		return leaves;
+	}
+
+	static void Banner(GameObject piece)
+	{
+		GameObject banner = Child(piece, "Banner");
+		banner.transform.localPosition = new Vector3(0f, 5f, 12f);
+		banner.AddComponent<MeshFilter>();
+		banner.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Transparent/Diffuse"));
+		banner.AddComponent<MegaModifyObject>();
+		banner.AddComponent<MegaStretch>();
+		banner.AddComponent<MeshWobble>();
+	}
+
+	#endregion
+
+	#region Animals and obstacles
+
+	// An owl on a branch over the course: a runner under its middle hits it for a bonus, one to a
+	// side makes it look or squawk.
+	static InfiniteObject Owl()
+	{
+		InfiniteObject piece = RunScene.Platform("pfbPlatformOwl", 20f);
+		GameObject branch = Child(piece.gameObject, "Branch");
+		branch.transform.localPosition = new Vector3(0f, 0f, 12f);
+		GameObject owl = Child(branch, "Owl");
+		owl.transform.localPosition = new Vector3(0f, 3f, 0f);
+		Animated(owl, ("FlapOffScreen", 1f), ("BranchLanding", 1f), ("LookLeftIdle", 1f), ("SquarkLeft", 1f), ("LookRightIdle", 1f), ("SquarkRight", 1f), ("Impact", 1f));
+		OwlAnimated owlAnimated = owl.AddComponent<OwlAnimated>();
+		Sound(owl, "Hoot").AddComponent<AnimationAudioOwl>();
+		eLeftMidRight[] sides = { eLeftMidRight.LEFT, eLeftMidRight.MID, eLeftMidRight.RIGHT };
+		foreach (eLeftMidRight side in sides)
+		{
+			GameObject trigger = Child(branch, "TriggerBranchOwl" + side);
+			Box(trigger, new Vector3((int)side * 2.5f, 1.5f, 0f), new Vector3(2f, 3f, 1f));
+			TriggerBranchOwl t = trigger.AddComponent<TriggerBranchOwl>();
+			t.owlManager = owlAnimated;
+			t.location = side;
+		}
+		return piece;
+	}
+
+	// Raccoons and squirrels waiting by acorns beside the middle of the course.
+	static InfiniteObject Critters()
+	{
+		InfiniteObject piece = RunScene.Platform("pfbPlatformCritters", 20f);
+		ObstacleManager critters = Child(piece.gameObject, "Critters").AddComponent<ObstacleManager>();
+		critters.prefabs = new[] { Prefab(Critter<ObstacleRaccoon>("pfbRaccoonObstacle", "pfbRaccoon")), Prefab(Critter<ObstacleSquirrel>("pfbSquirrelObstacle", "pfbSquirrel")) };
+		critters.nodes = new[] { At(critters.gameObject, "CritterNode0", new Vector3(-2.5f, 0f, 8f)), At(critters.gameObject, "CritterNode1", new Vector3(2.5f, 0f, 14f)) };
+		return piece;
+	}
+
+	static GameObject Critter<T>(string name, string animalName) where T : ObstacleObject
+	{
+		GameObject critter = new GameObject(name);
+		Box(critter, new Vector3(0f, 0.75f, 0f), new Vector3(1.5f, 1.5f, 1.5f));
+		GameObject animal = Child(critter, animalName);
+		Animated(animal, ("LeftOffScreenIdle", 1f), ("RightOffScreenIdle", 1f), ("LeftRunToAcorn", 1f), ("RightRunToAcorn", 1f), ("AcornLeftIdle", 1f), ("AcornRightIdle", 1f), ("AcornLeftImpact", 1f), ("AcornRightImpact", 1f));
+		Sound(animal, "Chatter").AddComponent<AnimationAudioSquirrel>();
+		critter.AddComponent<T>();
+		return critter;
+	}
+
+	// A squirrel that runs from one side for the acorn near the middle of its slot: the runner who
+	// takes the acorn first scares it off, one who comes later crashes into it, and a dog's bark
+	// sends it back.
+	static CollidableObject AcornAnimal()
+	{
+		GameObject root = new GameObject("pfbAcornAnimal");
+		At(root, "StartLeft", new Vector3(-8f, 0f, 4f));
+		At(root, "StartRight", new Vector3(8f, 0f, 4f));
+		GameObject acornContainer = Child(root, "AcornContainer");
+		GameObject acorn = Child(acornContainer, "Acorn");
+		Box(acorn, new Vector3(0f, 1f, 0f), new Vector3(1.2f, 2f, 1.2f));
+		Animated(acorn, ("HitLeft", 0.5f), ("HitRight", 0.5f));
+		GameObject animalContainer = Child(root, "AnimalContainer");
+		GameObject squirrel = Child(animalContainer, "Squirrel");
+		Box(squirrel, new Vector3(0f, 0.75f, 0f), new Vector3(1.2f, 1.5f, 1.2f));
+		Animated(squirrel, ("AcornLeftIdle", 1f), ("RunToAcorn", 1f), ("TakeAcorn", 0.5f), ("AcornLookLeft", 0.5f), ("AcornLookLeftIdle", 1f), ("AcornLookRight", 0.5f), ("AcornLookRightIdle", 1f), ("Scared", 0.5f), ("ScaredWalk", 1f), ("WalkLeftImpact", 1f), ("WalkRightImpact", 1f), ("AcornLeftImpact", 1f), ("AcornRightImpact", 1f));
+		Sound(squirrel, "Chatter").AddComponent<AnimationAudioSquirrel>();
+		ObstacleAnimal animal = root.AddComponent<ObstacleAnimal>();
+		acorn.AddComponent<TriggerAcorn>().parent = animal;
+		squirrel.AddComponent<TriggerAnimal>().parent = animal;
+		return animal;
+	}
+
+	// A bear in a slot, asleep or awake: close in front of it an awake bear swipes, beside it it
+	// watches the runner go by; running into it crashes.
+	static CollidableObject Bear()
+	{
+		GameObject root = new GameObject("pfbBear");
+		ObstacleBear bear = root.AddComponent<ObstacleBear>();
+		bear.particleAlert = Child(root, "ParticleAlert").AddComponent<ParticleSystem>();
+		bear.particleSleep = Child(root, "ParticleSleep").AddComponent<ParticleSystem>();
+		GameObject body = Child(Child(root, "AnimalContainer"), "Bear");
+		Box(body, new Vector3(0f, 1.25f, 0f), new Vector3(2f, 2.5f, 2f));
+		Animated(body, ("Asleep", 2f), ("AsleepImpact", 1f), ("UprightIdle", 2f), ("UprightLookAround", 2f), ("UprightLookAtPlayer", 1f), ("UprightSwipe", 1f), ("UprightImpact", 1f));
+		body.AddComponent<TriggerBear>().parent = bear;
+		Sound(body, "Roar").AddComponent<AnimationAudioBear>();
+		GameObject swipe = Child(root, "TriggerSwipe");
+		Box(swipe, new Vector3(0f, 1.5f, -3f), new Vector3(3.5f, 3f, 3f));
+		swipe.AddComponent<TriggerBear>().parent = bear;
+		for (int side = -1; side <= 1; side += 2)
+		{
+			GameObject miss = Child(root, "TriggerMiss");
+			Box(miss, new Vector3(side * 3.5f, 1.5f, 0f), new Vector3(3.5f, 3f, 3f));
+			miss.AddComponent<TriggerBear>().parent = bear;
+		}
+		return bear;
+	}
+
+	// Ice across the course: it reverses the controls for a while.
+	static CollidableObject Ice()
+	{
+		GameObject ice = new GameObject("pfbIce");
+		Box(ice, new Vector3(0f, 0.5f, 0f), new Vector3(12f, 1f, 2f));
+		ObstacleObject obstacle = ice.AddComponent<ObstacleObject>();
+		obstacle.type = eGameOverType.REVERSE_CONTROLS;
+		obstacle.slotPositionsMask = 1 << 1;
+		return obstacle;
+	}
+
+	// A fallen tree arching over the course: slide under its branch.
+	static CollidableObject TreeArch()
+	{
+		GameObject arch = new GameObject("pfbTreeArch");
+		arch.AddComponent<Rigidbody>().isKinematic = true;
+		ObstacleTreeArch obstacle = arch.AddComponent<ObstacleTreeArch>();
+		obstacle.slotPositionsMask = 1 << 1;
+		GameObject branch = Child(arch, "Branch");
+		Box(branch, new Vector3(0f, 2.5f, 0f), new Vector3(12f, 2f, 1f));
+		TriggerObstacle trigger = branch.AddComponent<TriggerObstacle>();
+		trigger.parent = obstacle;
+		trigger.type = eGameOverType.DUCK_OBSTACLE;
+		return obstacle;
+	}
+
+	// A bridge over a pit: its deck in the middle, with a wall across its right half; off the
+	// deck's edges the runner topples, into the wall it is thrown back, and the pit below kills.
+	static InfiniteObject Bridge()
+	{
+		const float length = 40f;
+		GameObject root = new GameObject("pfbPlatformBridge");
+		InfiniteObject piece = root.AddComponent<InfiniteObject>();
+		piece.length = length;
+		GameObject deck = Child(root, "Floor");
+		deck.layer = LayerMask.NameToLayer("Platform");
+		deck.AddComponent<BoxCollider>().center = new Vector3(0f, -0.5f, length * 0.5f);
+		deck.GetComponent<BoxCollider>().size = new Vector3(4f, 1f, length);
+		Box(Child(root, "TriggerCancelReverse"), new Vector3(0f, 1.5f, 0.5f), new Vector3(12f, 3f, 1f)).gameObject.AddComponent<TriggerCancelReverseMode>();
+		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.NORMAL, new Vector3(0f, 1.5f, length * 0.5f), new Vector3(4f, 3f, length));
+		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.TOPPLE_LEFT, new Vector3(-4.25f, 1f, length * 0.5f), new Vector3(4.5f, 2f, length - 4f));
+		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.TOPPLE_RIGHT, new Vector3(4.25f, 1f, length * 0.5f), new Vector3(4.5f, 2f, length - 4f));
+		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.WALL, new Vector3(1.25f, 1.5f, length * 0.75f), new Vector3(1.5f, 3f, 1f));
+		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.DEATH_PIT, new Vector3(0f, -8f, length), new Vector3(16f, 12f, length * 2f));
+		BridgeSpireManager spires = Child(root, "Spires").AddComponent<BridgeSpireManager>();
+		GameObject spire = new GameObject("pfbBridgeSpire");
+		Child(spire, "Spire").AddComponent<MeshRenderer>();
+		spires.prefabs = new[] { Prefab(spire) };
+		spires.node = At(root, "SpireNode", new Vector3(-2f, 0f, 2f));
+		return piece;
+	}
+
+	static void BridgeTrigger(GameObject root, TriggerBridge.eBridgeTriggerType type, Vector3 center, Vector3 size)
+	{
+		GameObject trigger = Child(root, "TriggerBridge" + type);
+		Box(trigger, center, size);
+		trigger.AddComponent<TriggerBridge>().type = type;
+	}
+
+	#endregion
+
+	// Animated trees and roots beside the course.
+	static InfiniteObject Forest()
+	{
+		GameObject forest = new GameObject("pfbSceneForest");
+		SceneObject scene = forest.AddComponent<SceneObject>();
+		scene.length = 20f;
+		GameObject tree = Child(forest, "TreeAnimated");
+		tree.transform.localPosition = new Vector3(0f, 0f, 10f);
+		Animation treeAnimation = Animated(tree, ("Sway", 2f));
+		treeAnimation.clip = treeAnimation["Sway"].clip;
+		Child(tree, "TreeMesh").AddComponent<SkinnedMeshRenderer>();
+		tree.AddComponent<TreeAnimated>();
+		GameObject root = Child(forest, "TreeRoot");
+		root.transform.localPosition = new Vector3(0f, 0f, 4f);
+		Animated(root, ("Hidden", 0.1f), ("Uncurl", 1f));
+		root.AddComponent<TreeRootAnimated>();
+		return scene;
+	}
+
+	static T Piece<T>(T piece, int fromDistance, float probability) where T : InfiniteObject
+	{
+		AppearanceProbability chance = piece.GetComponent<AppearanceProbability>() ?? piece.gameObject.AddComponent<AppearanceProbability>();
+		RunScene.SetProbability(chance, fromDistance, probability);
+		EngineLoop.MakePrefab(piece.gameObject);
+		return piece;
+	}
+
+	static GameObject Prefab(GameObject go)
+	{
+		return EngineLoop.MakePrefab(go);
+	}
+
+	static T[] Append<T>(T[] list, params T[] more)
+	{
+		T[] all = new T[(list != null ? list.Length : 0) + more.Length];
+		if (list != null)
+		{
+			list.CopyTo(all, 0);
+		}
+		more.CopyTo(all, all.Length - more.Length);
+		return all;
+	}
+
+	static BoxCollider Box(GameObject go, Vector3 center, Vector3 size)
+	{
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.center = center;
+		box.size = size;
+		return box;
+	}
+
+	static GameObject Sound(GameObject go, string clip)
+	{
+		go.AddComponent<AudioSource>().clip = AudioClip.Create(clip, 44100, 1, 44100, false);
+		return go;
+	}
+
 	static GameObject Child(GameObject parent, string name)
 	{
 		GameObject go = new GameObject(name);

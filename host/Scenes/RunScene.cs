@@ -161,7 +161,7 @@ public static class RunScene
 	{
 		SectionSelection sections = new GameObject("SectionSelection").AddComponent<SectionSelection>();
 		sections.sectionList = new DistanceValueList();
-		int[] ends = mode == eGameMode.TIME_TRIAL ? new[] { 300, 1600, 3000, 4500, 6100, 7800 } : new[] { 1000, 2200, 3600, 5200, 7000 };
+		int[] ends = mode == eGameMode.TIME_TRIAL ? new[] { 300, 1800, 3600, 5600, 7800, 10200 } : new[] { 1000, 2200, 3600, 5200, 7000 };
 		int start = 0;
 		for (int i = 0; i < ends.Length; i++)
 		{
@@ -186,6 +186,10 @@ public static class RunScene
 		{
 			eGameStage stage = mode == eGameMode.TIME_TRIAL && i == stages - 1 ? eGameStage.END : (eGameStage)(i + 1);
 			generator.stageTransitions[i] = StageTransition(stage);
+			if (mode == eGameMode.TIME_TRIAL)
+			{
+				Checkpoint(generator.stageTransitions[i].gameObject);
+			}
 		}
 	}
 
@@ -230,11 +234,11 @@ public static class RunScene
 	static InfiniteObject LeafPlatform()
 	{
 		InfiniteObject platform = Platform("pfbPlatformLeaves", Length);
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < 3; i++)
 		{
-			Leaf(platform.gameObject, new Vector3(0f, 1f, 2f + i * 4f));
+			Leaf(platform.gameObject, new Vector3(0f, 1f, 4f + i * 6f));
 		}
-		Probability(platform.gameObject, 0, 1f);
+		Probability(platform.gameObject, 0, 0.5f);
 		return Prefab(platform);
 	}
 
@@ -288,6 +292,23 @@ public static class RunScene
 		gate.AddComponent<Rigidbody>().isKinematic = true;
 		gate.AddComponent<TriggerTransitionManager>().stage = stage;
 		return Prefab(platform);
+	}
+
+	// A time-trial checkpoint: the other runners cheer the player through it.
+	static void Checkpoint(GameObject transition)
+	{
+		GameObject crowd = Child(transition, "TTCharacterCheckpoint");
+		crowd.transform.localPosition = new Vector3(0f, 0f, Length * 0.5f);
+		TTCharacterCheckpointManager checkpoint = crowd.AddComponent<TTCharacterCheckpointManager>();
+		checkpoint.boy = Child(crowd, "CheckpointBoy");
+		checkpoint.girl = Child(crowd, "CheckpointGirl");
+		checkpoint.dog = Child(crowd, "CheckpointDog");
+		checkpoint.snowman = Child(crowd, "CheckpointSnowman");
+		checkpoint.rocket = Child(crowd, "CheckpointRocket");
+		checkpoint.pengz = Child(crowd, "CheckpointPengz");
+		checkpoint.shopKeeper = Child(crowd, "CheckpointShopKeeper");
+		checkpoint.particle01 = Child(crowd, "Confetti01").AddComponent<ParticleSystem>();
+		checkpoint.particle02 = Child(crowd, "Confetti02").AddComponent<ParticleSystem>();
 	}
 
 	// The tutorial's start: open course, then the good-luck zone whose end finishes the tutorial.

@@ -30,7 +30,7 @@ public static class RunSceneHud
 
 	static void BuildMenuLeft(GameObject parent)
 	{
-		GameObject root = Child(parent, "UIContainerLeft", new Vector3(-560f, 0f, 10f));
+		GameObject root = Child(EdgeCamera(parent, "UIContainerLeft"), "GameMenuLeft", new Vector3(-560f, 0f, 10f));
 		GameMenuLeft menu = root.AddComponent<GameMenuLeft>();
 
 		GameObject container = Child(root, "Container");
@@ -55,7 +55,7 @@ public static class RunSceneHud
 
 	static void BuildMenuMid(GameObject parent)
 	{
-		GameObject root = Child(parent, "UIContainerMid", new Vector3(0f, 0f, 10f));
+		GameObject root = Child(parent, "GameMenuMid", new Vector3(0f, 0f, 10f));
 		GameObject container = Child(root, "Container");
 
 		PackedSprite banner = Sprite(container, "sprMessageTop", new Vector3(0f, 300f, 0f));
@@ -71,7 +71,7 @@ public static class RunSceneHud
 
 	static void BuildMenuRight(GameObject parent)
 	{
-		GameObject root = Child(parent, "UiContainerRight", new Vector3(560f, 0f, 10f));
+		GameObject root = Child(EdgeCamera(parent, "UiContainerRight"), "GameMenuRight", new Vector3(560f, 0f, 10f));
 		GameMenuRight menu = root.AddComponent<GameMenuRight>();
 		GameObject container = Child(root, "Container");
 
@@ -200,6 +200,14 @@ public static class RunSceneHud
 		GameObject container = Child(root, "Container", new Vector3(0f, 150f, 0f));
 		Text(Child(container, eTutorialType.GOOD_LUCK.ToString()), "txtTutorialGoodLuck", "Good luck!");
 		root.AddComponent<PopupTutorial>();
+	}
+
+	// A camera for the HUD on one edge of the screen, its controls in a group named "Container".
+	static GameObject EdgeCamera(GameObject parent, string name)
+	{
+		GameObject edge = Child(parent, name);
+		edge.AddComponent<Camera>().orthographic = true;
+		return Child(edge, "Container");
 	}
 
 	static GameObject Child(GameObject parent, string name)

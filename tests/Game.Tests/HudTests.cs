@@ -1,0 +1,152 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The run's jobs that go through the HUD and its pop-ups (the ones RunTests does not walk), each
+// from the start command: the character screen's Play loads the run scene.
+public class HudTests : Harness
+{
+	public HudTests()
+	{
+		PlayerManager.Reset();
+		UnityEngine.Random.InitState(6);
+	}
+
+	void StartRun(int mode = 0)
+	{
+		PlayerPrefsWrapper.SetInt("MainMenu_SelectedGameMode", mode);
+		shell.Start("CharacterSelection");
+		Run("tap btnPlay", "wait 1");
+		WaitUntil(() => GameManager.instance != null && GameManager.instance.IsGameActive, 10f);
+	}
+
+	void WaitUntil(Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; t < seconds && !condition(); t += 0.1f)
+		{
+			shell.Wait(0.1f);
+		}
+		Assert.True(condition(), "still waiting after " + seconds + " s");
+	}
+
+	static SpriteText Shown(string name)
+	{
+		return UnityEngine.Object.FindObjectsOfType<SpriteText>().FirstOrDefault(t => t.name == name);
+	}
+
+	// The course brings a crash; the free life takes the first one by itself.
+	void CrashUntilContinueOffered()
+	{
+		WaitUntil(() => PopupContinue.instance.IsPanelActive(), 60f);
+		Assert.Equal("50", Shown("txtCost").Text);
+	}
+
+	[Fact]
+	public void ContinueWithTooFewPaperclipsIsRefusedAndEndsTheRun()
+	{
+		PlayerManager.SetPaperclips(0);
+		StartRun();
+		CrashUntilContinueOffered();
+
+		Run("tap btnContinue", "wait 1");
+
+		Assert.True(GameManager.instance.IsGameOver);
+		Assert.False(PopupContinue.instance.IsPanelActive());
+		Assert.NotNull(Shown("txtScore"));
+	}
+
+	[Fact]
+	public void ContinueNotTakenBeforeTheTimerRunsOutEndsTheRun()
+	{
+		StartRun();
+		CrashUntilContinueOffered();
+		int paperclips = PlayerManager.GetPaperclips() + PlayerManager.GetPaperclipsBonus();
+
+		Run("wait 2.5");
+		Assert.False(GameManager.instance.IsGameOver);
+		Run("wait 1");
+
+		Assert.True(GameManager.instance.IsGameOver);
+		Assert.False(PopupContinue.instance.IsPanelActive());
+		Assert.NotNull(Shown("txtScore"));
+		Assert.True(PlayerManager.GetPaperclips() >= paperclips);
+	}
+
+	[Fact]
+	public void GameOverCountsUpThePaperclipsAwardedAndSavesTheRun()
+	{
+		PlayerManager.HighScore = 1000;
+		StartRun();
+		CrashUntilContinueOffered();
+		int bonus = PlayerManager.GetPaperclipsBonus();
+		int paperclips = PlayerManager.GetPaperclips();
+		Assert.True(bonus > 0);
+
+		Run("wait 4");
+
+		Assert.Equal(GameManager.instance.Score.ToString(), Shown("txtScore").Text);
+		Assert.Equal("1000", Shown("txtScoreBest").Text);
+		Assert.Equal(TextManager.GetText("POPUP_GO_SCORE"), Shown("txtScoreTitle").Text);
+		Assert.Equal(bonus.ToString(), Shown("txtPaperclips").Text);
+		Assert.Equal((paperclips + bonus).ToString("#,##0"), Shown("txtPaperclipsTotal").Text);
+		Assert.Equal(0, PlayerManager.GetPaperclipsBonus());
+		PlayerManager.LoadPlayerData();
+		Assert.Equal(paperclips + bonus, PlayerManager.GetPaperclips());
+		Assert.Equal(1000, PlayerManager.HighScore);
+		Assert.Equal(1, PlayerManager.TotalRuns);
+		Assert.Equal(GameManager.instance.Distance, PlayerManager.LongestRun);
+		Assert.Equal(GameManager.instance.Score, PlayerManager.TotalLeaves);
+	}
+
+	[Theory]
+	[InlineData("btnMainMenu", "MainMenu")]
+	[InlineData("btnCharacters", "CharacterSelection")]
+	[InlineData("btnShop", "ShopScene")]
+	public void GameOverButtonsLoadTheirScenes(string button, string scene)
+	{
+		StartRun();
+		CrashUntilContinueOffered();
+		WaitUntil(() => Shown("txtScore") != null, 10f);
+
+		Run("tap " + button, "wait 2");
+
+		Assert.Equal(scene, Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void PauseRestartStartsANewRun()
+	{
+		StartRun();
+		Run("wait 3");
+		Assert.True(GameManager.instance.Distance > 0);
+
+		Run("tap btnPause", "tap btnRestart", "wait 1");
+		Assert.Null(Shown("txtPaused"));
+		Assert.Null(Shown("txtScore"));
+
+		WaitUntil(() => GameManager.instance.IsGameActive, 10f);
+		Assert.Equal("LoadingScreen", Application.loadedLevelName);
+		Assert.Equal(0, GameManager.instance.Score);
+		Assert.True(GameManager.instance.Distance < 10);
+		Assert.Equal(0, PlayerManager.TotalRuns);
+	}
+
+	[Fact]
+	public void TimeTrialHudShowsTheClockAndTheDistanceToTheCheckpoint()
+	{
+		StartRun(1);
+		Run("wait 1");
+
+		float time = GameManager.instance.TimeRemainingTT;
+		Assert.Equal(((int)(time / 60)).ToString("00") + ":" + ((int)(time % 60)).ToString("00") + ":" + ((int)((time * 100) % 100)).ToString("00"), Shown("txtGameTimer").Text);
+		int checkpoint = SectionSelection.instance.sectionList.values[0].endDistance;
+		Assert.Equal((checkpoint - GameManager.instance.Distance).ToString("0000"), Shown("txtCheckpointDistance").Text);
+		Assert.Null(Shown("txtLeafSnowflakeCounter"));
+
+		Run("wait 2");
+
+		Assert.Equal((checkpoint - GameManager.instance.Distance).ToString("0000"), Shown("txtCheckpointDistance").Text);
+		Assert.True(GameManager.instance.TimeRemainingTT < time - 1.5f);
+	}
+}

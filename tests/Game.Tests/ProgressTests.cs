@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+// The saved progress: the player's file, paperclips, the shop and sticker catalogues, daily
+// challenges and achievements.
+public class ProgressTests : Harness
+{
+	public ProgressTests()
+	{
+		PlayerManager.Reset();
+	}
+
+	void StartHost()
+	{
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + typeof(Shell).Assembly.Location + "\" MainMenu")
+		{
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+			UseShellExecute = false
+		};
+		start.Environment["GAME_DATA_DIR"] = dataDir;
+		using (Process host = Process.Start(start))
+		{
+			host.StandardInput.WriteLine("quit");
+			host.StandardOutput.ReadToEnd();
+			host.WaitForExit();
+			Assert.Equal(0, host.ExitCode);
+		}
+	}
+
+	[Fact]
+	public void FirstStartWritesTheDefaultsAndASecondStartReadsThemBack()
+	{
+		string save = Path.Combine(dataDir, "playerManagerData.txt");
+		File.Delete(save);
+		StartHost();
+		string first = File.ReadAllText(save);
+		Assert.Contains("\"numPaperclips\":200", first);
+		Assert.Contains("BOY_OUTFIT_01", first);
+
+		File.WriteAllText(save, first.Replace("\"numPaperclips\":200", "\"numPaperclips\":345"));
+		StartHost();
+		Assert.Contains("\"numPaperclips\":345", File.ReadAllText(save));
+	}
+
+	[Fact]
+	public void PaperclipsAreAddedAndSpentAndASpendIsRefusedWhenShort()
+	{
+		PlayerManager.AddPaperclips(50);
+		Assert.True(PlayerManager.UsePaperclips(100));
+		Assert.Equal(150, PlayerManager.GetPaperclips());
+		Assert.False(PlayerManager.UsePaperclips(151));
+		Assert.Equal(150, PlayerManager.GetPaperclips());
+		PlayerManager.LoadPlayerData();
+		Assert.Equal(150, PlayerManager.GetPaperclips());
+	}
+
+	[Fact]
+	public void TheShopCatalogueAnswersPerRunnerAndCategory()
+	{
+		List<ShopItemData> outfits = ShopItemsManager.GetItemsByCharacter(eCharacter.GIRL, "Outfits");
+		Assert.NotEmpty(outfits);
+		Assert.All(outfits, i => Assert.Equal(eCharacter.GIRL, i.character));
+		Assert.DoesNotContain(outfits, i => i.state == eItemState.HIDDEN);
+		Assert.All(ShopItemsManager.GetItemsByCharacter(eCharacter.DOG, "Boards"), i => Assert.Equal("Boards", i.category));
+		Assert.Equal("Character", ShopItemsManager.GetShopCharacterItem(eCharacter.ROCKET).category);
+		Assert.Equal(eItemState.OWNED, PlayerManager.GetShopItemState(ShopItemsManager.GetShopCharacterItem(eCharacter.BOY).id));
+		Assert.NotEqual(eItemState.OWNED, PlayerManager.GetShopItemState(ShopItemsManager.GetShopCharacterItem(eCharacter.ROCKET).id));
+	}
+
+	[Fact]
+	public void AStickerIsAwardedForAStageAndAFullRowPaysItsRewardSticker()
+	{
+		int quantity = 0;
+		bool isNew = false;
+		PlayerManager.AddSticker(eGameStage.STAGE_02);
+		Assert.Contains(StickerItemsManager.GetItemsByColumnPage(1, 0, eStickerType.NORMAL), s => PlayerManager.IsStickerOwned(s.id, ref quantity, ref isNew));
+		Assert.DoesNotContain(StickerItemsManager.GetItemsByColumnPage(0, 0, eStickerType.NORMAL), s => PlayerManager.IsStickerOwned(s.id, ref quantity, ref isNew));
+
+		List<StickerItemData> row = StickerItemsManager.GetItemsByRow(0, 0, eStickerType.NORMAL);
+		string reward = StickerItemsManager.GetRewardItem(0, 0).id;
+		Assert.Equal(5, row.Count);
+		foreach (StickerItemData sticker in row)
+		{
+			for (int tries = 0; tries < 500 && !PlayerManager.IsStickerOwned(sticker.id, ref quantity, ref isNew); tries++)
+			{
+				Assert.False(PlayerManager.IsStickerOwned(reward, ref quantity, ref isNew));
+				PlayerManager.AddSticker((eGameStage)(sticker.column + 1));
+			}
+		}
+		Assert.True(PlayerManager.IsStickerOwned(reward, ref quantity, ref isNew));
+		Assert.Equal(1, PlayerManager.NumStickerRowsCollected);
+	}
+
+	[Fact]
+	public void TodaysChallengesComeFromTheTableAndAreDoneWhenTheirTargetsAreReached()
+	{
+		List<DailyChallengeData> today = DailyChallengeManager.ChallengeData;
+		Assert.Equal(4, today.Count);
+		DailyChallengeData leaves = today.Single(c => c.Id == eDailyChallengeType.LEAF_DAILY);
+		PlayerManager.UpdateDailyChallengeData(leaves.Target - 1, 0, 0, 0, 0, 0, 0, false);
+		DailyChallengeManager.CheckDailyChallenge();
+		Assert.False(leaves.IsCompleted);
+		PlayerManager.UpdateDailyChallengeData(1, 0, 0, 0, 0, 0, 0, false);
+		Assert.True(DailyChallengeManager.CheckDailyChallenge());
+		Assert.True(leaves.IsCompleted);
+		Assert.Equal(leaves.Target, DailyChallengeManager.GetCurrentCountForChallenge(eDailyChallengeType.LEAF_DAILY));
+	}
+
+	[Fact]
+	public void AchievementsAreMarkedFromTheStats()
+	{
+		PlayerManager.UpdateAchievements(eGameStage.FOREST);
+		Assert.True(PlayerManager.HasAchievement("ACH_1"));
+		Assert.True(PlayerManager.HasAchievement("ACH_2"));
+		Assert.False(PlayerManager.HasAchievement("ACH_3"));
+		Assert.False(PlayerManager.HasAchievement("ACH_16"));
+		PlayerManager.UpdateAchievements(eGameStage.END);
+		Assert.True(PlayerManager.HasAchievement("ACH_16"));
+	}
+}

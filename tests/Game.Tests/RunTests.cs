@@ -1,0 +1,203 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The run's jobs, each from the start command: the character screen's Play loads the run scene
+// (LoadingScreen or a tutorial loading screen, by the mode picked on the main menu).
+public class RunTests : Harness
+{
+	public RunTests()
+	{
+		PlayerManager.Reset();
+		UnityEngine.Random.InitState(6);
+	}
+
+	void StartRun(int mode = 0)
+	{
+		PlayerPrefsWrapper.SetInt("MainMenu_SelectedGameMode", mode);
+		shell.Start("CharacterSelection");
+		Run("tap btnPlay", "wait 1");
+		WaitUntil(() => GameManager.instance != null && GameManager.instance.IsGameActive, 10f);
+	}
+
+	void WaitUntil(Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; t < seconds && !condition(); t += 0.1f)
+		{
+			shell.Wait(0.1f);
+		}
+		Assert.True(condition(), "still waiting after " + seconds + " s");
+	}
+
+	static SpriteText Shown(string name)
+	{
+		return UnityEngine.Object.FindObjectsOfType<SpriteText>().FirstOrDefault(t => t.name == name);
+	}
+
+	static int Number(string name)
+	{
+		return int.Parse(Shown(name).Text);
+	}
+
+	static PlayerController_EMS Runner
+	{
+		get { return PlayerController_EMS.instance; }
+	}
+
+	void CrashUntilContinueOffered()
+	{
+		WaitUntil(() => PopupContinue.instance.IsPanelActive(), 60f);
+	}
+
+	[Fact]
+	public void NormalRunMovesTheCourseAndCountsTheDistance()
+	{
+		StartRun();
+		Assert.Equal("LoadingScreen", Application.loadedLevelName);
+		Transform course = GameObject.Find("Course").transform;
+		float courseZ = course.position.z;
+		int distance = Number("txtDistance");
+
+		Run("wait 2");
+
+		Assert.True(courseZ - course.position.z >= 30f);
+		Assert.True(Number("txtDistance") >= distance + 30);
+		Assert.Equal(GameManager.instance.Distance, Number("txtDistance"));
+		Assert.Equal(0f, Runner.Position.z);
+	}
+
+	[Fact]
+	public void SteeringJumpingAndSliding()
+	{
+		StartRun();
+
+		Run("hold left 1");
+		Assert.True(Runner.Position.x < -1f);
+		Run("wait 1");
+		float left = Runner.Position.x;
+		Run("hold right 1.5");
+		Assert.True(Runner.Position.x > left + 1f);
+
+		Run("swipe up");
+		Assert.True(Runner.IsJumping);
+		Run("wait 0.4");
+		Assert.True(Runner.Position.y > 1f);
+		Run("wait 1.5");
+		Assert.False(Runner.IsJumping);
+		Assert.True(Runner.Position.y < 0.1f);
+
+		Run("swipe down");
+		Assert.True(Runner.IsSliding);
+		Assert.Equal(1f, Runner.GetComponent<CapsuleCollider>().height);
+		Run("wait 2");
+		Assert.False(Runner.IsSliding);
+		Assert.Equal(2f, Runner.GetComponent<CapsuleCollider>().height);
+	}
+
+	[Fact]
+	public void LeavesScoreWithMessagesBonusesAndANewBest()
+	{
+		StartRun();
+
+		WaitUntil(() => GameManager.instance.Score >= 10, 20f);
+
+		WaitUntil(() => Number("txtLeafSnowflakeCounter") == GameManager.instance.Score, 2f);
+		Assert.True(PlayerManager.GetPaperclipsBonus() >= 1);
+		Assert.NotNull(Shown("txtBest"));
+		WaitUntil(() => GameManager.instance.Score % 5 == 0 && Shown("txtMessage01") != null, 20f);
+		Assert.Equal(GameManager.instance.Score.ToString(), Shown("txtMessage01").Text);
+	}
+
+	[Fact]
+	public void CrashOffersAContinueThatPaperclipsPayFor()
+	{
+		StartRun();
+
+		CrashUntilContinueOffered();
+		Assert.False(GameManager.instance.IsGameActive);
+		int paperclips = PlayerManager.GetPaperclips();
+
+		Run("tap btnContinue", "wait 1");
+
+		Assert.False(PopupContinue.instance.IsPanelActive());
+		Assert.True(GameManager.instance.IsGameActive);
+		Assert.True(PlayerManager.GetPaperclips() < paperclips);
+		int distance = GameManager.instance.Distance;
+		Run("wait 4");
+		Assert.True(GameManager.instance.Distance > distance);
+	}
+
+	[Fact]
+	public void GameOverShowsTheScoreKeepsTheBestAndRetries()
+	{
+		StartRun();
+		CrashUntilContinueOffered();
+
+		WaitUntil(() => GameManager.instance.IsGameOver && Shown("txtScore") != null, 15f);
+		int score = GameManager.instance.Score;
+		Assert.Equal(score.ToString(), Shown("txtScore").Text);
+		Assert.Equal(score, PlayerManager.HighScore);
+		Assert.Equal(1, PlayerManager.TotalRuns);
+		PlayerManager.LoadPlayerData();
+		Assert.Equal(score, PlayerManager.HighScore);
+
+		Run("tap btnRetry");
+		WaitUntil(() => GameManager.instance.IsGameActive, 10f);
+		Assert.Equal(0, GameManager.instance.Score);
+		Assert.Null(Shown("txtScore"));
+	}
+
+	[Fact]
+	public void PauseFreezesResumesAndQuits()
+	{
+		StartRun();
+
+		Run("tap btnPause");
+		Assert.True(GameManager.instance.IsGamePaused);
+		int distance = GameManager.instance.Distance;
+		Run("wait 2");
+		Assert.Equal(distance, GameManager.instance.Distance);
+
+		Run("tap btnResume", "wait 1");
+		Assert.True(GameManager.instance.IsGameActive);
+		Assert.True(GameManager.instance.Distance > distance);
+
+		Run("tap btnPause", "tap btnQuit", "wait 3");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void TimeTrialClockCountsDownGainsAtACheckpointAndEndsTheRun()
+	{
+		StartRun(1);
+		float start = GameManager.instance.TimeRemainingTT;
+
+		Run("wait 2");
+		float later = GameManager.instance.TimeRemainingTT;
+		Assert.InRange(start - later, 1.8f, 2.2f);
+
+		// A crash with time left goes on by itself after the fall.
+		WaitUntil(() => PlatformTransitionManager.instance.CurrentStageInGame == eGameStage.STAGE_02, 60f);
+		Assert.True(GameManager.instance.TimeRemainingTT > 25f);
+
+		WaitUntil(() => GameManager.instance.TimeRemainingTT == 0f, 300f);
+		WaitUntil(() => PopupContinue.instance.IsPanelActive() || GameManager.instance.IsGameOver, 12f);
+		Assert.False(GameManager.instance.IsGameActive);
+	}
+
+	[Fact]
+	public void TutorialShowsItsHintAndFinishingClearsTheFlag()
+	{
+		PlayerPrefsWrapper.SetInt("ShowTutorial", 1);
+		StartRun();
+		Assert.Equal("TutorialLoadingScreen", Application.loadedLevelName);
+		Assert.True(GameManager.instance.IsTutorialActive);
+
+		WaitUntil(() => Shown("txtTutorialGoodLuck") != null, 10f);
+		WaitUntil(() => !GameManager.instance.IsTutorialActive, 10f);
+
+		Assert.Equal(0, PlayerPrefsWrapper.GetInt("ShowTutorial"));
+		Assert.Null(Shown("txtTutorialGoodLuck"));
+	}
+}
