@@ -3,13 +3,12 @@ using System.Globalization;
 namespace UnityEngine
 {
 	/// <summary>
-	/// Float maths helpers with Unity's semantics (Lerp clamps t, Sign(0) is 1, RoundToInt rounds half to even).
+	/// Float maths helpers with Unity's semantics (Lerp clamps t, RoundToInt rounds half to even).
 	/// </summary>
 	public struct Mathf
 	{
 		public const float PI = (float)System.Math.PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI * 2f / 360f;
 		public const float Rad2Deg = 1f / Deg2Rad;
 		public static readonly float Epsilon = float.Epsilon;
@@ -29,44 +28,14 @@ namespace UnityEngine
 			return (float)System.Math.Tan(f);
 		}
 
-		public static float Asin(float f)
-		{
-			return (float)System.Math.Asin(f);
-		}
-
-		public static float Acos(float f)
-		{
-			return (float)System.Math.Acos(f);
-		}
-
-		public static float Atan(float f)
-		{
-			return (float)System.Math.Atan(f);
-		}
-
-		public static float Atan2(float y, float x)
-		{
-			return (float)System.Math.Atan2(y, x);
-		}
-
 		public static float Sqrt(float f)
 		{
 			return (float)System.Math.Sqrt(f);
 		}
 
-		public static float Pow(float f, float p)
-		{
-			return (float)System.Math.Pow(f, p);
-		}
-
 		public static float Abs(float f)
 		{
 			return System.Math.Abs(f);
-		}
-
-		public static int Abs(int value)
-		{
-			return System.Math.Abs(value);
 		}
 
 		public static float Min(float a, float b)
@@ -84,39 +53,9 @@ namespace UnityEngine
 			return a > b ? a : b;
 		}
 
-		public static int Max(int a, int b)
-		{
-			return a > b ? a : b;
-		}
-
-		public static float Sign(float f)
-		{
-			return f >= 0f ? 1f : -1f;
-		}
-
 		public static float Floor(float f)
 		{
 			return (float)System.Math.Floor(f);
-		}
-
-		public static float Ceil(float f)
-		{
-			return (float)System.Math.Ceiling(f);
-		}
-
-		public static float Round(float f)
-		{
-			return (float)System.Math.Round(f);
-		}
-
-		public static int FloorToInt(float f)
-		{
-			return (int)System.Math.Floor(f);
-		}
-
-		public static int CeilToInt(float f)
-		{
-			return (int)System.Math.Ceiling(f);
 		}
 
 		public static int RoundToInt(float f)
@@ -168,29 +107,6 @@ namespace UnityEngine
 			return a + (b - a) * Clamp01(t);
 		}
 
-		public static float LerpUnclamped(float a, float b, float t)
-		{
-			return a + (b - a) * t;
-		}
-
-		public static float InverseLerp(float a, float b, float value)
-		{
-			if (a != b)
-			{
-				return Clamp01((value - a) / (b - a));
-			}
-			return 0f;
-		}
-
-		public static float MoveTowards(float current, float target, float maxDelta)
-		{
-			if (Abs(target - current) <= maxDelta)
-			{
-				return target;
-			}
-			return current + Sign(target - current) * maxDelta;
-		}
-
 		public static float SmoothStep(float from, float to, float t)
 		{
 			t = Clamp01(t);
@@ -201,11 +117,6 @@ namespace UnityEngine
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
 		{
 			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-		}
-
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
 		}
 
 		// Game Programming Gems 4, chapter 1.10, as in Unity's own implementation.
@@ -230,29 +141,11 @@ namespace UnityEngine
 			}
 			return output;
 		}
-
-		public static float Repeat(float t, float length)
-		{
-			return Clamp(t - Floor(t / length) * length, 0f, length);
-		}
-
-		public static float PingPong(float t, float length)
-		{
-			t = Repeat(t, length * 2f);
-			return length - Abs(t - length);
-		}
-
-		public static bool Approximately(float a, float b)
-		{
-			return Abs(b - a) < Max(0.000001f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-		}
 	}
 
 	[System.Serializable]
 	public struct Vector2
 	{
-		public const float kEpsilon = 0.00001f;
-
 		public float x;
 		public float y;
 
@@ -267,84 +160,9 @@ namespace UnityEngine
 			get { return new Vector2(0f, 0f); }
 		}
 
-		public static Vector2 one
-		{
-			get { return new Vector2(1f, 1f); }
-		}
-
-		public static Vector2 up
-		{
-			get { return new Vector2(0f, 1f); }
-		}
-
-		public static Vector2 down
-		{
-			get { return new Vector2(0f, -1f); }
-		}
-
-		public static Vector2 left
-		{
-			get { return new Vector2(-1f, 0f); }
-		}
-
-		public static Vector2 right
-		{
-			get { return new Vector2(1f, 0f); }
-		}
-
 		public float sqrMagnitude
 		{
 			get { return x * x + y * y; }
-		}
-
-		public float magnitude
-		{
-			get { return (float)System.Math.Sqrt(x * x + y * y); }
-		}
-
-		public Vector2 normalized
-		{
-			get
-			{
-				Vector2 v = new Vector2(x, y);
-				v.Normalize();
-				return v;
-			}
-		}
-
-		public void Normalize()
-		{
-			float mag = magnitude;
-			if (mag > kEpsilon)
-			{
-				this = this / mag;
-			}
-			else
-			{
-				this = zero;
-			}
-		}
-
-		public void Set(float newX, float newY)
-		{
-			x = newX;
-			y = newY;
-		}
-
-		public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-		}
-
-		public static float Dot(Vector2 lhs, Vector2 rhs)
-		{
-			return lhs.x * rhs.x + lhs.y * rhs.y;
-		}
-
-		public static float Distance(Vector2 a, Vector2 b)
-		{
-			return (a - b).magnitude;
 		}
 
 		public static Vector2 operator +(Vector2 a, Vector2 b)
@@ -357,46 +175,14 @@ namespace UnityEngine
 			return new Vector2(a.x - b.x, a.y - b.y);
 		}
 
-		public static Vector2 operator -(Vector2 a)
-		{
-			return new Vector2(-a.x, -a.y);
-		}
-
 		public static Vector2 operator *(Vector2 a, float d)
 		{
 			return new Vector2(a.x * d, a.y * d);
 		}
 
-		public static Vector2 operator *(float d, Vector2 a)
-		{
-			return new Vector2(a.x * d, a.y * d);
-		}
-
-		public static Vector2 operator /(Vector2 a, float d)
-		{
-			return new Vector2(a.x / d, a.y / d);
-		}
-
-		public static bool operator ==(Vector2 lhs, Vector2 rhs)
-		{
-			float dx = lhs.x - rhs.x;
-			float dy = lhs.y - rhs.y;
-			return dx * dx + dy * dy < kEpsilon * kEpsilon;
-		}
-
-		public static bool operator !=(Vector2 lhs, Vector2 rhs)
-		{
-			return !(lhs == rhs);
-		}
-
 		public static implicit operator Vector2(Vector3 v)
 		{
 			return new Vector2(v.x, v.y);
-		}
-
-		public static implicit operator Vector3(Vector2 v)
-		{
-			return new Vector3(v.x, v.y, 0f);
 		}
 
 		public override bool Equals(object other)
@@ -418,11 +204,6 @@ namespace UnityEngine
 		{
 			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
 		}
-
-		public string ToString(string format)
-		{
-			return string.Format(CultureInfo.InvariantCulture, "({0}, {1})", x.ToString(format, CultureInfo.InvariantCulture), y.ToString(format, CultureInfo.InvariantCulture));
-		}
 	}
 
 	[System.Serializable]
@@ -441,13 +222,6 @@ namespace UnityEngine
 			this.z = z;
 		}
 
-		public Vector3(float x, float y)
-		{
-			this.x = x;
-			this.y = y;
-			this.z = 0f;
-		}
-
 		public static Vector3 zero
 		{
 			get { return new Vector3(0f, 0f, 0f); }
@@ -463,16 +237,6 @@ namespace UnityEngine
 			get { return new Vector3(0f, 1f, 0f); }
 		}
 
-		public static Vector3 down
-		{
-			get { return new Vector3(0f, -1f, 0f); }
-		}
-
-		public static Vector3 left
-		{
-			get { return new Vector3(-1f, 0f, 0f); }
-		}
-
 		public static Vector3 right
 		{
 			get { return new Vector3(1f, 0f, 0f); }
@@ -481,11 +245,6 @@ namespace UnityEngine
 		public static Vector3 forward
 		{
 			get { return new Vector3(0f, 0f, 1f); }
-		}
-
-		public static Vector3 back
-		{
-			get { return new Vector3(0f, 0f, -1f); }
 		}
 
 		public float sqrMagnitude
@@ -628,11 +387,6 @@ namespace UnityEngine
 		{
 			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
 		}
-
-		public string ToString(string format)
-		{
-			return string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2})", x.ToString(format, CultureInfo.InvariantCulture), y.ToString(format, CultureInfo.InvariantCulture), z.ToString(format, CultureInfo.InvariantCulture));
-		}
 	}
 
 	[System.Serializable]
@@ -653,14 +407,6 @@ namespace UnityEngine
 			this.w = w;
 		}
 
-		public Vector4(float x, float y, float z)
-		{
-			this.x = x;
-			this.y = y;
-			this.z = z;
-			this.w = 0f;
-		}
-
 		public Vector4(float x, float y)
 		{
 			this.x = x;
@@ -672,65 +418,6 @@ namespace UnityEngine
 		public static Vector4 zero
 		{
 			get { return new Vector4(0f, 0f, 0f, 0f); }
-		}
-
-		public static Vector4 one
-		{
-			get { return new Vector4(1f, 1f, 1f, 1f); }
-		}
-
-		public float sqrMagnitude
-		{
-			get { return x * x + y * y + z * z + w * w; }
-		}
-
-		public float magnitude
-		{
-			get { return (float)System.Math.Sqrt(x * x + y * y + z * z + w * w); }
-		}
-
-		public void Set(float newX, float newY, float newZ, float newW)
-		{
-			x = newX;
-			y = newY;
-			z = newZ;
-			w = newW;
-		}
-
-		public static Vector4 Lerp(Vector4 a, Vector4 b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			return new Vector4(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
-		}
-
-		public static Vector4 operator +(Vector4 a, Vector4 b)
-		{
-			return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
-		}
-
-		public static Vector4 operator -(Vector4 a, Vector4 b)
-		{
-			return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
-		}
-
-		public static Vector4 operator -(Vector4 a)
-		{
-			return new Vector4(-a.x, -a.y, -a.z, -a.w);
-		}
-
-		public static Vector4 operator *(Vector4 a, float d)
-		{
-			return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);
-		}
-
-		public static Vector4 operator *(float d, Vector4 a)
-		{
-			return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);
-		}
-
-		public static Vector4 operator /(Vector4 a, float d)
-		{
-			return new Vector4(a.x / d, a.y / d, a.z / d, a.w / d);
 		}
 
 		public static bool operator ==(Vector4 lhs, Vector4 rhs)
@@ -745,26 +432,6 @@ namespace UnityEngine
 		public static bool operator !=(Vector4 lhs, Vector4 rhs)
 		{
 			return !(lhs == rhs);
-		}
-
-		public static implicit operator Vector4(Vector3 v)
-		{
-			return new Vector4(v.x, v.y, v.z, 0f);
-		}
-
-		public static implicit operator Vector3(Vector4 v)
-		{
-			return new Vector3(v.x, v.y, v.z);
-		}
-
-		public static implicit operator Vector4(Vector2 v)
-		{
-			return new Vector4(v.x, v.y, 0f, 0f);
-		}
-
-		public static implicit operator Vector2(Vector4 v)
-		{
-			return new Vector2(v.x, v.y);
 		}
 
 		public override bool Equals(object other)
@@ -818,7 +485,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles
 		{
 			get { return ToEuler(this); }
-			set { this = Euler(value); }
 		}
 
 		public static Quaternion Euler(float x, float y, float z)
@@ -1046,25 +712,6 @@ namespace UnityEngine
 			return dot > 1f - kEpsilon ? 0f : (float)System.Math.Acos(dot) * 2f * Mathf.Rad2Deg;
 		}
 
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			return LerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
-		public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			if (Dot(a, b) < 0f)
-			{
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			}
-			Quaternion r = new Quaternion(
-				a.x + (b.x - a.x) * t,
-				a.y + (b.y - a.y) * t,
-				a.z + (b.z - a.z) * t,
-				a.w + (b.w - a.w) * t);
-			return Normalize(r);
-		}
-
 		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
 		{
 			return SlerpUnclamped(a, b, Mathf.Clamp01(t));
@@ -1141,17 +788,6 @@ namespace UnityEngine
 				(xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z);
 		}
 
-		/// <summary>Approximate, as in Unity: true when the two rotations are (nearly) the same.</summary>
-		public static bool operator ==(Quaternion lhs, Quaternion rhs)
-		{
-			return Dot(lhs, rhs) > 1f - kEpsilon;
-		}
-
-		public static bool operator !=(Quaternion lhs, Quaternion rhs)
-		{
-			return !(lhs == rhs);
-		}
-
 		public override bool Equals(object other)
 		{
 			if (!(other is Quaternion))
@@ -1208,39 +844,14 @@ namespace UnityEngine
 			get { return new Color(0f, 1f, 0f, 1f); }
 		}
 
-		public static Color blue
-		{
-			get { return new Color(0f, 0f, 1f, 1f); }
-		}
-
 		public static Color white
 		{
 			get { return new Color(1f, 1f, 1f, 1f); }
 		}
 
-		public static Color black
-		{
-			get { return new Color(0f, 0f, 0f, 1f); }
-		}
-
 		public static Color yellow
 		{
 			get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); }
-		}
-
-		public static Color cyan
-		{
-			get { return new Color(0f, 1f, 1f, 1f); }
-		}
-
-		public static Color magenta
-		{
-			get { return new Color(1f, 0f, 1f, 1f); }
-		}
-
-		public static Color gray
-		{
-			get { return new Color(0.5f, 0.5f, 0.5f, 1f); }
 		}
 
 		public static Color grey
@@ -1259,36 +870,6 @@ namespace UnityEngine
 			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 		}
 
-		public static Color operator +(Color a, Color b)
-		{
-			return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
-		}
-
-		public static Color operator -(Color a, Color b)
-		{
-			return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
-		}
-
-		public static Color operator *(Color a, Color b)
-		{
-			return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
-		}
-
-		public static Color operator *(Color a, float b)
-		{
-			return new Color(a.r * b, a.g * b, a.b * b, a.a * b);
-		}
-
-		public static Color operator *(float b, Color a)
-		{
-			return new Color(a.r * b, a.g * b, a.b * b, a.a * b);
-		}
-
-		public static Color operator /(Color a, float b)
-		{
-			return new Color(a.r / b, a.g / b, a.b / b, a.a / b);
-		}
-
 		/// <summary>Approximate, as in Unity (compared as Vector4).</summary>
 		public static bool operator ==(Color lhs, Color rhs)
 		{
@@ -1303,11 +884,6 @@ namespace UnityEngine
 		public static implicit operator Vector4(Color c)
 		{
 			return new Vector4(c.r, c.g, c.b, c.a);
-		}
-
-		public static implicit operator Color(Vector4 v)
-		{
-			return new Color(v.x, v.y, v.z, v.w);
 		}
 
 		public override bool Equals(object other)
@@ -1348,56 +924,6 @@ namespace UnityEngine
 			this.height = height;
 		}
 
-		public float xMin
-		{
-			get { return x; }
-		}
-
-		public float yMin
-		{
-			get { return y; }
-		}
-
-		public float xMax
-		{
-			get { return x + width; }
-		}
-
-		public float yMax
-		{
-			get { return y + height; }
-		}
-
-		public Vector2 position
-		{
-			get { return new Vector2(x, y); }
-		}
-
-		public Vector2 size
-		{
-			get { return new Vector2(width, height); }
-		}
-
-		public Vector2 center
-		{
-			get { return new Vector2(x + width / 2f, y + height / 2f); }
-		}
-
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
-		public static bool operator ==(Rect lhs, Rect rhs)
-		{
-			return lhs.x == rhs.x && lhs.y == rhs.y && lhs.width == rhs.width && lhs.height == rhs.height;
-		}
-
-		public static bool operator !=(Rect lhs, Rect rhs)
-		{
-			return !(lhs == rhs);
-		}
-
 		public override bool Equals(object other)
 		{
 			if (!(other is Rect))
@@ -1420,22 +946,14 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// Global random numbers from one System.Random, re-created by InitState or the seed setter.
+	/// Global random numbers from one System.Random, re-created by InitState.
 	/// </summary>
 	public static class Random
 	{
-		private static int currentSeed = System.Environment.TickCount;
-		private static System.Random generator = new System.Random(currentSeed);
-
-		public static int seed
-		{
-			get { return currentSeed; }
-			set { InitState(value); }
-		}
+		private static System.Random generator = new System.Random(System.Environment.TickCount);
 
 		public static void InitState(int seed)
 		{
-			currentSeed = seed;
 			generator = new System.Random(seed);
 		}
 

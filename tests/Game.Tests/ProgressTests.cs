@@ -98,6 +98,7 @@ public class ProgressTests : Harness
 	[Fact]
 	public void TodaysChallengesComeFromTheTableAndAreDoneWhenTheirTargetsAreReached()
 	{
+		DailyChallengeManager.Init();
 		List<DailyChallengeData> today = DailyChallengeManager.ChallengeData;
 		Assert.Equal(4, today.Count);
 		DailyChallengeData leaves = today.Single(c => c.Id == eDailyChallengeType.LEAF_DAILY);
