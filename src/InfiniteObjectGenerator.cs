@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Lays the course out ahead of the player and moves it toward them. Platforms go end to end (a
-/// stage transition where each section of SectionSelection ends), scenery beside them and a
-/// collidable on one of their slots; each prefab is picked by its appearance rules and
+/// stage transition where each section of SectionSelection ends), with scenery beside them and
+/// maybe a collidable on one of their slots; each prefab is picked by its appearance rules and
 /// probability at that distance. Objects left behind go back to a pool to be used again.
 /// </summary>
 public class InfiniteObjectGenerator : MonoBehaviour
@@ -136,7 +136,7 @@ public class InfiniteObjectGenerator : MonoBehaviour
 				continue;
 			}
 
-			int index = pickObject(platforms, nextPlatformDistance);
+			int index = pickObject(platforms, nextPlatformDistance, false);
 			if (index < 0)
 			{
 				index = 0;
@@ -248,9 +248,10 @@ public class InfiniteObjectGenerator : MonoBehaviour
 
 	/// <summary>
 	/// A prefab index picked at random, weighted by each allowed prefab's probability at that
-	/// distance (1 without an AppearanceProbability); -1 when none may appear.
+	/// distance (1 without an AppearanceProbability); -1 when none may appear. With chance set, the
+	/// probabilities are also the chance that one appears at all (their sum, at most 1).
 	/// </summary>
-	private int pickObject(InfiniteObject[] prefabs, float distance)
+	private int pickObject(InfiniteObject[] prefabs, float distance, bool chance)
 	{
 		if (prefabs == null || prefabs.Length == 0)
 		{
@@ -273,7 +274,7 @@ public class InfiniteObjectGenerator : MonoBehaviour
 			total += weights[i];
 		}
 
-		if (total <= 0)
+		if (total <= 0 || (chance && Random.value >= total))
 		{
 			return -1;
 		}
@@ -316,7 +317,7 @@ public class InfiniteObjectGenerator : MonoBehaviour
 	{
 		for (int side = -1; side <= 1; side += 2)
 		{
-			int index = pickObject(scenes, distance);
+			int index = pickObject(scenes, distance, true);
 			if (index < 0)
 			{
 				continue;
@@ -327,11 +328,11 @@ public class InfiniteObjectGenerator : MonoBehaviour
 	}
 
 	/// <summary>
-	/// One collidable half way along the platform, in a slot both it and the platform allow.
+	/// Maybe a collidable half way along the platform, in a slot both it and the platform allow.
 	/// </summary>
 	private void spawnCollidable(float distance, float platformLength)
 	{
-		int index = pickObject(collidables, distance);
+		int index = pickObject(collidables, distance, true);
 		if (index < 0)
 		{
 			return;

@@ -129,28 +129,28 @@ public static class CourseBuilder
 
 	/// <summary>
 	/// The runner's sensor: what owls, bears and hoop-miss zones detect (layer ObstacleAnimated,
-	/// tag JumpHoop), the size of the runner.
+	/// tag JumpHoop), wider than the runner so animals notice a runner passing close by.
 	/// </summary>
 	public static void AddRunnerParts(GameObject runner)
 	{
 		GameObject sensor = Child(runner, "CourseSensor");
 		sensor.layer = LayerMask.NameToLayer("ObstacleAnimated");
 		sensor.tag = "JumpHoop";
-		Box(sensor, new Vector3(0f, 1f, 0f), new Vector3(1f, 2f, 1f));
+		Box(sensor, new Vector3(0f, 1f, 0f), new Vector3(3.5f, 2f, 1f));
 	}
 
 	/// <summary>
 	/// The course's pieces for the generator: pickups and critters on platforms, obstacles among
-	/// the collidables (none deadly before distance 100), scenery beside the course, and bonus
-	/// leaves and a banner at each stage transition.
+	/// the collidables (on about four platforms in ten, none before distance 100), scenery beside
+	/// the course, and bonus leaves and a banner at each stage transition.
 	/// </summary>
 	public static void AddCourseObjects(InfiniteObjectGenerator generator)
 	{
 		generator.platforms = Append(generator.platforms,
-			Piece(TreeLeaves(), 0, 0.6f), Piece(LeafPiles(), 0, 0.4f), Piece(Hoops(), 0, 0.3f), Piece(Ramp(), 0, 0.3f),
+			Piece(TreeLeaves(), 0, 0.6f), Piece(LeafPiles(), 100, 0.4f), Piece(Hoops(), 0, 0.3f), Piece(Ramp(), 0, 0.3f),
 			Piece(Feathers(), 0, 0.5f), Piece(Stickers(), 0, 0.5f), Piece(Owl(), 0, 0.3f), Piece(Critters(), 100, 0.4f), Piece(Bridge(), 150, 0.3f));
 		generator.collidables = Append(generator.collidables,
-			Piece(AcornAnimal(), 100, 1f), Piece(Bear(), 100, 0.6f), Piece(Ice(), 100, 0.4f), Piece(TreeArch(), 100, 0.6f));
+			Piece(AcornAnimal(), 100, 0.15f), Piece(Bear(), 100, 0.1f), Piece(Ice(), 100, 0.08f), Piece(TreeArch(), 100, 0.1f));
 		generator.scenes = Append(generator.scenes, Piece(Forest(), 0, 1f));
 		foreach (InfiniteObject transition in generator.stageTransitions)
 		{
@@ -194,7 +194,7 @@ public static class CourseBuilder
 		GameObject pickup = parent != null ? Child(parent, name) : new GameObject(name);
 		Box(pickup, new Vector3(0f, 1f, 0f), new Vector3(1.5f, 2f, 1.5f));
 		GameObject leaf = Child(pickup, "Leaf");
-		Animated(leaf, ("FlyOffLeft", 0.5f), ("FlyOffRight", 0.5f), ("Still", 1f));
+		Looped(Animated(leaf, ("FlyOffLeft", 0.5f), ("FlyOffRight", 0.5f), ("Still", 1f)), "Still");
 		Child(leaf, "BlobShadow");
 		pickup.AddComponent<LeafSnowCollidable>().pickupValue = value;
 		return pickup;
@@ -210,12 +210,13 @@ public static class CourseBuilder
 		return piece;
 	}
 
-	// A hoop up in the air: jumped through it counts, run under it the streak is lost.
+	// A hoop up in the air, a jump's length from the next: jumped through it counts, run under it
+	// the streak is lost.
 	static InfiniteObject Hoops()
 	{
-		InfiniteObject piece = RunScene.Platform("pfbPlatformHoop", 20f);
+		InfiniteObject piece = RunScene.Platform("pfbPlatformHoop", 40f);
 		GameObject hoop = Child(piece.gameObject, "Hoop");
-		hoop.transform.localPosition = new Vector3(0f, 0f, 10f);
+		hoop.transform.localPosition = new Vector3(0f, 0f, 20f);
 		GameObject through = Child(hoop, "TriggerHoop");
 		Box(through, new Vector3(0f, 3.25f, 0f), new Vector3(4f, 1.5f, 1f));
 		through.AddComponent<TriggerHoop>();
@@ -247,6 +248,7 @@ public static class CourseBuilder
 		GameObject pickup = Child(feather, "FeatherPickup");
 		Box(pickup, new Vector3(0f, 1f, 0f), new Vector3(1.5f, 2f, 1.5f));
 		Animation spin = Animated(pickup, ("Spin", 1f), ("Still", 1f));
+		Looped(spin, "Still");
 		pickup.AddComponent<TriggerBonusFeather>().parentAnimation = spin;
 		feathers.pfbFeather = Prefab(feather);
 		feathers.nodes = new[] { At(feathers.gameObject, "FeatherNode", new Vector3(0f, 0f, 10f)) };
@@ -268,6 +270,7 @@ public static class CourseBuilder
 		GameObject sticker = new GameObject(name);
 		Box(sticker, new Vector3(0f, 1f, 0f), new Vector3(1.5f, 2f, 1.5f));
 		Animation anim = Animated(sticker, ("Hit", 1f), ("Idle", 1f));
+		Looped(anim, "Idle");
 		ParticleSystem particle = Child(sticker, "Particles").AddComponent<ParticleSystem>();
 		if (trigger == typeof(TriggerSticker))
 		{
@@ -318,14 +321,14 @@ public static class CourseBuilder
 		branch.transform.localPosition = new Vector3(0f, 0f, 12f);
 		GameObject owl = Child(branch, "Owl");
 		owl.transform.localPosition = new Vector3(0f, 3f, 0f);
-		Animated(owl, ("FlapOffScreen", 1f), ("BranchLanding", 1f), ("LookLeftIdle", 1f), ("SquarkLeft", 1f), ("LookRightIdle", 1f), ("SquarkRight", 1f), ("Impact", 1f));
+		Looped(Animated(owl, ("FlapOffScreen", 1f), ("BranchLanding", 1f), ("LookLeftIdle", 1f), ("SquarkLeft", 1f), ("LookRightIdle", 1f), ("SquarkRight", 1f), ("Impact", 1f)), "LookLeftIdle", "LookRightIdle");
 		OwlAnimated owlAnimated = owl.AddComponent<OwlAnimated>();
 		Sound(owl, "Hoot").AddComponent<AnimationAudioOwl>();
 		eLeftMidRight[] sides = { eLeftMidRight.LEFT, eLeftMidRight.MID, eLeftMidRight.RIGHT };
 		foreach (eLeftMidRight side in sides)
 		{
 			GameObject trigger = Child(branch, "TriggerBranchOwl" + side);
-			Box(trigger, new Vector3((int)side * 2.5f, 1.5f, 0f), new Vector3(2f, 3f, 1f));
+			Box(trigger, new Vector3((int)side * 2.5f, 1.5f, 0f), new Vector3(1f, 3f, 1f));
 			TriggerBranchOwl t = trigger.AddComponent<TriggerBranchOwl>();
 			t.owlManager = owlAnimated;
 			t.location = side;
@@ -348,7 +351,8 @@ public static class CourseBuilder
 		GameObject critter = new GameObject(name);
 		Box(critter, new Vector3(0f, 0.75f, 0f), new Vector3(1.5f, 1.5f, 1.5f));
 		GameObject animal = Child(critter, animalName);
-		Animated(animal, ("LeftOffScreenIdle", 1f), ("RightOffScreenIdle", 1f), ("LeftRunToAcorn", 1f), ("RightRunToAcorn", 1f), ("AcornLeftIdle", 1f), ("AcornRightIdle", 1f), ("AcornLeftImpact", 1f), ("AcornRightImpact", 1f));
+		Looped(Animated(animal, ("LeftOffScreenIdle", 1f), ("RightOffScreenIdle", 1f), ("LeftRunToAcorn", 1f), ("RightRunToAcorn", 1f), ("AcornLeftIdle", 1f), ("AcornRightIdle", 1f), ("AcornLeftImpact", 1f), ("AcornRightImpact", 1f)),
+			"LeftOffScreenIdle", "RightOffScreenIdle", "AcornLeftIdle", "AcornRightIdle");
 		Sound(animal, "Chatter").AddComponent<AnimationAudioSquirrel>();
 		critter.AddComponent<T>();
 		return critter;
@@ -369,7 +373,8 @@ public static class CourseBuilder
 		GameObject animalContainer = Child(root, "AnimalContainer");
 		GameObject squirrel = Child(animalContainer, "Squirrel");
 		Box(squirrel, new Vector3(0f, 0.75f, 0f), new Vector3(1.2f, 1.5f, 1.2f));
-		Animated(squirrel, ("AcornLeftIdle", 1f), ("RunToAcorn", 1f), ("TakeAcorn", 0.5f), ("AcornLookLeft", 0.5f), ("AcornLookLeftIdle", 1f), ("AcornLookRight", 0.5f), ("AcornLookRightIdle", 1f), ("Scared", 0.5f), ("ScaredWalk", 1f), ("WalkLeftImpact", 1f), ("WalkRightImpact", 1f), ("AcornLeftImpact", 1f), ("AcornRightImpact", 1f));
+		Looped(Animated(squirrel, ("AcornLeftIdle", 1f), ("RunToAcorn", 1f), ("TakeAcorn", 0.5f), ("AcornLookLeft", 0.5f), ("AcornLookLeftIdle", 1f), ("AcornLookRight", 0.5f), ("AcornLookRightIdle", 1f), ("Scared", 0.5f), ("ScaredWalk", 1f), ("WalkLeftImpact", 1f), ("WalkRightImpact", 1f), ("AcornLeftImpact", 1f), ("AcornRightImpact", 1f)),
+			"AcornLeftIdle", "RunToAcorn", "AcornLookLeftIdle", "AcornLookRightIdle", "ScaredWalk");
 		Sound(squirrel, "Chatter").AddComponent<AnimationAudioSquirrel>();
 		ObstacleAnimal animal = root.AddComponent<ObstacleAnimal>();
 		acorn.AddComponent<TriggerAcorn>().parent = animal;
@@ -377,8 +382,8 @@ public static class CourseBuilder
 		return animal;
 	}
 
-	// A bear in a slot, asleep or awake: close in front of it an awake bear swipes, beside it it
-	// watches the runner go by; running into it crashes.
+	// A bear in a slot, asleep or awake: an awake bear swipes at a runner coming close in front of
+	// it and watches one going by beside it; a runner who touches it crashes.
 	static CollidableObject Bear()
 	{
 		GameObject root = new GameObject("pfbBear");
@@ -387,16 +392,16 @@ public static class CourseBuilder
 		bear.particleSleep = Child(root, "ParticleSleep").AddComponent<ParticleSystem>();
 		GameObject body = Child(Child(root, "AnimalContainer"), "Bear");
 		Box(body, new Vector3(0f, 1.25f, 0f), new Vector3(2f, 2.5f, 2f));
-		Animated(body, ("Asleep", 2f), ("AsleepImpact", 1f), ("UprightIdle", 2f), ("UprightLookAround", 2f), ("UprightLookAtPlayer", 1f), ("UprightSwipe", 1f), ("UprightImpact", 1f));
+		Looped(Animated(body, ("Asleep", 2f), ("AsleepImpact", 1f), ("UprightIdle", 2f), ("UprightLookAround", 2f), ("UprightLookAtPlayer", 1f), ("UprightSwipe", 1f), ("UprightImpact", 1f)), "Asleep", "UprightIdle");
 		body.AddComponent<TriggerBear>().parent = bear;
 		Sound(body, "Roar").AddComponent<AnimationAudioBear>();
 		GameObject swipe = Child(root, "TriggerSwipe");
-		Box(swipe, new Vector3(0f, 1.5f, -3f), new Vector3(3.5f, 3f, 3f));
+		Box(swipe, new Vector3(0f, 1.5f, -3f), new Vector3(2.5f, 3f, 3f));
 		swipe.AddComponent<TriggerBear>().parent = bear;
 		for (int side = -1; side <= 1; side += 2)
 		{
 			GameObject miss = Child(root, "TriggerMiss");
-			Box(miss, new Vector3(side * 3.5f, 1.5f, 0f), new Vector3(3.5f, 3f, 3f));
+			Box(miss, new Vector3(side * 1.475f, 1.5f, 0f), new Vector3(0.35f, 3f, 2f));
 			miss.AddComponent<TriggerBear>().parent = bear;
 		}
 		return bear;
@@ -428,30 +433,42 @@ public static class CourseBuilder
 		return obstacle;
 	}
 
-	// A bridge over a pit: its deck in the middle, with a wall across its right half; off the
-	// deck's edges the runner topples, into the wall it is thrown back, and the pit below kills.
+	// A bridge over a pit: a deck, a gap to jump and the far deck. Off the deck's sides the runner
+	// topples, off its end without a jump it topples forward, into the far deck's face it is thrown
+	// back, and the pit below kills.
 	static InfiniteObject Bridge()
 	{
 		const float length = 40f;
+		const float gapStart = 26f;
+		const float gapEnd = 32f;
 		GameObject root = new GameObject("pfbPlatformBridge");
 		InfiniteObject piece = root.AddComponent<InfiniteObject>();
 		piece.length = length;
-		GameObject deck = Child(root, "Floor");
-		deck.layer = LayerMask.NameToLayer("Platform");
-		deck.AddComponent<BoxCollider>().center = new Vector3(0f, -0.5f, length * 0.5f);
-		deck.GetComponent<BoxCollider>().size = new Vector3(4f, 1f, length);
+		Deck(root, "Floor", 0f, gapStart);
+		Deck(root, "FloorFar", gapEnd, length);
 		Box(Child(root, "TriggerCancelReverse"), new Vector3(0f, 1.5f, 0.5f), new Vector3(12f, 3f, 1f)).gameObject.AddComponent<TriggerCancelReverseMode>();
-		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.NORMAL, new Vector3(0f, 1.5f, length * 0.5f), new Vector3(4f, 3f, length));
-		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.TOPPLE_LEFT, new Vector3(-4.25f, 1f, length * 0.5f), new Vector3(4.5f, 2f, length - 4f));
-		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.TOPPLE_RIGHT, new Vector3(4.25f, 1f, length * 0.5f), new Vector3(4.5f, 2f, length - 4f));
-		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.WALL, new Vector3(1.25f, 1.5f, length * 0.75f), new Vector3(1.5f, 3f, 1f));
-		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.DEATH_PIT, new Vector3(0f, -8f, length), new Vector3(16f, 12f, length * 2f));
+		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.NORMAL, new Vector3(0f, 1.5f, gapStart * 0.5f), new Vector3(4f, 3f, gapStart));
+		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.NORMAL, new Vector3(0f, 1.5f, (gapEnd + length) * 0.5f), new Vector3(4f, 3f, length - gapEnd));
+		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.TOPPLE_LEFT, new Vector3(-4.5f, 1f, length * 0.5f), new Vector3(4.5f, 2f, length - 2f));
+		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.TOPPLE_RIGHT, new Vector3(4.5f, 1f, length * 0.5f), new Vector3(4.5f, 2f, length - 2f));
+		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.TOPPLE_FORWARD, new Vector3(0f, 0.5f, gapStart - 0.25f), new Vector3(4f, 1f, 0.5f));
+		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.WALL, new Vector3(0f, -2f, gapEnd + 0.25f), new Vector3(4f, 3.8f, 0.5f));
+		BridgeTrigger(root, TriggerBridge.eBridgeTriggerType.DEATH_PIT, new Vector3(0f, -9f, length), new Vector3(16f, 10f, length * 2f));
 		BridgeSpireManager spires = Child(root, "Spires").AddComponent<BridgeSpireManager>();
 		GameObject spire = new GameObject("pfbBridgeSpire");
 		Child(spire, "Spire").AddComponent<MeshRenderer>();
 		spires.prefabs = new[] { Prefab(spire) };
-		spires.node = At(root, "SpireNode", new Vector3(-2f, 0f, 2f));
+		spires.node = At(root, "SpireNode", new Vector3(-2f, 0f, gapStart));
 		return piece;
+	}
+
+	static void Deck(GameObject root, string name, float from, float to)
+	{
+		GameObject deck = Child(root, name);
+		deck.layer = LayerMask.NameToLayer("Platform");
+		BoxCollider box = deck.AddComponent<BoxCollider>();
+		box.center = new Vector3(0f, -0.5f, (from + to) * 0.5f);
+		box.size = new Vector3(4f, 1f, to - from);
 	}
 
 	static void BridgeTrigger(GameObject root, TriggerBridge.eBridgeTriggerType type, Vector3 center, Vector3 size)
@@ -525,6 +542,7 @@ public static class CourseBuilder
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
 		return go;
 	}
 
@@ -551,6 +569,15 @@ public static class CourseBuilder
 		}
 		anim.playAutomatically = false;
 		return anim;
+	}
+
+	static void Looped(Animation anim, params string[] clips)
+	{
+		foreach (string clip in clips)
+		{
+			anim[clip].clip.wrapMode = WrapMode.Loop;
+			anim[clip].wrapMode = WrapMode.Loop;
+		}
 	}
 
 	static Material CurveMaterial(string name)

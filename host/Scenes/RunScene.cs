@@ -26,6 +26,7 @@ public static class RunScene
 		foreach (CharacterManager.Character character in characters.characters)
 		{
 			AddRunnerParts(character.pfbGame, character.id);
+			CourseBuilder.AddRunnerParts(character.pfbGame);
 		}
 		BuildBarriers();
 		new GameObject("InputController").AddComponent<InputController>();
@@ -33,7 +34,7 @@ public static class RunScene
 		new GameObject("DataManager").AddComponent<DataManager>();
 		BuildSections(mode);
 		new GameObject("PlatformTransitionManager").AddComponent<PlatformTransitionManager>();
-		BuildGenerator(mode);
+		CourseBuilder.AddCourseObjects(BuildGenerator(mode));
 		CourseBuilder.BuildScenery();
 		RunSceneHud.Build();
 	}
@@ -171,7 +172,9 @@ public static class RunScene
 		}
 	}
 
-	static void BuildGenerator(eGameMode mode)
+	// The base course: plain, leaf and log platforms, trees beside them, the stage transitions and the
+	// tutorial's pieces (CourseBuilder adds the rest).
+	static InfiniteObjectGenerator BuildGenerator(eGameMode mode)
 	{
 		InfiniteObjectGenerator generator = new GameObject("InfiniteObjectGenerator").AddComponent<InfiniteObjectGenerator>();
 		generator.platforms = new[] { PlainPlatform(), LeafPlatform(), LogPlatform() };
@@ -191,6 +194,7 @@ public static class RunScene
 				Checkpoint(generator.stageTransitions[i].gameObject);
 			}
 		}
+		return generator;
 	}
 
 	#region Course pieces
@@ -230,15 +234,16 @@ public static class RunScene
 		return Prefab(platform);
 	}
 
-	// A line of leaves down the middle.
+	// A line of leaves down the middle: plenty on the first stretch, fewer later.
 	static InfiniteObject LeafPlatform()
 	{
 		InfiniteObject platform = Platform("pfbPlatformLeaves", Length);
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < 5; i++)
 		{
-			Leaf(platform.gameObject, new Vector3(0f, 1f, 4f + i * 6f));
+			Leaf(platform.gameObject, new Vector3(0f, 1f, 2f + i * 4f));
 		}
-		Probability(platform.gameObject, 0, 0.5f);
+		AppearanceProbability probability = Probability(platform.gameObject, 200, 0.4f);
+		probability.occurProbabilities.values.Insert(0, new DistanceSpeedValue(0, 3f, 200, 3f, true));
 		return Prefab(platform);
 	}
 

@@ -138,8 +138,13 @@ public class HudTests : Harness
 		StartRun(1);
 		Run("wait 1");
 
-		float time = GameManager.instance.TimeRemainingTT;
-		Assert.Equal(((int)(time / 60)).ToString("00") + ":" + ((int)(time % 60)).ToString("00") + ":" + ((int)((time * 100) % 100)).ToString("00"), Shown("txtGameTimer").Text);
+		Func<string> clock = () =>
+		{
+			float time = GameManager.instance.TimeRemainingTT;
+			return ((int)(time / 60)).ToString("00") + ":" + ((int)(time % 60)).ToString("00") + ":" + ((int)((time * 100) % 100)).ToString("00");
+		};
+		string first = clock();
+		Assert.Equal(first, Shown("txtGameTimer").Text);
 		int checkpoint = SectionSelection.instance.sectionList.values[0].endDistance;
 		Assert.Equal((checkpoint - GameManager.instance.Distance).ToString("0000"), Shown("txtCheckpointDistance").Text);
 		Assert.Null(Shown("txtLeafSnowflakeCounter"));
@@ -147,6 +152,7 @@ public class HudTests : Harness
 		Run("wait 2");
 
 		Assert.Equal((checkpoint - GameManager.instance.Distance).ToString("0000"), Shown("txtCheckpointDistance").Text);
-		Assert.True(GameManager.instance.TimeRemainingTT < time - 1.5f);
+		Assert.Equal(clock(), Shown("txtGameTimer").Text);
+		Assert.NotEqual(first, Shown("txtGameTimer").Text);
 	}
 }

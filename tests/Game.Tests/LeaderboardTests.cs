@@ -14,6 +14,7 @@ public class LeaderboardTests : Harness
 	{
 		Console.SetOut(TextWriter.Null);
 		PlayerManager.Reset();
+		UnityEngine.Random.InitState(6);
 	}
 
 	public override void Dispose()
@@ -52,6 +53,27 @@ public class LeaderboardTests : Harness
 	{
 		shell.Start("MainMenu");
 		Run("wait 1", "tap btnMenu", "wait 1", "tap btnLeaderboards", "wait 2", "tap btnLeaderboardConnect", "wait 0.2");
+	}
+
+	void WaitUntil(Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; t < seconds && !condition(); t += 0.1f)
+		{
+			shell.Wait(0.1f);
+		}
+		Assert.True(condition(), "still waiting after " + seconds + " s");
+	}
+
+	// From the character screen's Play to the game-over screen: the course brings the crashes.
+	void RunUntilGameOver()
+	{
+		if (Application.loadedLevelName != "CharacterSelection")
+		{
+			shell.Start("CharacterSelection");
+		}
+		Run("tap btnPlay", "wait 1");
+		WaitUntil(() => GameManager.instance != null && GameManager.instance.IsGameOver, 120f);
+		Run("wait 1");
 	}
 
 	[Fact]
@@ -127,5 +149,61 @@ public class LeaderboardTests : Harness
 		Assert.False(PlayerPrefs.HasKey("ScoreboardManager_PlayerID"));
 		Assert.False(PlayerPrefs.HasKey("ScoreboardManager_PlayerFriendList"));
 		Assert.Equal(TextManager.GetText("SETTINGS_FB_DISCONNECTED"), Text("txtLeaderboardConnect"));
+	}
+
+	[Fact]
+	public void TheConnectTabRegistersAndPaysTheRewardOnceOnly()
+	{
+		RunUntilGameOver();
+		int paperclips = PlayerManager.GetPaperclips();
+		int reward = Convert.ToInt32(SettingsManager.GetSettingsItem("REGISTER_FOR_LEADERBOARD", -1));
+
+		Run("tap btnTabGlobal", "tap btnConnect", "wait 1");
+		Assert.True(ScoreboardManager.instance.IsPlayerRegistered());
+		Assert.Equal(paperclips + reward, PlayerManager.GetPaperclips());
+
+		ScoreboardManager.instance.ForgetPlayer();
+		Run("tap btnTabGlobal", "tap btnConnect", "wait 1");
+		Assert.True(ScoreboardManager.instance.IsPlayerRegistered());
+		Assert.Equal(paperclips + reward, PlayerManager.GetPaperclips());
+	}
+
+	[Fact]
+	public void ANewBestScoreIsSubmittedAndListedInTheGlobalTabForItsStage()
+	{
+		OpenLeaderboardAndConnect();
+		Saved(0, "p2", "Ann", 1, 1);
+		Saved(0, "p3", "Bob", 5000, 2);
+		RunUntilGameOver();
+		int stage = (int)PlatformTransitionManager.instance.CurrentStageInGame;
+		Assert.Equal(1, stage);
+
+		Run("tap btnTabGlobal");
+
+		Assert.Equal(new[] { Environment.UserName, "Ann" }, Texts("txtName"));
+		Assert.Equal(new[] { GameManager.instance.Score.ToString(), "1" }, Texts("txtPoints"));
+		Run("tap btnStageNext");
+		Assert.Equal(new[] { "Bob" }, Texts("txtName"));
+	}
+
+	[Fact]
+	public void TheFriendsTabOfAPlayerWithNoFriendsListsOnlyThePlayer()
+	{
+		Saved(0, "p2", "Ann", 3000, 1);
+		RunUntilGameOver();
+
+		Run("tap btnTabFriends", "tap btnConnect", "wait 1");
+
+		Assert.Equal(new[] { Environment.UserName }, Texts("txtName"));
+		Assert.Equal(new[] { GameManager.instance.Score.ToString() }, Texts("txtPoints"));
+	}
+
+	[Fact]
+	public void AnAchievementEarnedInARunIsUnlockedOnPlayGames()
+	{
+		RunUntilGameOver();
+
+		Assert.True(PlayerManager.HasAchievement("ACH_1"));
+		Assert.Contains("CgkI66ew3foYEAIQAQ", PlayGameServices.getUnlockedAchievements());
 	}
 }

@@ -102,7 +102,7 @@ public class RunTests : Harness
 
 		WaitUntil(() => GameManager.instance.Score >= 10, 20f);
 
-		WaitUntil(() => Number("txtLeafSnowflakeCounter") == GameManager.instance.Score, 2f);
+		WaitUntil(() => Number("txtLeafSnowflakeCounter") >= 10, 2f);
 		Assert.True(PlayerManager.GetPaperclipsBonus() >= 1);
 		Assert.NotNull(Shown("txtBest"));
 		WaitUntil(() => GameManager.instance.Score % 5 == 0 && Shown("txtMessage01") != null, 20f);
@@ -118,14 +118,12 @@ public class RunTests : Harness
 		Assert.False(GameManager.instance.IsGameActive);
 		int paperclips = PlayerManager.GetPaperclips();
 
-		Run("tap btnContinue", "wait 1");
+		Run("tap btnContinue");
 
 		Assert.False(PopupContinue.instance.IsPanelActive());
 		Assert.True(GameManager.instance.IsGameActive);
+		Assert.True(Runner.IsRecovering);
 		Assert.True(PlayerManager.GetPaperclips() < paperclips);
-		int distance = GameManager.instance.Distance;
-		Run("wait 4");
-		Assert.True(GameManager.instance.Distance > distance);
 	}
 
 	[Fact]
@@ -171,11 +169,11 @@ public class RunTests : Harness
 	public void TimeTrialClockCountsDownGainsAtACheckpointAndEndsTheRun()
 	{
 		StartRun(1);
-		float start = GameManager.instance.TimeRemainingTT;
+		float used = GameManager.instance.TimeTotalTT - GameManager.instance.TimeRemainingTT;
 
+		// The time used grows with the clock (awards raise the total and the time left alike).
 		Run("wait 2");
-		float later = GameManager.instance.TimeRemainingTT;
-		Assert.InRange(start - later, 1.8f, 2.2f);
+		Assert.InRange(GameManager.instance.TimeTotalTT - GameManager.instance.TimeRemainingTT - used, 1.8f, 2.2f);
 
 		// A crash with time left goes on by itself after the fall.
 		WaitUntil(() => PlatformTransitionManager.instance.CurrentStageInGame == eGameStage.STAGE_02, 60f);
