@@ -29,15 +29,6 @@ public class CourseTests : Harness
 		Run("wait 1");
 	}
 
-	void WaitUntil(Func<bool> condition, float seconds)
-	{
-		for (float t = 0f; t < seconds && !condition(); t += EngineLoop.FrameTime)
-		{
-			EngineLoop.Step();
-		}
-		Assert.True(condition(), "still waiting after " + seconds + " s");
-	}
-
 	static GameManager Game
 	{
 		get { return GameManager.instance; }

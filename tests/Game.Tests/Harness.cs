@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -25,6 +26,29 @@ public abstract class Harness : IDisposable
 		{
 			shell.Run(c);
 		}
+	}
+
+	protected void WaitUntil(Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; t < seconds && !condition(); t += 0.1f)
+		{
+			shell.Wait(0.1f);
+		}
+		Assert.True(condition(), "still waiting after " + seconds + " s");
+	}
+
+	protected static SpriteText Shown(string name)
+	{
+		return UnityEngine.Object.FindObjectsOfType<SpriteText>().FirstOrDefault(t => t.name == name);
+	}
+
+	// From the character screen's Play into the run of the mode picked on the main menu.
+	protected void StartRun(int mode = 0)
+	{
+		PlayerPrefsWrapper.SetInt("MainMenu_SelectedGameMode", mode);
+		shell.Start("CharacterSelection");
+		Run("tap btnPlay", "wait 1");
+		WaitUntil(() => GameManager.instance != null && GameManager.instance.IsGameActive, 10f);
 	}
 
 	public virtual void Dispose()

@@ -13,28 +13,6 @@ public class HudTests : Harness
 		UnityEngine.Random.InitState(6);
 	}
 
-	void StartRun(int mode = 0)
-	{
-		PlayerPrefsWrapper.SetInt("MainMenu_SelectedGameMode", mode);
-		shell.Start("CharacterSelection");
-		Run("tap btnPlay", "wait 1");
-		WaitUntil(() => GameManager.instance != null && GameManager.instance.IsGameActive, 10f);
-	}
-
-	void WaitUntil(Func<bool> condition, float seconds)
-	{
-		for (float t = 0f; t < seconds && !condition(); t += 0.1f)
-		{
-			shell.Wait(0.1f);
-		}
-		Assert.True(condition(), "still waiting after " + seconds + " s");
-	}
-
-	static SpriteText Shown(string name)
-	{
-		return UnityEngine.Object.FindObjectsOfType<SpriteText>().FirstOrDefault(t => t.name == name);
-	}
-
 	// The course brings a crash; the free life takes the first one by itself.
 	void CrashUntilContinueOffered()
 	{

@@ -55,15 +55,6 @@ public class LeaderboardTests : Harness
 		Run("wait 1", "tap btnMenu", "wait 1", "tap btnLeaderboards", "wait 2", "tap btnLeaderboardConnect", "wait 0.2");
 	}
 
-	void WaitUntil(Func<bool> condition, float seconds)
-	{
-		for (float t = 0f; t < seconds && !condition(); t += 0.1f)
-		{
-			shell.Wait(0.1f);
-		}
-		Assert.True(condition(), "still waiting after " + seconds + " s");
-	}
-
 	// From the character screen's Play to the game-over screen: the course brings the crashes.
 	void RunUntilGameOver()
 	{

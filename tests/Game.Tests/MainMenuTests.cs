@@ -31,11 +31,6 @@ public class MainMenuTests : Harness
 		shell.Wait(1f);
 	}
 
-	static SpriteText Label(string name)
-	{
-		return UnityEngine.Object.FindObjectsOfType<SpriteText>().FirstOrDefault(t => t.name == name);
-	}
-
 	static IEnumerable<string> Texts(string name)
 	{
 		return UnityEngine.Object.FindObjectsOfType<SpriteText>().Where(t => t.name == name).Select(t => t.Text);
@@ -61,7 +56,7 @@ public class MainMenuTests : Harness
 	{
 		PlayerManager.HighScore = 4321;
 		StartMenu();
-		Assert.EndsWith(" 4321", Label("txtHighScore").Text);
+		Assert.EndsWith(" 4321", Shown("txtHighScore").Text);
 		Assert.True(CameraShows("Home"));
 
 		Run("tap btnMenu", "wait 1");
@@ -98,7 +93,7 @@ public class MainMenuTests : Harness
 		Run("tap btnPlay", "tap btnPlayModeChallenge", "wait 1");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 		Assert.True(PopupShown("PopupUnlockChallenge"));
-		Assert.Contains("7", Label("txtUnlockChallengeInfo").Text);
+		Assert.Contains("7", Shown("txtUnlockChallengeInfo").Text);
 
 		Run("tap btnUnlockChallengeOK");
 		PlayerManager.TotalLeaves = needed;
@@ -137,7 +132,7 @@ public class MainMenuTests : Harness
 			Assert.Equal(0, Control<UIStateToggleBtn>(toggle).StateNum);
 		}
 		Assert.Equal(1, Control<UIStateToggleBtn>("toggleReplayTutorial2").StateNum);
-		Assert.Equal(TextManager.GetText("SETTINGS_QUALITY_LOW"), Label("txtQuality").Text);
+		Assert.Equal(TextManager.GetText("SETTINGS_QUALITY_LOW"), Shown("txtQuality").Text);
 	}
 
 	[Fact]
@@ -199,9 +194,9 @@ public class MainMenuTests : Harness
 		List<DailyChallengeData> today = DailyChallengeManager.ChallengeData;
 		Assert.NotEmpty(today);
 		Assert.Equal(TextManager.GetText(today[0].Description) + "\n" + TextManager.GetText("DAILYCHALLENGE_TARGET") + " " + today[0].Target,
-			Label("txtChallenge1Description").Text);
-		Assert.Equal(DailyChallengeManager.GetCurrentCountForChallenge(today[0].Id).ToString(), Label("txtChallenge1Count").Text);
-		Assert.Equal(today.Count > 1, Label("txtChallenge2Title") != null);
+			Shown("txtChallenge1Description").Text);
+		Assert.Equal(DailyChallengeManager.GetCurrentCountForChallenge(today[0].Id).ToString(), Shown("txtChallenge1Count").Text);
+		Assert.Equal(today.Count > 1, Shown("txtChallenge2Title") != null);
 		Run("tap btnDailyChallengeOK");
 		Assert.False(PopupShown("PopupDailyChallenge"));
 	}
@@ -226,7 +221,7 @@ public class MainMenuTests : Harness
 		StartMenu();
 		shell.Wait(1f);
 		Assert.True(PopupShown("PopupNewsFlash"));
-		Assert.Equal("Two new runners wait in the shop.", Label("txtGfxLightText2").Text);
+		Assert.Equal("Two new runners wait in the shop.", Shown("txtGfxLightText2").Text);
 		Assert.Equal(1, PlayerPrefs.GetInt("NewsFlashVersion"));
 		Run("tap btnNewsFlashOK");
 		Assert.False(PopupShown("PopupNewsFlash"));
