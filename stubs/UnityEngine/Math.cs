@@ -1,3 +1,5 @@
+// Stand-in for the Unity engine's math value types: Mathf, Vector2/3/4, Quaternion, Color, Rect and a
+// seedable Random, behaving as Unity documents them.
 using System.Globalization;
 
 namespace UnityEngine
