@@ -309,15 +309,8 @@ public class UIStateToggleBtn : AutoSpriteControlBase
 
 public class UITextField : AutoSpriteControlBase
 {
-	public string text = "";
 	public bool customKeyboard;
 	protected bool hasFocus;
-
-	public string Text
-	{
-		get { return text; }
-		set { text = value ?? ""; }
-	}
 
 	public virtual bool GotFocus()
 	{

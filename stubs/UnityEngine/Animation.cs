@@ -9,8 +9,6 @@ namespace UnityEngine
 	public enum WrapMode
 	{
 		Default = 0,
-		Once = 1,
-		Clamp = 1,
 		Loop = 2,
 		PingPong = 4,
 		ClampForever = 8
@@ -21,10 +19,6 @@ namespace UnityEngine
 		float clipLength;
 
 		public WrapMode wrapMode;
-
-		public AnimationClip()
-		{
-		}
 
 		/// <summary>A clip of that name lasting that many seconds (the host's way to make one).</summary>
 		public AnimationClip(string name, float length)
@@ -172,11 +166,6 @@ namespace UnityEngine
 			StopOthers(s);
 			s.playing = true;
 			return true;
-		}
-
-		public void CrossFade(string animation)
-		{
-			CrossFade(animation, 0.3f);
 		}
 
 		public void CrossFade(string animation, float fadeLength)

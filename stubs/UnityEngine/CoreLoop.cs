@@ -601,10 +601,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
@@ -615,11 +611,6 @@ namespace UnityEngine
 		internal Coroutine waitingFor;
 		internal bool finished;
 		internal int startFrame;
-
-		internal bool Holds(IEnumerator routine)
-		{
-			return stack.Contains(routine);
-		}
 	}
 
 	static class Coroutines
@@ -750,11 +741,6 @@ namespace UnityEngine
 		internal static void Cancel(MonoBehaviour target, string method)
 		{
 			calls.RemoveAll(c => c.target == target && (method == null || c.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour target, string method)
-		{
-			return calls.Any(c => c.target == target && (method == null || c.method == method));
 		}
 
 		internal static void Clear()

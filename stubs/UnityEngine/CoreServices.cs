@@ -11,35 +11,24 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		static float scale = 1f;
-
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return time; } }
 		public static int frameCount { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-
-		public static float timeScale
-		{
-			get { return scale; }
-			set { scale = Mathf.Max(0f, value); }
-		}
 
 		internal static void BeginFrame(float frameTime)
 		{
 			frameCount++;
 			unscaledDeltaTime = frameTime;
 			unscaledTime += frameTime;
-			deltaTime = frameTime * scale;
+			deltaTime = frameTime;
 			time += deltaTime;
 		}
 
 		internal static void Reset()
 		{
-			scale = 1f;
 			deltaTime = 0f;
 			unscaledDeltaTime = 0f;
 			time = 0f;
@@ -60,49 +49,21 @@ namespace UnityEngine
 			Console.WriteLine(message);
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Log(message);
-		}
-
 		public static void LogWarning(object message)
 		{
 			Console.WriteLine("Warning: " + message);
-		}
-
-		public static void LogWarning(object message, Object context)
-		{
-			LogWarning(message);
 		}
 
 		public static void LogError(object message)
 		{
 			Console.WriteLine("Error: " + message);
 		}
-
-		public static void LogError(object message, Object context)
-		{
-			LogError(message);
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color)
-		{
-		}
 	}
 
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
 		WindowsPlayer = 2,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
-		LinuxPlayer = 13
+		Android = 11
 	}
 
 	public static class Application
@@ -118,7 +79,6 @@ namespace UnityEngine
 		}
 
 		public static bool runInBackground { get; set; }
-		public static int targetFrameRate { get; set; } = -1;
 		public static string loadedLevelName { get; internal set; } = "";
 
 		public static string persistentDataPath
@@ -138,16 +98,6 @@ namespace UnityEngine
 		public static void LoadLevel(string name)
 		{
 			EngineLoop.LoadLevel(name);
-		}
-
-		public static void OpenURL(string url)
-		{
-			Debug.Log("OpenURL " + url);
-		}
-
-		public static void Quit()
-		{
-			Debug.Log("Application.Quit");
 		}
 	}
 
@@ -201,13 +151,6 @@ namespace UnityEngine
 			Save();
 		}
 
-		public static void SetFloat(string key, float value)
-		{
-			Remove(key);
-			Data.floats[key] = value;
-			Save();
-		}
-
 		public static void SetString(string key, string value)
 		{
 			Remove(key);
@@ -223,16 +166,6 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue)
 		{
 			return Data.ints.TryGetValue(key, out int v) ? v : defaultValue;
-		}
-
-		public static float GetFloat(string key)
-		{
-			return GetFloat(key, 0f);
-		}
-
-		public static float GetFloat(string key, float defaultValue)
-		{
-			return Data.floats.TryGetValue(key, out float v) ? v : defaultValue;
 		}
 
 		public static string GetString(string key)
@@ -255,12 +188,6 @@ namespace UnityEngine
 			Remove(key);
 			Save();
 		}
-
-		public static void DeleteAll()
-		{
-			store = new Store();
-			Save();
-		}
 	}
 
 	public class TextAsset : Object
@@ -276,11 +203,6 @@ namespace UnityEngine
 		{
 			get { return System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); }
 		}
-
-		public byte[] bytes
-		{
-			get { return data; }
-		}
 	}
 
 	public static class Resources
@@ -290,16 +212,6 @@ namespace UnityEngine
 		public static string Folder
 		{
 			get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
-		}
-
-		public static Object Load(string path)
-		{
-			return Load(path, typeof(Object));
-		}
-
-		public static T Load<T>(string path) where T : Object
-		{
-			return Load(path, typeof(T)) as T;
 		}
 
 		public static Object Load(string path, Type type)
@@ -350,14 +262,12 @@ namespace UnityEngine
 	/// <summary>Input as the host sets it: what is down this frame is read during the frame, then cleared.</summary>
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
 		static readonly HashSet<string> buttonsHeld = new HashSet<string>();
 		static readonly HashSet<string> buttonsDown = new HashSet<string>();
 		static readonly HashSet<string> buttonsUp = new HashSet<string>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-		static readonly bool[] mouseHeld = new bool[3];
 		static readonly bool[] mouseDown = new bool[3];
 		static readonly bool[] mouseUp = new bool[3];
 		static Touch[] touchList = new Touch[0];
@@ -368,13 +278,11 @@ namespace UnityEngine
 
 		public static void PressKey(KeyCode key)
 		{
-			keysHeld.Add(key);
 			keysDown.Add(key);
 		}
 
 		public static void ReleaseKey(KeyCode key)
 		{
-			keysHeld.Remove(key);
 			keysUp.Add(key);
 		}
 
@@ -397,7 +305,6 @@ namespace UnityEngine
 
 		public static void PressMouse(int button, bool down)
 		{
-			mouseHeld[button] = down;
 			(down ? mouseDown : mouseUp)[button] = true;
 		}
 
@@ -405,11 +312,6 @@ namespace UnityEngine
 		public static void SetTouches(params Touch[] touches)
 		{
 			touchList = touches;
-		}
-
-		public static bool GetKey(KeyCode key)
-		{
-			return keysHeld.Contains(key);
 		}
 
 		public static bool GetKeyDown(KeyCode key)
@@ -442,11 +344,6 @@ namespace UnityEngine
 			return axes.TryGetValue(name, out float v) ? v : 0f;
 		}
 
-		public static bool GetMouseButton(int button)
-		{
-			return mouseHeld[button];
-		}
-
 		public static bool GetMouseButtonDown(int button)
 		{
 			return mouseDown[button];
@@ -465,11 +362,6 @@ namespace UnityEngine
 		public static int touchCount
 		{
 			get { return touchList.Length; }
-		}
-
-		public static Touch[] touches
-		{
-			get { return touchList; }
 		}
 
 		public static Touch GetTouch(int index)
@@ -491,10 +383,8 @@ namespace UnityEngine
 		internal static void Clear()
 		{
 			EndFrame();
-			keysHeld.Clear();
 			buttonsHeld.Clear();
 			axes.Clear();
-			Array.Clear(mouseHeld, 0, 3);
 			touchList = new Touch[0];
 			JoystickNames = new string[0];
 		}
@@ -531,26 +421,12 @@ namespace UnityEngine
 	public sealed class RequireComponent : Attribute
 	{
 		public Type m_Type0;
-		public Type m_Type1;
-		public Type m_Type2;
 
 		public RequireComponent(Type requiredComponent)
 		{
 			m_Type0 = requiredComponent;
 		}
 
-		public RequireComponent(Type requiredComponent, Type requiredComponent2)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-			m_Type2 = requiredComponent3;
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]

@@ -17,15 +17,8 @@ namespace UnityEngine
 	public enum RigidbodyConstraints
 	{
 		None = 0,
-		FreezePositionX = 2,
-		FreezePositionY = 4,
 		FreezePositionZ = 8,
-		FreezeRotationX = 16,
-		FreezeRotationY = 32,
-		FreezeRotationZ = 64,
-		FreezePosition = 14,
-		FreezeRotation = 112,
-		FreezeAll = 126
+		FreezeRotationY = 32
 	}
 
 	public class Rigidbody : Component
@@ -38,11 +31,6 @@ namespace UnityEngine
 		public RigidbodyConstraints constraints;
 		internal Vector3 pendingForce;
 		internal Vector3 pendingVelocityChange;
-
-		public void AddForce(Vector3 force)
-		{
-			AddForce(force, ForceMode.Force);
-		}
 
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
@@ -135,18 +123,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-
-		internal override void LocalBox(out Vector3 c, out Vector3 half)
-		{
-			c = center;
-			half = new Vector3(radius, radius, radius);
-		}
-	}
-
 	public class CapsuleCollider : Collider
 	{
 		public Vector3 center;
@@ -206,32 +182,15 @@ namespace UnityEngine
 	public class Collision
 	{
 		readonly Collider other;
-		readonly Rigidbody otherBody;
 
-		internal Collision(Collider other, Rigidbody otherBody)
+		internal Collision(Collider other)
 		{
 			this.other = other;
-			this.otherBody = otherBody;
 		}
 
 		public GameObject gameObject
 		{
 			get { return other.gameObject; }
-		}
-
-		public Collider collider
-		{
-			get { return other; }
-		}
-
-		public Rigidbody rigidbody
-		{
-			get { return otherBody; }
-		}
-
-		public Transform transform
-		{
-			get { return otherBody != null ? otherBody.transform : other.transform; }
 		}
 	}
 
@@ -241,11 +200,6 @@ namespace UnityEngine
 		public Vector3 normal { get; internal set; }
 		public float distance { get; internal set; }
 		public Collider collider { get; internal set; }
-
-		public Transform transform
-		{
-			get { return collider != null ? collider.transform : null; }
-		}
 	}
 
 	public struct LayerMask
@@ -270,26 +224,9 @@ namespace UnityEngine
 			names[16] = "ObstacleAnimated";
 		}
 
-		public int value;
-
-		public static implicit operator int(LayerMask mask)
-		{
-			return mask.value;
-		}
-
-		public static implicit operator LayerMask(int intVal)
-		{
-			return new LayerMask { value = intVal };
-		}
-
 		public static int NameToLayer(string layerName)
 		{
 			return Array.IndexOf(names, layerName);
-		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
 		}
 	}
 
@@ -687,7 +624,7 @@ namespace UnityEngine
 			}
 			Rigidbody rb = self.attachedRigidbody;
 			GameObject target = rb != null ? rb.gameObject : self.gameObject;
-			target.SendMessage(message, new Collision(other, other.attachedRigidbody), SendMessageOptions.DontRequireReceiver);
+			target.SendMessage(message, new Collision(other), SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

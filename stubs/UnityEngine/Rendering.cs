@@ -259,18 +259,12 @@ namespace UnityEngine
 
 	public enum TextureFormat
 	{
-		Alpha8 = 1,
-		ARGB4444 = 2,
-		RGB24 = 3,
-		RGBA32 = 4,
 		ARGB32 = 5
 	}
 
 	public enum RenderTextureFormat
 	{
-		ARGB32 = 0,
-		Depth = 1,
-		Default = 7
+		ARGB32 = 0
 	}
 
 	public class Texture : Object
@@ -444,26 +438,8 @@ namespace UnityEngine
 		public float fieldOfView = 60f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		public RenderTexture targetTexture;
 		public TransparencySortMode transparencySortMode;
-
-		/// <summary>The first enabled camera tagged MainCamera.</summary>
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera c in Object.FindObjectsOfType<Camera>())
-				{
-					if (c.enabled && c.CompareTag("MainCamera"))
-					{
-						return c;
-					}
-				}
-				return null;
-			}
-		}
 
 		float PixelWidth
 		{

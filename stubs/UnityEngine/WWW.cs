@@ -10,19 +10,12 @@ namespace UnityEngine
 {
 	public sealed class WWW : IDisposable, IEnumerator
 	{
-		readonly string requestUrl;
 		readonly byte[] data;
 		readonly string failure;
 
 		public WWW(string url)
 		{
-			requestUrl = url;
 			Fetch(url, out data, out failure);
-		}
-
-		public string url
-		{
-			get { return requestUrl; }
 		}
 
 		public bool isDone
