@@ -121,7 +121,11 @@ public static class CourseBuilder
 		forestAudio.volume = 0.6f;
 		forest.AddComponent<ForestSoundSwitch>();
 
-		Child(root, "VideoBuild").AddComponent<VideoBuild>();
+		// The capture helper belongs to a video build only.
+		if (System.Environment.GetEnvironmentVariable("GAME_VIDEO_BUILD") == "1")
+		{
+			Child(root, "VideoBuild").AddComponent<VideoBuild>();
+		}
 
 		GameObject fps = Child(root, "FPSCounterSetup");
 		fps.AddComponent<FPSCounterSetup>().m_txtFPS = Child(fps, "txtFPS").AddComponent<SpriteText>();

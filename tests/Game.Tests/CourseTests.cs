@@ -341,7 +341,9 @@ public class CourseTests : Harness
 	[Fact]
 	public void TheCKeyTogglesVideoCaptureMode()
 	{
+		Environment.SetEnvironmentVariable("GAME_VIDEO_BUILD", "1");
 		StartRun(new[] { "pfbPlatform" });
+		Environment.SetEnvironmentVariable("GAME_VIDEO_BUILD", null);
 		Transform left = GameObject.Find("UIContainerLeft").transform.Find("Container");
 		Run("key C");
 		Assert.True(Game.godMode);

@@ -102,6 +102,8 @@ public class RunTests : Harness
 		Assert.True(GameManager.instance.IsGameActive);
 		Assert.True(Runner.IsRecovering);
 		Assert.True(PlayerManager.GetPaperclips() < paperclips);
+		Run("wait 0.5");
+		Assert.True(GameManager.instance.godMode);
 	}
 
 	[Fact]
