@@ -68,6 +68,12 @@ public class PopupTutorial : MonoBehaviour
 
 		currentType = type;
 
+		// A crash in a section shows its hint on the continue pop-up; the last zone ends the tutorial.
+		if( PopupContinue.instance != null )
+		{
+			PopupContinue.instance.TutorialState = type == eTutorialType.GOOD_LUCK ? PopupContinue.eTutorialState.OFF : (PopupContinue.eTutorialState)type;
+		}
+
 		string hintName = type.ToString();
 		foreach( Transform hint in guiContainer.transform )
 		{

@@ -263,16 +263,21 @@ public static class RunScene
 	static InfiniteObject LogPlatform()
 	{
 		InfiniteObject platform = Platform("pfbPlatformLog", Length);
-		GameObject log = Child(platform.gameObject, "pfbLog");
-		log.layer = LayerMask.NameToLayer("Obstacle");
-		log.transform.localPosition = new Vector3(0f, 0.5f, Length * 0.5f);
-		BoxCollider box = log.AddComponent<BoxCollider>();
-		box.isTrigger = true;
-		box.size = new Vector3(Width, 1f, 1f);
-		log.AddComponent<Rigidbody>().isKinematic = true;
-		log.AddComponent<ObstacleObject>().type = eGameOverType.JUMP_OBSTACLE;
+		Obstacle(platform.gameObject, "pfbLog", new Vector3(0f, 0.5f, Length * 0.5f), new Vector3(Width, 1f, 1f), eGameOverType.JUMP_OBSTACLE);
 		Probability(platform.gameObject, 200, 1f);
 		return Prefab(platform);
+	}
+
+	static void Obstacle(GameObject parent, string name, Vector3 at, Vector3 size, eGameOverType type)
+	{
+		GameObject obstacle = Child(parent, name);
+		obstacle.layer = LayerMask.NameToLayer("Obstacle");
+		obstacle.transform.localPosition = at;
+		BoxCollider box = obstacle.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = size;
+		obstacle.AddComponent<Rigidbody>().isKinematic = true;
+		obstacle.AddComponent<ObstacleObject>().type = type;
 	}
 
 	static InfiniteObject Tree()
@@ -316,19 +321,34 @@ public static class RunScene
 		checkpoint.particle02 = Child(crowd, "Confetti02").AddComponent<ParticleSystem>();
 	}
 
-	// The tutorial's start: open course, then the good-luck zone whose end finishes the tutorial.
+	// The tutorial: open course, a section a move (its zone shows the hint, then an obstacle that
+	// takes the move: a rock mid-course, a log across, a branch overhead), then the good-luck zone
+	// whose end finishes the tutorial.
 	static InfiniteObject[] TutorialPlatforms()
 	{
 		InfiniteObject start = Prefab(Platform("pfbTutorialStart", Length * 3f));
-		InfiniteObject goodLuck = Platform("pfbTutorialGoodLuck", Length);
-		GameObject zone = Child(goodLuck.gameObject, "TriggerTutorialGoodLuck");
-		zone.transform.localPosition = new Vector3(0f, 1f, Length * 0.5f);
-		zone.AddComponent<TriggerTutorial>().type = eTutorialType.GOOD_LUCK;
+		InfiniteObject move = TutorialSection("Move", eTutorialType.TUTORIAL_MOVE);
+		Obstacle(move.gameObject, "pfbRock", new Vector3(0f, 1.5f, Length * 1.5f), new Vector3(2f, 3f, 1f), eGameOverType.PILLAR);
+		InfiniteObject jump = TutorialSection("Jump", eTutorialType.TUTORIAL_JUMP);
+		Obstacle(jump.gameObject, "pfbLog", new Vector3(0f, 0.5f, Length * 1.5f), new Vector3(Width, 1f, 1f), eGameOverType.JUMP_OBSTACLE);
+		InfiniteObject slide = TutorialSection("Slide", eTutorialType.TUTORIAL_SLIDE);
+		Obstacle(slide.gameObject, "pfbBranch", new Vector3(0f, 2.5f, Length * 1.5f), new Vector3(Width, 2f, 1f), eGameOverType.DUCK_OBSTACLE);
+		InfiniteObject goodLuck = TutorialSection("GoodLuck", eTutorialType.GOOD_LUCK);
+		return new[] { start, Prefab(move), Prefab(jump), Prefab(slide), Prefab(goodLuck) };
+	}
+
+	static InfiniteObject TutorialSection(string name, eTutorialType type)
+	{
+		// Room after the obstacle, so a runner that crashes into it comes to rest before the next zone.
+		InfiniteObject section = Platform("pfbTutorial" + name, Length * 2.5f);
+		GameObject zone = Child(section.gameObject, "TriggerTutorial" + name);
+		zone.transform.localPosition = new Vector3(0f, 1f, Length * 0.75f);
+		zone.AddComponent<TriggerTutorial>().type = type;
 		BoxCollider box = zone.GetComponent<BoxCollider>();
 		box.isTrigger = true;
-		box.size = new Vector3(Width, 4f, Length * 0.5f);
+		box.size = new Vector3(Width, 4f, Length * 1.5f);
 		zone.GetComponent<Rigidbody>().isKinematic = true;
-		return new[] { start, Prefab(goodLuck) };
+		return section;
 	}
 
 	#endregion

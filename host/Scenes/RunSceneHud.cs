@@ -198,6 +198,9 @@ public static class RunSceneHud
 	{
 		GameObject root = Child(parent, "PopupTutorial", new Vector3(0f, 0f, 5f));
 		GameObject container = Child(root, "Container", new Vector3(0f, 150f, 0f));
+		Text(Child(container, eTutorialType.TUTORIAL_MOVE.ToString()), "txtTutorialMove", "Hold left or right to steer round the rock");
+		Text(Child(container, eTutorialType.TUTORIAL_JUMP.ToString()), "txtTutorialJump", "Swipe up to jump the log");
+		Text(Child(container, eTutorialType.TUTORIAL_SLIDE.ToString()), "txtTutorialSlide", "Swipe down to slide under the branch");
 		Text(Child(container, eTutorialType.GOOD_LUCK.ToString()), "txtTutorialGoodLuck", "Good luck!");
 		root.AddComponent<PopupTutorial>();
 	}

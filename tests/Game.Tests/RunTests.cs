@@ -164,18 +164,48 @@ public class RunTests : Harness
 		Assert.False(GameManager.instance.IsGameActive);
 	}
 
+	// The nearest object of that name still ahead of the runner, this far ahead.
+	static float Ahead(string name)
+	{
+		return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name && t.position.z > 0f).Min(t => t.position.z);
+	}
+
 	[Fact]
-	public void TutorialShowsItsHintAndFinishingClearsTheFlag()
+	public void TutorialShowsEachSectionsHintAndFinishingClearsTheFlag()
 	{
 		PlayerPrefsWrapper.SetInt("ShowTutorial", 1);
 		StartRun();
 		Assert.Equal("TutorialLoadingScreen", Application.loadedLevelName);
 		Assert.True(GameManager.instance.IsTutorialActive);
 
+		WaitUntil(() => Shown("txtTutorialMove") != null, 10f);
+		Run("hold left 1");
+		WaitUntil(() => Shown("txtTutorialJump") != null, 5f);
+		WaitUntil(() => Ahead("pfbLog") < 12f, 2f);
+		Run("swipe up");
+		WaitUntil(() => Shown("txtTutorialSlide") != null, 5f);
+		WaitUntil(() => Ahead("pfbBranch") < 10f, 2f);
+		Run("swipe down");
 		WaitUntil(() => Shown("txtTutorialGoodLuck") != null, 10f);
 		WaitUntil(() => !GameManager.instance.IsTutorialActive, 10f);
 
+		Assert.True(GameManager.instance.IsGameActive);
 		Assert.Equal(0, PlayerPrefsWrapper.GetInt("ShowTutorial"));
 		Assert.Null(Shown("txtTutorialGoodLuck"));
+	}
+
+	[Fact]
+	public void ACrashInTheTutorialShowsTheMoveThatFailedAndRestartsIt()
+	{
+		PlayerPrefsWrapper.SetInt("ShowTutorial", 1);
+		StartRun();
+
+		CrashUntilContinueOffered();
+		Assert.NotNull(Shown("txtTutorialDescMove"));
+		Assert.Null(Shown("txtCost"));
+
+		WaitUntil(() => GameManager.instance.IsGameActive, 10f);
+		Assert.True(GameManager.instance.IsTutorialActive);
+		Assert.Equal(0, PlayerManager.TotalRuns);
 	}
 }
