@@ -269,7 +269,7 @@ public static class MainMenuScene
 		Button(gui, "btnRestorePurchaseOK", popup, "OnOKButtonPressed");
 	}
 
-	static void UnlockChallengePopup()
+	public static void UnlockChallengePopup()
 	{
 		GameObject root = new GameObject("PopupUnlockChallenge");
 		GameObject gui = Child(root, "GuiElements");

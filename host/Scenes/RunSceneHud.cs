@@ -17,6 +17,7 @@ public static class RunSceneHud
 		BuildPopupContinue(uiCamera);
 		BuildPopupGameOver(uiCamera);
 		BuildPopupTutorial(uiCamera);
+		MainMenuScene.UnlockChallengePopup();
 
 		new GameObject("TransitionManager").AddComponent<TransitionManager>();
 		new GameObject("SoundFXManager").AddComponent<SoundFXManager>();

@@ -77,6 +77,20 @@ public class HudTests : Harness
 		Assert.Equal(GameManager.instance.Score, PlayerManager.TotalLeaves);
 	}
 
+	[Fact]
+	public void GameOverPastTheLeavesNeededUnlocksTheCheckpointChallenge()
+	{
+		PlayerManager.TotalLeaves = 600;
+		StartRun();
+		CrashUntilContinueOffered();
+
+		WaitUntil(() => Shown("txtUnlockChallengeHeader") != null, 10f);
+		Assert.Equal(TextManager.GetText("POPUP_CHALLENGE_UNLOCKED_TITLE"), Shown("txtUnlockChallengeHeader").Text);
+		Assert.Equal(1, PlayerPrefsWrapper.GetInt("CHECKPOINT_CHALLENGE_UNLOCKED"));
+		Run("tap btnUnlockChallengeOK");
+		Assert.Null(Shown("txtUnlockChallengeHeader"));
+	}
+
 	[Theory]
 	[InlineData("btnMainMenu", "MainMenu")]
 	[InlineData("btnCharacters", "CharacterSelection")]
