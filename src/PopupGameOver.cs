@@ -531,7 +531,7 @@ public class PopupGameOver : MonoBehaviour
 		// on-screen count-up is only the display of this amount.
 		GameManager.instance.OnUpdatePaperclips(paperclipsAwarded, false);
 		
-		PlayerManager.UpdateDailyChallengeData(score,
+		PlayerManager.UpdateDailyChallengeData(GameManager.instance.Score,
 											   GameManager.instance.NumAcorns,
 											   GameManager.instance.NumOwls,
 											   GameManager.instance.NumTrickJumps,

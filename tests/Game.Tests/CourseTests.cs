@@ -328,6 +328,7 @@ public class CourseTests : Harness
 	[Fact]
 	public void InATimeTrialTheEndTransitionCompletesTheTrial()
 	{
+		DailyChallengeManager.Init();
 		StartRun(new[] { "pfbPlatform" }, null, eCharacter.BOY, eGameMode.TIME_TRIAL);
 		InfiniteObject[] transitions = InfiniteObjectGenerator.instance.stageTransitions;
 		Assert.Equal(eGameStage.END, transitions.Last().GetComponentsInChildren<TriggerTransitionManager>(true)[0].stage);
@@ -336,6 +337,8 @@ public class CourseTests : Harness
 		WaitUntil(() => Game.IsTimeTrialCompleted, 30f);
 		Assert.Equal(eGameStage.END, PlatformTransitionManager.instance.CurrentStageTransition);
 		WaitUntil(() => Game.IsGameOver, 10f);
+		Assert.True(Game.ScoreTT > 0);
+		Assert.Equal(Game.Score, PlayerManager.TodaysLeaves);
 	}
 
 	[Fact]
