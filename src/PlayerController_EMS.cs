@@ -348,6 +348,7 @@ using UnityEngine;
 			{
 				animationSpecialAbility.gameObject.SetActive(true);
 				animationSpecialAbility.Play();
+				isSpecialAbilityActive = true;
 			}
 			
 			if (SoundFXManager.instance != null)

@@ -178,6 +178,8 @@ public class CourseTests : Harness
 
 		Run("wait 0.2", "tap btnBark", "wait 0.6");
 		Assert.True(Playing(squirrel.GetComponentInChildren<Animation>(), "Scared"));
+		GameObject woof = Runner.transform.Find("pfbWoofSign").gameObject;
+		Assert.True(woof.activeSelf);
 		Steer(acorn.position.x);
 		WaitUntil(() => acorn.position.z < -1f, 10f);
 
@@ -185,6 +187,7 @@ public class CourseTests : Harness
 		Assert.Equal(bonus + 5, PlayerManager.GetPaperclipsBonus());
 		Assert.True(Mathf.Abs(squirrel.position.x - Runner.Position.x) > 3f);
 		Assert.True(Game.IsGameActive);
+		Assert.False(woof.activeSelf);
 	}
 
 	[Fact]
