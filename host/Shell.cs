@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
-// The host's command loop: tap, key, button, swipe, hold, wait, show, quit.
+// The host's command loop: tap, key, button, swipe, hold, background, wait, show, quit.
 public class Shell
 {
 	const float CentreX = 640f;
@@ -62,6 +62,12 @@ public class Shell
 				break;
 			case "hold":
 				Hold(arg, float.Parse(words[2], CultureInfo.InvariantCulture));
+				break;
+			case "background":
+				EngineLoop.ApplicationPause(true);
+				Wait(float.Parse(arg, CultureInfo.InvariantCulture));
+				EngineLoop.ApplicationPause(false);
+				Console.WriteLine("background " + arg);
 				break;
 			default:
 				Console.WriteLine("unknown command: " + words[0]);

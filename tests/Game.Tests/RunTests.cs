@@ -146,6 +146,17 @@ public class RunTests : Harness
 	}
 
 	[Fact]
+	public void TheAppSentToTheBackgroundMidRunComesBackPaused()
+	{
+		StartRun();
+
+		Run("background 1");
+
+		Assert.True(GameManager.instance.IsGamePaused);
+		Assert.NotNull(Shown("txtPaused"));
+	}
+
+	[Fact]
 	public void TimeTrialClockCountsDownGainsAtACheckpointAndEndsTheRun()
 	{
 		StartRun(1);
