@@ -109,6 +109,8 @@ public static class RunScene
 			GameObject woof = Child(runner, "pfbWoofSign");
 			Animation animation = Animated(woof, ("Woof", 1f));
 			animation.clip = animation["Woof"].clip;
+			// The sign's art, as the text `show` lists while it is up.
+			Text(woof, "txtWoofSign", new Vector3(0f, 2.5f, 0f)).Text = "Woof!";
 		}
 	}
 
