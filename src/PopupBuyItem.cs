@@ -75,6 +75,11 @@ public class PopupBuyItem : MonoBehaviour
 			guiElements.SetActive(false);
 		}
 	}
+	
+	private void OnDestroy()
+	{
+		BuyItemComplete = null;
+	}
 	#endregion
 	
 	#region Event handlers

@@ -224,6 +224,9 @@ public class ShopTests : Harness
 	{
 		WriteTwoPageAlbum();
 		SaveStickers(("P0_S2", 1), ("P1_S2", 3));
+		// A runner's buy popup left open on the carousel leaves no handler for the sale.
+		Start("CharacterSelection");
+		Run("wait 1", "tap btnNextChar", "wait 1", "tap btnNextChar", "wait 1", "tap btnBuy", "key Escape", "wait 1");
 		StartShop();
 		Run("tap btnStickers", "wait 2", "tap btnCollectRewardsOK");
 		Assert.Equal(new[] { "3" }, UnityEngine.Object.FindObjectsOfType<SpriteText>().Where(t => t.name == "txtStickerQuantity2").Select(t => t.Text));
@@ -234,6 +237,7 @@ public class ShopTests : Harness
 		Assert.Equal(222, PlayerManager.GetPaperclips());
 		Assert.Equal(2, Stickers("P1_S2"));
 		Assert.Equal(1, Stickers("P0_S2"));
+		Assert.Equal(eItemState.NULL, PlayerManager.GetShopItemState("P1_S2"));
 	}
 
 	[Fact]
