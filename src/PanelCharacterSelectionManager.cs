@@ -267,7 +267,7 @@ public class PanelCharacterSelectionManager : MonoBehaviour {
 	
 	public void OnOKButtonPressed()
 	{
-		if ( !m_bPassedLock )
+		if ( !m_bPassedLock || !m_btnPlay.activeSelf )
 		{
 			return;		
 		}

@@ -109,9 +109,12 @@ public class ShopTests : Harness
 	[Fact]
 	public void ALockedRunnerIsBoughtOnlyWithEnoughPaperclips()
 	{
+		Run("button X");
 		Start("CharacterSelection");
 		Run("wait 1", "tap btnNextChar", "wait 1", "tap btnNextChar", "wait 1");
 		Assert.False(Shown("btnPlay"));
+		Run("button A", "wait 1");
+		Assert.DoesNotContain("LoadingScreen", loaded);
 		Run("tap btnBuy", "tap btnBuyItemConfirm");
 		Assert.Equal(eItemState.NULL, PlayerManager.GetShopItemState("DOG"));
 		Assert.Equal(200, PlayerManager.GetPaperclips());
