@@ -301,6 +301,7 @@ public class PanelExtraManager : MonoBehaviour
 
 								PopupUnlockSticker.instance.Show(item.character, item.category, item.texture2D);
 							}
+							PlayerManager.SavePlayerData();
 							return;
 						}
 					}

@@ -254,6 +254,8 @@ public class ShopTests : Harness
 		Assert.Equal(eItemState.OWNED, PlayerManager.GetShopItemState(reward.rewardItem));
 		Assert.True(Shown("PopupUnlockSticker/GuiElements"));
 		Assert.Equal(TextManager.GetText("POPUP_STICKER_OUTFITUNLOCK"), Text("txtUnlockStickerHeader"));
+		PlayerManager.LoadPlayerData();
+		Assert.Equal(eItemState.OWNED, PlayerManager.GetShopItemState(reward.rewardItem));
 	}
 
 	[Fact]
