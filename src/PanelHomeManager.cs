@@ -181,7 +181,7 @@ public class PanelHomeManager : MonoBehaviour
 			}
 			
 			// Unlock the checkpoints
-			if(PlayerPrefsWrapper.HasKey("CHECKPOINT_CHALLENGE_UNLOCKED") == false)
+			if(PlayerPrefsWrapper.GetInt("CHECKPOINT_CHALLENGE_UNLOCKED", 0) == 0)
 			{
 				PlayerPrefsWrapper.SetInt("CHECKPOINT_CHALLENGE_UNLOCKED", 1);
 			}

@@ -100,6 +100,7 @@ public class MainMenuTests : Harness
 		Run("tap btnPlayModeChallenge", "wait 1");
 		Assert.Equal("CharacterSelection", Application.loadedLevelName);
 		Assert.Equal(1, PlayerPrefs.GetInt("MainMenu_SelectedGameMode"));
+		Assert.Equal(1, PlayerPrefs.GetInt("CHECKPOINT_CHALLENGE_UNLOCKED"));
 	}
 
 	[Fact]
