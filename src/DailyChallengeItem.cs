@@ -50,7 +50,7 @@ public class DailyChallengeItem : MonoBehaviour {
 	void OnEnable()
 	{
 		sprBg.PlayAnim(0);
-		sprTickIcon.enabled = false;
+		sprTickIcon.gameObject.SetActive(false);
 		txtTitle.Text = string.Empty;
 		txtDescription.Text = string.Empty;
 		txtRule.Text = string.Empty;

@@ -214,6 +214,7 @@ public class MainMenuTests : Harness
 		Run("tap toggleDailyChallenge", "tap btnDailyChallengeOK", "tap toggleDailyChallenge");
 		Assert.Equal(before + DailyChallengeManager.RewardPaperclips, PlayerManager.GetPaperclips());
 		Assert.True(DailyChallengeManager.IsDailyChallengeCompleted());
+		Assert.True(Control<PackedSprite>("sprChallenge1Tick").enabled);
 	}
 
 	[Fact]
