@@ -149,7 +149,9 @@ public class LeaderboardTests : Harness
 		int paperclips = PlayerManager.GetPaperclips();
 		int reward = Convert.ToInt32(SettingsManager.GetSettingsItem("REGISTER_FOR_LEADERBOARD", -1));
 
-		Run("tap btnTabGlobal", "tap btnConnect", "wait 1");
+		Run("tap btnTabGlobal");
+		Assert.EndsWith(" " + reward, Text("txtConnectReward"));
+		Run("tap btnConnect", "wait 1");
 		Assert.True(ScoreboardManager.instance.IsPlayerRegistered());
 		Assert.Equal(paperclips + reward, PlayerManager.GetPaperclips());
 
