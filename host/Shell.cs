@@ -109,7 +109,10 @@ public class Shell
 			case "right": step = new Vector2(150f, 0f); break;
 			default: Console.WriteLine("swipe up|down|left|right"); return;
 		}
-		Touches((TouchPhase.Began, from), (TouchPhase.Moved, from + step), (TouchPhase.Moved, from + step * 2f), (TouchPhase.Ended, from + step * 2f));
+		Input.PressMouse(0, true);
+		Touches((TouchPhase.Began, from), (TouchPhase.Moved, from + step), (TouchPhase.Moved, from + step * 2f));
+		Input.PressMouse(0, false);
+		Touches((TouchPhase.Ended, from + step * 2f));
 		Console.WriteLine("swipe " + direction);
 	}
 

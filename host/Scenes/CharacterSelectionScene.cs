@@ -16,6 +16,7 @@ public static class CharacterSelectionScene
 		GameObject guiCamera = new GameObject("GUICamera");
 		Camera gui2D = guiCamera.AddComponent<Camera>();
 		gui2D.orthographic = true;
+		gui2D.orthographicSize = Screen.height / 2f;
 		Camera selectionCamera = new GameObject("CharacterSelectionCamera").AddComponent<Camera>();
 		GameObject startPosition = new GameObject("CharacterStartPosition");
 		startPosition.transform.position = new Vector3(0f, 1.5f, -6f);

@@ -91,6 +91,9 @@ public class ShopTests : Harness
 		Assert.Equal(TextManager.GetText("CHAR_DESCRIPTION_TOP_DOG"), Text("txtCharacterDescTop"));
 		Run("tap btnPrevChar", "wait 1");
 		Assert.Equal(TextManager.GetText("CHAR_NAME_GIRL"), Text("txtCharacterName"));
+		Run("swipe right", "wait 1");
+		Assert.Equal(TextManager.GetText("CHAR_NAME_BOY"), Text("txtCharacterName"));
+		Run("swipe left", "wait 1");
 		Assert.True(Shown("btnPlay"));
 
 		Run("tap btnPlay", "wait 1");
