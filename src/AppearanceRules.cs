@@ -1,14 +1,10 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
-/// Where a prefab may be laid: only in the listed sections of SectionSelection (any section when
-/// the list is empty). Subclasses add their own rules.
+/// Where a prefab may be laid: anywhere here. Subclasses add their own rules.
 /// </summary>
 public class AppearanceRules : MonoBehaviour
 {
-	public List<int> sections = new List<int>();
-
 	protected InfiniteObjectHistory infiniteObjectHistory;
 	protected InfiniteObject thisInfiniteObject;
 
@@ -27,10 +23,6 @@ public class AppearanceRules : MonoBehaviour
 
 	public virtual bool canSpawnObject(float distance, ObjectSpawnData spawnData)
 	{
-		if (sections.Count == 0)
-		{
-			return true;
-		}
-		return sections.Contains(SectionSelection.instance.getSection(distance));
+		return true;
 	}
 }

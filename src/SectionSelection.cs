@@ -15,19 +15,4 @@ public class SectionSelection : MonoBehaviour
 		instance = this;
 		sectionList.init();
 	}
-
-	/// <summary>
-	/// The index of the section holding that distance; past the last section, the last one.
-	/// </summary>
-	public int getSection(float distance)
-	{
-		for (int i = 0; i < sectionList.values.Count; i++)
-		{
-			if (sectionList.values[i].withinDistance(distance))
-			{
-				return i;
-			}
-		}
-		return sectionList.values.Count - 1;
-	}
 }

@@ -32,7 +32,6 @@ public class SpriteText : MonoBehaviour
 
 	public string text = "";
 	public Color color = Color.white;
-	public float characterSize = 1f;
 	public float maxWidth;
 	public Anchor_Pos anchor;
 	public Alignment_Type alignment;
@@ -61,7 +60,6 @@ public class SpriteText : MonoBehaviour
 
 	public void SetCharacterSize(float size)
 	{
-		characterSize = size;
 	}
 
 	public void SetAlignment(Alignment_Type a)

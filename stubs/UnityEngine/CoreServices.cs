@@ -267,7 +267,6 @@ namespace UnityEngine
 		static readonly HashSet<string> buttonsHeld = new HashSet<string>();
 		static readonly HashSet<string> buttonsDown = new HashSet<string>();
 		static readonly HashSet<string> buttonsUp = new HashSet<string>();
-		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static readonly bool[] mouseDown = new bool[3];
 		static readonly bool[] mouseUp = new bool[3];
 		static Touch[] touchList = new Touch[0];
@@ -296,11 +295,6 @@ namespace UnityEngine
 		{
 			buttonsHeld.Remove(name);
 			buttonsUp.Add(name);
-		}
-
-		public static void SetAxis(string name, float value)
-		{
-			axes[name] = value;
 		}
 
 		public static void PressMouse(int button, bool down)
@@ -341,7 +335,8 @@ namespace UnityEngine
 
 		public static float GetAxis(string name)
 		{
-			return axes.TryGetValue(name, out float v) ? v : 0f;
+			// The host moves no analogue axis.
+			return 0f;
 		}
 
 		public static bool GetMouseButtonDown(int button)
@@ -384,7 +379,6 @@ namespace UnityEngine
 		{
 			EndFrame();
 			buttonsHeld.Clear();
-			axes.Clear();
 			touchList = new Touch[0];
 			JoystickNames = new string[0];
 		}

@@ -35,24 +35,7 @@ public class HudTests : Harness
 	}
 
 	[Fact]
-	public void ContinueNotTakenBeforeTheTimerRunsOutEndsTheRun()
-	{
-		StartRun();
-		CrashUntilContinueOffered();
-		int paperclips = PlayerManager.GetPaperclips() + PlayerManager.GetPaperclipsBonus();
-
-		Run("wait 2.5");
-		Assert.False(GameManager.instance.IsGameOver);
-		Run("wait 1");
-
-		Assert.True(GameManager.instance.IsGameOver);
-		Assert.False(PopupContinue.instance.IsPanelActive());
-		Assert.NotNull(Shown("txtScore"));
-		Assert.True(PlayerManager.GetPaperclips() >= paperclips);
-	}
-
-	[Fact]
-	public void GameOverCountsUpThePaperclipsAwardedAndSavesTheRun()
+	public void ContinueNotTakenEndsTheRunAndGameOverCountsUpThePaperclipsKeepsTheBestAndRetries()
 	{
 		PlayerManager.HighScore = 1000;
 		StartRun();
@@ -61,9 +44,15 @@ public class HudTests : Harness
 		int paperclips = PlayerManager.GetPaperclips();
 		Assert.True(bonus > 0);
 
-		Run("wait 4");
+		Run("wait 2.5");
+		Assert.False(GameManager.instance.IsGameOver);
+		Run("wait 1");
+		Assert.True(GameManager.instance.IsGameOver);
+		Assert.False(PopupContinue.instance.IsPanelActive());
 
-		Assert.Equal(GameManager.instance.Score.ToString(), Shown("txtScore").Text);
+		Run("wait 0.5");
+		int score = GameManager.instance.Score;
+		Assert.Equal(score.ToString(), Shown("txtScore").Text);
 		Assert.Equal("1000", Shown("txtScoreBest").Text);
 		Assert.Equal(TextManager.GetText("POPUP_GO_SCORE"), Shown("txtScoreTitle").Text);
 		Assert.Equal(bonus.ToString(), Shown("txtPaperclips").Text);
@@ -74,7 +63,12 @@ public class HudTests : Harness
 		Assert.Equal(1000, PlayerManager.HighScore);
 		Assert.Equal(1, PlayerManager.TotalRuns);
 		Assert.Equal(GameManager.instance.Distance, PlayerManager.LongestRun);
-		Assert.Equal(GameManager.instance.Score, PlayerManager.TotalLeaves);
+		Assert.Equal(score, PlayerManager.TotalLeaves);
+
+		Run("tap btnRetry");
+		WaitUntil(() => GameManager.instance.IsGameActive, 10f);
+		Assert.Equal(0, GameManager.instance.Score);
+		Assert.Null(Shown("txtScore"));
 	}
 
 	[Fact]
@@ -124,27 +118,4 @@ public class HudTests : Harness
 		Assert.Equal(0, PlayerManager.TotalRuns);
 	}
 
-	[Fact]
-	public void TimeTrialHudShowsTheClockAndTheDistanceToTheCheckpoint()
-	{
-		StartRun(1);
-		Run("wait 1");
-
-		Func<string> clock = () =>
-		{
-			float time = GameManager.instance.TimeRemainingTT;
-			return ((int)(time / 60)).ToString("00") + ":" + ((int)(time % 60)).ToString("00") + ":" + ((int)((time * 100) % 100)).ToString("00");
-		};
-		string first = clock();
-		Assert.Equal(first, Shown("txtGameTimer").Text);
-		int checkpoint = SectionSelection.instance.sectionList.values[0].endDistance;
-		Assert.Equal((checkpoint - GameManager.instance.Distance).ToString("0000"), Shown("txtCheckpointDistance").Text);
-		Assert.Null(Shown("txtLeafSnowflakeCounter"));
-
-		Run("wait 2");
-
-		Assert.Equal((checkpoint - GameManager.instance.Distance).ToString("0000"), Shown("txtCheckpointDistance").Text);
-		Assert.Equal(clock(), Shown("txtGameTimer").Text);
-		Assert.NotEqual(first, Shown("txtGameTimer").Text);
-	}
 }

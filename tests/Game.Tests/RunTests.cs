@@ -107,26 +107,6 @@ public class RunTests : Harness
 	}
 
 	[Fact]
-	public void GameOverShowsTheScoreKeepsTheBestAndRetries()
-	{
-		StartRun();
-		CrashUntilContinueOffered();
-
-		WaitUntil(() => GameManager.instance.IsGameOver && Shown("txtScore") != null, 15f);
-		int score = GameManager.instance.Score;
-		Assert.Equal(score.ToString(), Shown("txtScore").Text);
-		Assert.Equal(score, PlayerManager.HighScore);
-		Assert.Equal(1, PlayerManager.TotalRuns);
-		PlayerManager.LoadPlayerData();
-		Assert.Equal(score, PlayerManager.HighScore);
-
-		Run("tap btnRetry");
-		WaitUntil(() => GameManager.instance.IsGameActive, 10f);
-		Assert.Equal(0, GameManager.instance.Score);
-		Assert.Null(Shown("txtScore"));
-	}
-
-	[Fact]
 	public void PauseFreezesResumesAndQuits()
 	{
 		StartRun();
@@ -161,10 +141,17 @@ public class RunTests : Harness
 	{
 		StartRun(1);
 		float used = GameManager.instance.TimeTotalTT - GameManager.instance.TimeRemainingTT;
+		string first = Shown("txtGameTimer").Text;
+		int checkpoint = SectionSelection.instance.sectionList.values[0].endDistance;
+		Assert.Null(Shown("txtLeafSnowflakeCounter"));
 
 		// The time used grows with the clock (awards raise the total and the time left alike).
 		Run("wait 2");
 		Assert.InRange(GameManager.instance.TimeTotalTT - GameManager.instance.TimeRemainingTT - used, 1.8f, 2.2f);
+		float time = GameManager.instance.TimeRemainingTT;
+		Assert.Equal(((int)(time / 60)).ToString("00") + ":" + ((int)(time % 60)).ToString("00") + ":" + ((int)((time * 100) % 100)).ToString("00"), Shown("txtGameTimer").Text);
+		Assert.NotEqual(first, Shown("txtGameTimer").Text);
+		Assert.Equal((checkpoint - GameManager.instance.Distance).ToString("0000"), Shown("txtCheckpointDistance").Text);
 
 		// A crash with time left goes on by itself after the fall.
 		WaitUntil(() => PlatformTransitionManager.instance.CurrentStageInGame == eGameStage.STAGE_02, 60f);

@@ -123,25 +123,15 @@ public class ShopTests : Harness
 		Assert.Equal(200, PlayerManager.GetPaperclips());
 
 		PlayerManager.AddPaperclips(900);
+		Run("tap btnBuy", "tap btnBuyItemCancel");
+		Assert.Equal(eItemState.NULL, PlayerManager.GetShopItemState("DOG"));
+		Assert.False(Shown("PopupBuyItem/GuiElements"));
 		Run("tap btnBuy", "tap btnBuyItemConfirm", "wait 0.5");
 		Assert.True(Shown("btnPlay"));
 		Assert.Equal(100, PlayerManager.GetPaperclips());
 		PlayerManager.LoadPlayerData();
 		Assert.Equal(eItemState.OWNED, PlayerManager.GetShopItemState("DOG"));
 		Assert.Equal(100, PlayerManager.GetPaperclips());
-	}
-
-	[Fact]
-	public void ACancelledPurchaseBuysNothingAndTheNextOneChargesOnce()
-	{
-		PlayerManager.AddPaperclips(1800);
-		Start("CharacterSelection");
-		Run("wait 1", "tap btnNextChar", "wait 1", "tap btnNextChar", "wait 1");
-		Run("tap btnBuy", "tap btnBuyItemCancel");
-		Assert.Equal(eItemState.NULL, PlayerManager.GetShopItemState("DOG"));
-		Assert.False(Shown("PopupBuyItem/GuiElements"));
-		Run("tap btnBuy", "tap btnBuyItemConfirm");
-		Assert.Equal(1000, PlayerManager.GetPaperclips());
 	}
 
 	[Fact]
