@@ -345,6 +345,27 @@ public class CourseTests : Harness
 	}
 
 	[Fact]
+	public void InFreeModeTheClockCountsDownACheckpointGivesNoTimeAndAtZeroTheRunEnds()
+	{
+		PlayerPrefsWrapper.SetInt("MainMenu_SelectedGameMode", (int)eGameMode.FREE_MODE);
+		EngineLoop.Load("LoadingScreen");
+		InfiniteObjectGenerator.instance.collidables = new CollidableObject[0];
+		SectionSelection.instance.sectionList.values[0].endDistance = 300;
+		WaitUntil(() => Game.IsGameActive, 10f);
+		float total = Game.TimeTotalTT;
+		float left = Game.TimeRemainingTT;
+
+		Run("wait 2");
+		Assert.InRange(left - Game.TimeRemainingTT, 1.8f, 2.2f);
+		WaitUntil(() => PlatformTransitionManager.instance.CurrentStageInGame == eGameStage.STAGE_02, 30f);
+		Assert.Equal(total, Game.TimeTotalTT);
+
+		WaitUntil(() => Game.TimeRemainingTT == 0f, 40f);
+		WaitUntil(() => !Game.IsGameActive, 12f);
+		Assert.Equal(total, Game.TimeTotalTT);
+	}
+
+	[Fact]
 	public void TheCKeyTogglesVideoCaptureMode()
 	{
 		Environment.SetEnvironmentVariable("GAME_VIDEO_BUILD", "1");
