@@ -399,12 +399,17 @@ public static class CourseBuilder
 		Looped(Animated(body, ("Asleep", 2f), ("AsleepImpact", 1f), ("UprightIdle", 2f), ("UprightLookAround", 2f), ("UprightLookAtPlayer", 1f), ("UprightSwipe", 1f), ("UprightImpact", 1f)), "Asleep", "UprightIdle");
 		body.AddComponent<TriggerBear>().parent = bear;
 		Sound(body, "Roar").AddComponent<AnimationAudioBear>();
+		// The swipe and look zones meet only the runner's sensor, never its body.
+		int zones = LayerMask.NameToLayer("AnimalZone");
+		Physics.IgnoreLayerCollision(zones, LayerMask.NameToLayer("Player"));
 		GameObject swipe = Child(root, "TriggerSwipe");
+		swipe.layer = zones;
 		Box(swipe, new Vector3(0f, 1.5f, -3f), new Vector3(2.5f, 3f, 3f));
 		swipe.AddComponent<TriggerBear>().parent = bear;
 		for (int side = -1; side <= 1; side += 2)
 		{
 			GameObject miss = Child(root, "TriggerMiss");
+			miss.layer = zones;
 			Box(miss, new Vector3(side * 1.475f, 1.5f, 0f), new Vector3(0.35f, 3f, 2f));
 			miss.AddComponent<TriggerBear>().parent = bear;
 		}

@@ -1,5 +1,6 @@
 // Stand-in for Unity's physics: colliders are axis-aligned world boxes, rigidbodies integrate
-// velocity and gravity, overlaps send the trigger and collision messages, raycasts test the boxes.
+// velocity and gravity, overlaps send the trigger and collision messages (not between layers set to
+// ignore each other), raycasts test the boxes.
 using System;
 using System.Collections.Generic;
 
@@ -222,6 +223,7 @@ namespace UnityEngine
 			names[14] = "CoinMagnet";
 			names[15] = "Obstacle";
 			names[16] = "ObstacleAnimated";
+			names[17] = "AnimalZone";
 		}
 
 		public static int NameToLayer(string layerName)
@@ -338,7 +340,14 @@ namespace UnityEngine
 		}
 
 		static readonly Dictionary<long, Contact> contacts = new Dictionary<long, Contact>();
+		static readonly int[] ignoredLayers = new int[32];
 		static int stepIndex;
+
+		public static void IgnoreLayerCollision(int layer1, int layer2)
+		{
+			ignoredLayers[layer1] |= 1 << layer2;
+			ignoredLayers[layer2] |= 1 << layer1;
+		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
@@ -442,7 +451,7 @@ namespace UnityEngine
 				}
 				foreach (Entry other in entries)
 				{
-					if (other.body == rb || other.collider.isTrigger)
+					if (other.body == rb || other.collider.isTrigger || Ignored(mine.collider, other.collider))
 					{
 						continue;
 					}
@@ -519,7 +528,7 @@ namespace UnityEngine
 				for (int j = i + 1; j < entries.Count && Box.Axis(entries[j].box.min, axis) <= end; j++)
 				{
 					Entry q = entries[j];
-					if ((p.body == null && q.body == null) || p.body == q.body)
+					if ((p.body == null && q.body == null) || p.body == q.body || Ignored(p.collider, q.collider))
 					{
 						continue;
 					}
@@ -572,6 +581,11 @@ namespace UnityEngine
 			{
 				Send(c, true);
 			}
+		}
+
+		static bool Ignored(Collider a, Collider b)
+		{
+			return (ignoredLayers[a.gameObject.layer] & (1 << b.gameObject.layer)) != 0;
 		}
 
 		static bool Moving(Rigidbody rb)

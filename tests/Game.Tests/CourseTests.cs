@@ -252,10 +252,13 @@ public class CourseTests : Harness
 		Assert.Equal(asleep, obstacle.particleSleep.isPlaying);
 		Assert.Equal(!asleep, obstacle.particleAlert.isPlaying || Playing(animation, "UprightLookAtPlayer"));
 
-		Steer(Ahead("pfbBear(Clone)", -35f).position.x);
+		ObstacleBear awake = UnityEngine.Object.FindObjectsOfType<ObstacleBear>().Where(b => b.transform.position.z > 35f && !b.particleSleep.isPlaying).OrderBy(b => b.transform.position.z).First();
+		Steer(awake.transform.position.x);
 		WaitUntil(() => !Game.IsGameActive, 10f);
 		Assert.Contains(UnityEngine.Object.FindObjectsOfType<ObstacleBear>(), b =>
 			Mathf.Abs(b.transform.position.x - Runner.Position.x) < 2.5f && b.transform.position.z > -4f && b.transform.position.z < 6f);
+		Assert.True(Playing(awake.GetComponentInChildren<Animation>(), "UprightSwipe"));
+		Assert.True(Playing(Runner.GetComponent<Animation>(), Runner.animLeftDeath));
 	}
 
 	[Fact]
