@@ -101,7 +101,7 @@ public static class RunScene
 			WheelCollider wheel = Child(tyres, "Tyre").AddComponent<WheelCollider>();
 			wheel.transform.localPosition = at;
 			wheel.radius = 0.1f;
-			wheel.suspensionDistance = 0.1f;
+			wheel.suspensionDistance = 0f;
 		}
 
 		if (id == eCharacter.DOG)

@@ -144,8 +144,16 @@ namespace UnityEngine
 		public Vector3 center;
 		public float radius = 0.5f;
 		public float suspensionDistance = 0.3f;
+		internal bool grounded;
 
+		// As of the last physics step.
 		public bool isGrounded
+		{
+			get { return Counts && grounded; }
+		}
+
+		// Whether the ground is within the wheel's reach now.
+		internal bool Touching
 		{
 			get
 			{
@@ -417,6 +425,10 @@ namespace UnityEngine
 			{
 				e.collider.lastBox = e.box;
 				e.collider.lastBoxStep = stepIndex;
+			}
+			foreach (WheelCollider wheel in Object.AllLive<WheelCollider>())
+			{
+				wheel.grounded = wheel.Touching;
 			}
 		}
 

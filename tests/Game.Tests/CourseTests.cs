@@ -283,6 +283,19 @@ public class CourseTests : Harness
 	}
 
 	[Fact]
+	public void AfterABridgeGapIsJumpedTheRunnerJumpsAgain()
+	{
+		StartBridges();
+		WaitUntil(() => BridgeWithin(-2f), 20f);
+		Run("swipe up");
+		WaitUntil(() => BridgeWithin(-33f), 2f);
+		WaitUntil(() => !Runner.IsJumping, 1f);
+		Assert.True(Game.IsGameActive);
+		Run("swipe up");
+		Assert.True(Runner.IsJumping);
+	}
+
+	[Fact]
 	public void IceReversesTheControlsForAWhileButNotTheSnowmans()
 	{
 		StartRun(new[] { "pfbPlatform" }, new[] { "pfbIce" });
