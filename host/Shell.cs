@@ -51,9 +51,11 @@ public class Shell
 				{
 					Input.JoystickNames = new[] { "Controller" };
 				}
-				Input.PressButton(arg);
+				// As the project's input settings name them, the controller's A is also "Slide" and its Y "Jump".
+				string[] names = arg == "A" ? new[] { arg, "Slide" } : (arg == "Y" ? new[] { arg, "Jump" } : new[] { arg });
+				Array.ForEach(names, Input.PressButton);
 				EngineLoop.Step();
-				Input.ReleaseButton(arg);
+				Array.ForEach(names, Input.ReleaseButton);
 				EngineLoop.Step();
 				Console.WriteLine("button " + arg);
 				break;

@@ -409,6 +409,9 @@ public class CourseTests : Harness
 	{
 		shell.Start("MFI_Test");
 		Assert.Equal("Joystick not found", Text("txtJoystickNames"));
+		Run("button A", "button Y");
+		Assert.Equal("A-OFF", Text("txtA"));
+		Assert.Equal("Y-OFF", Text("txtY"));
 		Input.PressButton("Slide");
 		EngineLoop.Step();
 		Assert.Equal("A-ON", Text("txtA"));
