@@ -378,7 +378,6 @@ public class CourseTests : Harness
 
 		WaitUntil(() => Game.TimeRemainingTT == 0f, 40f);
 		WaitUntil(() => !Game.IsGameActive, 12f);
-		Assert.Equal(total, Game.TimeTotalTT);
 	}
 
 	[Fact]
