@@ -32,6 +32,7 @@ namespace UnityEngine
 		public RigidbodyConstraints constraints;
 		internal Vector3 pendingForce;
 		internal Vector3 pendingVelocityChange;
+		internal Vector3 stepStart;
 
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
@@ -266,6 +267,11 @@ namespace UnityEngine
 			return Overlap(o, 0) > -slop && Overlap(o, 1) > -slop && Overlap(o, 2) > -slop;
 		}
 
+		internal Box Moved(Vector3 by)
+		{
+			return new Box(min + by, max + by);
+		}
+
 		internal bool Contains(Vector3 p)
 		{
 			return p.x > min.x && p.x < max.x && p.y > min.y && p.y < max.y && p.z > min.z && p.z < max.z;
@@ -411,6 +417,7 @@ namespace UnityEngine
 				rb.pendingVelocityChange = Vector3.zero;
 				v = new Vector3(rb.Frozen(0) ? 0f : v.x, rb.Frozen(1) ? 0f : v.y, rb.Frozen(2) ? 0f : v.z);
 				rb.velocity = v;
+				rb.stepStart = rb.transform.position;
 				rb.transform.position += v * dt;
 			}
 
@@ -452,7 +459,8 @@ namespace UnityEngine
 		}
 
 		// Pushes a moving body out of the solid colliders it sinks into, along the axis it came in by
-		// (else the smallest overlap), and stops its velocity into them.
+		// (else the smallest overlap), and stops its velocity into them. A body that touched a collider
+		// at the start of the step stays on that side of it, however far it moved.
 		static void Resolve(Rigidbody rb, List<Entry> entries)
 		{
 			foreach (Entry mine in entries)
@@ -469,14 +477,17 @@ namespace UnityEngine
 					}
 					Box a = mine.collider.WorldBox();
 					Box b = other.box;
-					if (!a.Overlaps(b, 0f))
+					int axis;
+					float sign;
+					float amount;
+					bool touched = TouchedAtStart(rb, other, a, b, out axis, out sign, out amount);
+					if (!touched && !a.Overlaps(b, 0f))
 					{
 						continue;
 					}
 					bool hadPrev = mine.collider.lastBoxStep == stepIndex - 1 && other.collider.lastBoxStep == stepIndex - 1;
-					int axis = -1;
 					bool axisCameIn = false;
-					for (int i = 0; i < 3; i++)
+					for (int i = 0; i < 3 && !touched; i++)
 					{
 						if (rb.Frozen(i))
 						{
@@ -493,8 +504,15 @@ namespace UnityEngine
 					{
 						continue;
 					}
-					float amount = a.Overlap(b, axis);
-					float sign = Box.Axis(a.min + a.max, axis) >= Box.Axis(b.min + b.max, axis) ? 1f : -1f;
+					if (!touched)
+					{
+						amount = a.Overlap(b, axis);
+						sign = Box.Axis(a.min + a.max, axis) >= Box.Axis(b.min + b.max, axis) ? 1f : -1f;
+					}
+					if (amount <= 0f)
+					{
+						continue;
+					}
 					bool otherMoves = other.body != null && !other.body.isKinematic && !other.body.Frozen(axis);
 					if (otherMoves)
 					{
@@ -504,6 +522,43 @@ namespace UnityEngine
 					Push(rb, axis, sign * amount);
 				}
 			}
+		}
+
+		// Whether the body's collider touched the other at the start of the step; if so, the axis of
+		// their contact, the side it touched from and how far it must go back to that side now (0 when
+		// the two no longer meet across that axis).
+		static bool TouchedAtStart(Rigidbody rb, Entry other, Box a, Box b, out int axis, out float sign, out float amount)
+		{
+			axis = -1;
+			sign = 0f;
+			amount = 0f;
+			Box a0 = a.Moved(rb.stepStart - rb.transform.position);
+			Box b0 = Moving(other.body) ? other.collider.WorldBox().Moved(other.body.stepStart - other.body.transform.position) : b;
+			if (!a0.Overlaps(b0, ContactOffset))
+			{
+				return false;
+			}
+			for (int i = 0; i < 3; i++)
+			{
+				if (!rb.Frozen(i) && (axis < 0 || a0.Overlap(b0, i) < a0.Overlap(b0, axis)))
+				{
+					axis = i;
+				}
+			}
+			if (axis < 0)
+			{
+				return false;
+			}
+			for (int i = 0; i < 3; i++)
+			{
+				if (i != axis && a.Overlap(b, i) <= 0f)
+				{
+					return true;
+				}
+			}
+			sign = Box.Axis(a0.min + a0.max, axis) >= Box.Axis(b0.min + b0.max, axis) ? 1f : -1f;
+			amount = sign > 0f ? Box.Axis(b.max, axis) - Box.Axis(a.min, axis) : Box.Axis(a.max, axis) - Box.Axis(b.min, axis);
+			return true;
 		}
 
 		static void Push(Rigidbody rb, int axis, float amount)

@@ -72,6 +72,27 @@ public class HudTests : Harness
 	}
 
 	[Fact]
+	public void ARetryAfterTheRunnerKeptFallingStartsARunOnTheCourse()
+	{
+		StartRun();
+		CrashUntilContinueOffered();
+		WaitUntil(() => GameManager.instance.IsGameOver, 5f);
+		// As a crash just before a bridge's gap leaves it: the body drops on during the game over.
+		Rigidbody body = PlayerController_EMS.instance.GetComponent<Rigidbody>();
+		body.isKinematic = false;
+		body.transform.position = new Vector3(0f, -100f, 0f);
+		body.velocity = new Vector3(0f, -70f, 0f);
+		Run("wait 1");
+
+		Run("tap btnRetry");
+		WaitUntil(() => GameManager.instance.IsGameActive, 10f);
+		Run("wait 2");
+
+		Assert.InRange(PlayerController_EMS.instance.Position.y, -0.1f, 0.1f);
+		Assert.True(GameManager.instance.Distance >= 30);
+	}
+
+	[Fact]
 	public void GameOverPastTheLeavesNeededUnlocksTheCheckpointChallenge()
 	{
 		PlayerManager.TotalLeaves = 600;
