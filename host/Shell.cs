@@ -11,6 +11,12 @@ public class Shell
 
 	public void Start(string scene)
 	{
+		// GAME_CONTROLLER=NAME: a game controller of that name is connected from the start.
+		string controller = Environment.GetEnvironmentVariable("GAME_CONTROLLER");
+		if (!string.IsNullOrEmpty(controller))
+		{
+			Input.JoystickNames = new[] { controller };
+		}
 		EngineLoop.SceneLoader = SceneRegistry.Build;
 		EngineLoop.Load(scene);
 		EngineLoop.Step();

@@ -421,4 +421,17 @@ public class CourseTests : Harness
 		EngineLoop.Step();
 		Assert.Equal("A-OFF", Text("txtA"));
 	}
+
+	[Fact]
+	public void AControllerConnectedAtTheStartIsListedAndItsButtonsDriveTheRunFromItsStart()
+	{
+		Environment.SetEnvironmentVariable("GAME_CONTROLLER", "Pad");
+		shell.Start("MFI_Test");
+		Assert.Equal("Pad ", Text("txtJoystickNames"));
+		shell.Start("LoadingScreen");
+		Environment.SetEnvironmentVariable("GAME_CONTROLLER", null);
+		WaitUntil(() => Game.IsGameActive, 10f);
+		Run("button Y");
+		Assert.True(Runner.IsJumping);
+	}
 }
