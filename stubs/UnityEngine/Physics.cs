@@ -524,9 +524,10 @@ namespace UnityEngine
 			}
 		}
 
-		// Whether the body's collider touched the other at the start of the step; if so, the axis of
-		// their contact, the side it touched from and how far it must go back to that side now (0 when
-		// the two no longer meet across that axis).
+		// Whether the body's collider touched the other at the start of the step, not sunk into it (as
+		// a collider moved into the body before the step leaves it, which the axis it came in by
+		// resolves); if so, the axis of their contact, the side it touched from and how far it must go
+		// back to that side now (0 when the two no longer meet across that axis).
 		static bool TouchedAtStart(Rigidbody rb, Entry other, Box a, Box b, out int axis, out float sign, out float amount)
 		{
 			axis = -1;
@@ -545,7 +546,7 @@ namespace UnityEngine
 					axis = i;
 				}
 			}
-			if (axis < 0)
+			if (axis < 0 || a0.Overlap(b0, axis) > ContactOffset)
 			{
 				return false;
 			}

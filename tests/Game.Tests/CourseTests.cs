@@ -272,14 +272,19 @@ public class CourseTests : Harness
 		WaitUntil(() => !Game.IsGameActive, 5f);
 		Assert.True(Runner.Position.y < -3f);
 
-		StartBridges();
-		animation = Runner.GetComponent<Animation>();
-		WaitUntil(() => BridgeWithin(-3f), 20f);
-		WaitUntil(() => Runner.Position.y < -0.1f, 5f);
-		Assert.True(Playing(animation, Runner.animDeathBridgeForward));
-		WaitUntil(() => !Game.IsGameActive, 5f);
-		Assert.True(Runner.Position.y < -3f);
-		Assert.True(Runner.Position.z < -1f);
+		// Off a deck's end, at the first stage's speed and at about the last's (30 m/s).
+		foreach (float faster in new[] { 0f, 10f })
+		{
+			StartBridges();
+			Runner.additionalForwardSpeed = faster;
+			animation = Runner.GetComponent<Animation>();
+			WaitUntil(() => BridgeWithin(-3f), 20f);
+			WaitUntil(() => Runner.Position.y < -0.1f, 5f);
+			Assert.True(Playing(animation, Runner.animDeathBridgeForward));
+			WaitUntil(() => !Game.IsGameActive, 5f);
+			Assert.True(Runner.Position.y < -3f);
+			Assert.True(Runner.Position.z < -1f);
+		}
 	}
 
 	[Fact]
