@@ -548,6 +548,7 @@ namespace UnityEngine
 			}
 			if (axis < 0 || a0.Overlap(b0, axis) > ContactOffset)
 			{
+				axis = -1;
 				return false;
 			}
 			for (int i = 0; i < 3; i++)
