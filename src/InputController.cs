@@ -97,6 +97,7 @@ public class InputController : MonoBehaviour {
 		this.ignoreSwipe02			= false;
 		this.timerSwipe01			= 0;
 		this.timerSwipe02			= 0;
+		this.finger02.Id			= -1;
 		// Thresholds follow the current screen size, so they are recomputed on each start.
 		this.swipeDistance			= new Vector2(0.025f * Screen.width, 0.025f * Screen.height);
 		this.minDelta				= 0.08f * Screen.width;

@@ -50,6 +50,14 @@ public class RunTests : Harness
 	{
 		StartRun();
 
+		// The run's first move is a slide.
+		Run("swipe down");
+		Assert.True(Runner.IsSliding);
+		Assert.Equal(1f, Runner.GetComponent<CapsuleCollider>().height);
+		Run("wait 2");
+		Assert.False(Runner.IsSliding);
+		Assert.Equal(2f, Runner.GetComponent<CapsuleCollider>().height);
+
 		Run("hold left 1");
 		Assert.True(Runner.Position.x < -1f);
 		Run("wait 1");
@@ -64,13 +72,6 @@ public class RunTests : Harness
 		Run("wait 1.5");
 		Assert.False(Runner.IsJumping);
 		Assert.True(Runner.Position.y < 0.1f);
-
-		Run("swipe down");
-		Assert.True(Runner.IsSliding);
-		Assert.Equal(1f, Runner.GetComponent<CapsuleCollider>().height);
-		Run("wait 2");
-		Assert.False(Runner.IsSliding);
-		Assert.Equal(2f, Runner.GetComponent<CapsuleCollider>().height);
 	}
 
 	[Fact]
