@@ -481,9 +481,9 @@ public class InputController : MonoBehaviour {
 		if (this.isAccelerometerActive && !this.isMFIControllerActive && !this.isCheckingForSwipe01) {
 			// With accelSmooth 10 at 60 fps the reading moves about 16% toward the raw value each
 			// frame; a factor of 1 or more snaps to it.
-			this.accelCurrent = Vector3.Lerp(this.accelCurrent, Input.acceleration, Time.deltaTime * this.accelSmooth);
-			// With accelSensH 10, a tilt of x = 0.05 gives 0.5 and steers right; x = 0.02 gives
-			// 0.2 and stays inside the 0.25 dead zone.
+			this.accelCurrent = Vector3.Lerp(this.accelCurrent, Input.acceleration - this.accelZero, Time.deltaTime * this.accelSmooth);
+			// With accelSensH 10, a tilt of x = 0.05 past the start's angle gives 0.5 and steers
+			// right; x = 0.02 gives 0.2 and stays inside the 0.25 dead zone.
 			this.accelAxisH = Mathf.Clamp(this.accelCurrent.x * this.accelSensH, -1f, 1f);
 			// Deadzone
 			if (Mathf.Abs(this.accelAxisH) >= this.accelDeadZone) {

@@ -75,6 +75,21 @@ public class RunTests : Harness
 	}
 
 	[Fact]
+	public void TiltSteersFromTheAngleTheRunStartedAt()
+	{
+		PlayerManager.AccelerometerOn = true;
+		Input.acceleration = new Vector3(0.3f, 0f, -1f);
+		StartRun();
+
+		Run("wait 1");
+		Assert.InRange(Runner.Position.x, -0.5f, 0.5f);
+		Input.acceleration = new Vector3(0.5f, 0f, -1f);
+		Run("wait 1");
+		Assert.True(Runner.Position.x > 1f);
+		Input.acceleration = new Vector3(0f, 0f, -1f);
+	}
+
+	[Fact]
 	public void LeavesScoreWithMessagesBonusesAndANewBest()
 	{
 		StartRun();
