@@ -1539,8 +1539,8 @@ public class GameManager : MonoBehaviour
 
     private void OnApplicationPause(bool pause)
     {
-        // An existing in-game pause is left alone.
-        if (currentState == eState.PAUSED)
+        // Only going to the background pauses; an existing in-game pause is left alone.
+        if (!pause || currentState == eState.PAUSED)
             return;
 
         // Added Request Required - 20/05/2014

@@ -144,7 +144,11 @@ public class RunTests : Harness
 	[Fact]
 	public void TheAppSentToTheBackgroundMidRunComesBackPaused()
 	{
-		StartRun();
+		// Back before the run got under way, the run goes on unpaused.
+		shell.Start("CharacterSelection");
+		Run("tap btnPlay", "background 10");
+		Assert.True(GameManager.instance.IsGameActive);
+		Assert.Null(Shown("txtPaused"));
 
 		Run("background 1");
 
