@@ -92,6 +92,9 @@ public class CameraController : MonoBehaviour
 		isCountdownActive = false;
 		isOnBridge = false;
 		
+		// gameOver stopped the pause events; the new run takes them again.
+		GameManager.instance.onPauseGame += OnPauseGameEvent;
+
 		thisTransform.position = defaultTarget;
 		
 		initWithPlayer(true);
@@ -108,7 +111,7 @@ public class CameraController : MonoBehaviour
 	}
 	
 	
-	private void OnDisable()
+	private void OnDestroy()
 	{
 		GameManager.instance.onPauseGame -= OnPauseGameEvent;
 	}

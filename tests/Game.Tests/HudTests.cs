@@ -69,6 +69,11 @@ public class HudTests : Harness
 		WaitUntil(() => GameManager.instance.IsGameActive, 10f);
 		Assert.Equal(0, GameManager.instance.Score);
 		Assert.Null(Shown("txtScore"));
+		// The new run's pause holds the camera as the first run's does.
+		Run("hold left 1", "tap btnPause");
+		Quaternion view = CameraController.instance.transform.rotation;
+		Run("wait 1");
+		Assert.Equal(view, CameraController.instance.transform.rotation);
 	}
 
 	[Fact]

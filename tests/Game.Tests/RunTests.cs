@@ -127,11 +127,14 @@ public class RunTests : Harness
 	{
 		StartRun();
 
-		Run("tap btnPause");
+		// Paused just after a turn, the camera stops turning after the runner.
+		Run("hold left 1", "tap btnPause");
 		Assert.True(GameManager.instance.IsGamePaused);
 		int distance = GameManager.instance.Distance;
+		Quaternion view = CameraController.instance.transform.rotation;
 		Run("wait 2");
 		Assert.Equal(distance, GameManager.instance.Distance);
+		Assert.Equal(view, CameraController.instance.transform.rotation);
 
 		Run("tap btnResume", "wait 1");
 		Assert.True(GameManager.instance.IsGameActive);
