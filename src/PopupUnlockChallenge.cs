@@ -67,7 +67,7 @@ public class PopupUnlockChallenge : MonoBehaviour
 	
 	private void Update () 
 	{
-		if(Input.GetButtonUp("A"))
+		if(guiElements.activeSelf && Input.GetButtonUp("A"))
 		{
 			OnOKButtonPressed();
 		}

@@ -80,7 +80,7 @@ public class PopupUnlockSticker : MonoBehaviour {
 	
 	private void Update () 
 	{
-		if(Input.GetButtonUp("A"))
+		if(guiElements.activeSelf && Input.GetButtonUp("A"))
 		{
 			OnOKButtonPressed();
 		}

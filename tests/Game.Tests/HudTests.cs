@@ -109,6 +109,10 @@ public class HudTests : Harness
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("CHECKPOINT_CHALLENGE_UNLOCKED"));
 		Run("tap btnUnlockChallengeOK");
 		Assert.Null(Shown("txtUnlockChallengeHeader"));
+
+		// Button A with the pop-up gone plays no click.
+		Run("wait 1.5", "button A");
+		Assert.False(SoundFXManager.instance.GetComponent<AudioSource>().isPlaying);
 	}
 
 	[Theory]
