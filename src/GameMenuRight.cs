@@ -315,8 +315,8 @@ public class GameMenuRight : MonoBehaviour
 	}
 
 	/// <summary>
-	/// In time trial or free mode, this drops the last digit of the count and returns it to the
-	/// caller. For example, a count of 27 returns 7, and the count and target both become 20. In
+	/// In time trial or free mode, this drops the last digit of the target and returns it to the
+	/// caller. For example, a target of 27 returns 7, and the count and target both become 20. In
 	/// other modes it returns 0 and changes nothing.
 	/// </summary>
 	public int OnLeavesDroppedTT()
@@ -329,7 +329,7 @@ public class GameMenuRight : MonoBehaviour
 			{
 				sprLeafCounterTT.PlayAnim(0);
 
-				retVal = leafSnowflakeCount % 10;
+				retVal = leafSnowflakeTarget % 10;
 				leafSnowflakeTarget -= retVal;
 				leafSnowflakeCount = leafSnowflakeTarget;
 				timerLeaf = 0;

@@ -180,7 +180,14 @@ public class RunTests : Harness
 		WaitUntil(() => PlatformTransitionManager.instance.CurrentStageInGame == eGameStage.STAGE_02, 60f);
 		Assert.True(GameManager.instance.TimeRemainingTT > 25f);
 
-		WaitUntil(() => GameManager.instance.TimeRemainingTT == 0f, 300f);
+		// Each crash drops the leaves past the last full ten, whether or not the counter has caught up.
+		int offTen = 0;
+		WaitUntil(() =>
+		{
+			offTen += !GameManager.instance.IsGameActive && GameManager.instance.Score % 10 != 0 ? 1 : 0;
+			return GameManager.instance.TimeRemainingTT == 0f;
+		}, 300f);
+		Assert.Equal(0, offTen);
 		WaitUntil(() => PopupContinue.instance.IsPanelActive() || GameManager.instance.IsGameOver, 12f);
 		Assert.False(GameManager.instance.IsGameActive);
 	}
