@@ -526,6 +526,7 @@ public class PlayerController_EMSX : MonoBehaviour
             isStumbling = true;
             stumbleData.duration = stumbleDuration;
             // Started by name so GamePaused can stop it by name and restart it.
+            StopCoroutine("stumble");
             StartCoroutine("stumble");
         }
 
@@ -685,7 +686,7 @@ public class PlayerController_EMSX : MonoBehaviour
         ParticleSystem powerUpSystem = null;
         PowerUpTypes powerUpType = powerUpManager.getActivePowerUp();
 
-        if (powerUpType != PowerUpTypes.None)
+        if (powerUpType != PowerUpTypes.None && powerUpParticleSystem.Length > 0)
         {
             powerUpSystem = powerUpParticleSystem[(int)powerUpType];
         }
