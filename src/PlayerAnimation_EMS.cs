@@ -547,6 +547,14 @@ public class PlayerAnimation_EMS : MonoBehaviour
     public void reset()
     {
 		isDead = false;
+		isJumping = false;
+		isSliding = false;
+		isLanding = false;
+		isCentering = false;
+		isTurningLeft = false;
+		isTurningRight = false;
+		isIdleQueued = false;
+		currentPivotX = 0;
 		
         thisAnimation.Play(animStartIdle);
 		trailAnimation.Play(animStartIdle);
