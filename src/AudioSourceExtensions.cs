@@ -43,8 +43,8 @@ public static class AudioSourceExtensions
         }
 
         float startingVolume = audioSource.volume;
-        // This starts the given clip and then fades it out. Volume goes back to its start value
-        // afterwards.
+        // This starts the given clip and then fades it out. The clip stops and volume goes back
+        // to its start value afterwards.
         playClip(audioSource, audioclip);
 
         while (audioSource.volume > 0f)
@@ -54,6 +54,7 @@ public static class AudioSourceExtensions
             yield return null;
         }
 
+        audioSource.Stop();
         audioSource.volume = startingVolume;
         if (onComplete != null)
         {
