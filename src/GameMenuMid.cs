@@ -257,7 +257,10 @@ public class GameMenuMid : MonoBehaviour
         PlayerController_EMS.ReverseControlsOnEvent -= OnReverseControlsOnEvent;
         PlayerController_EMS.ReverseControlsOffEvent -= OnReverseControlsOffEvent;
 
-        GameManager.instance.onPauseGame -= OnPause;
+        if(GameManager.instance != null)
+        {
+            GameManager.instance.onPauseGame -= OnPause;
+        }
     }
 
     // Use this for initialization
