@@ -398,10 +398,10 @@ using UnityEngine;
 						particle.Stop();
 					}
 					
-					if (!trailRenderer.enabled)
+					if (trailRenderer.enabled)
 						trailRenderer.enabled = false;
 					
-					if (!trailShadeRenderer.enabled)
+					if (trailShadeRenderer.enabled)
 						trailShadeRenderer.enabled = false;
 				}
 			}
@@ -481,7 +481,7 @@ using UnityEngine;
 					}
 					else
 					{
-						thisAnimation.CrossFade(animBWBridgeDeathForward, 0.1f);	
+						thisAnimation.CrossFade(animBWBridgeDeathLeft, 0.1f);	
 					}
 					thisRigidbody.AddForce(this.forceToppleLeft.x, this.forceToppleLeft.y, this.forceToppleLeft.z, ForceMode.Impulse);
 				}
@@ -495,7 +495,7 @@ using UnityEngine;
 					}
 					else
 					{
-						thisAnimation.CrossFade(animBWBridgeDeathForward, 0.1f);		
+						thisAnimation.CrossFade(animBWBridgeDeathRight, 0.1f);		
 					}
 					thisRigidbody.AddForce(this.forceToppleRight.x, this.forceToppleRight.y, this.forceToppleRight.z, ForceMode.Impulse);
 				}
@@ -2642,6 +2642,7 @@ using UnityEngine;
 					
 					case eGameOverType.PIT:
 					{
+						lastGameOverAnim = string.Empty;
 						GoogleAnalytics.Client.SendEventHit("Death", "Falling", "Distance", gameManager.Distance);
 					}
 					break;
