@@ -249,9 +249,9 @@ public class PopupContinue : MonoBehaviour
 					currentStep ++;
 					timer = TIMER_DURATION / (float)TIMER_STEPS;
 
-					// Timer frames only advance in the OFF state. Other states never show the
-					// timer sprite changing.
-					if( tutorialState == eTutorialState.OFF )
+					// Timer frames advance wherever the normal container, which holds the timer,
+					// shows; the tutorial states show no timer.
+					if( guiContainerNormal.activeSelf )
 					{
 						sprTimer.PlayAnim(currentStep);
 					}
@@ -261,7 +261,7 @@ public class PopupContinue : MonoBehaviour
 				{
 					timer = 0;
 
-					if( tutorialState == eTutorialState.OFF )
+					if( guiContainerNormal.activeSelf )
 					{
 						sprTimer.gameObject.SetActive(false);
 					}
