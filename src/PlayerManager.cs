@@ -1578,10 +1578,19 @@ public class PlayerManager
 		{
 			isInitialised = true;
 			
-			// A missing file means a first run, so defaults are built and written. An existing
-			// file is merged with the current static data so that items added since it was saved
-			// appear.
-			if (!LoadPlayerData("playerManagerData"))
+			// A missing file means a first run, and a file that cannot be read or parsed is
+			// treated the same, so defaults are built and written. An existing file is merged with
+			// the current static data so that items added since it was saved appear.
+			bool loaded;
+			try
+			{
+				loaded = LoadPlayerData("playerManagerData");
+			}
+			catch
+			{
+				loaded = false;
+			}
+			if (!loaded)
 			{
 				Reset();
 				SavePlayerData();

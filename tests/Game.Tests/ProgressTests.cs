@@ -32,7 +32,7 @@ public class ProgressTests : Harness
 	}
 
 	[Fact]
-	public void FirstStartWritesTheDefaultsAndASecondStartReadsThemBack()
+	public void FirstStartOrACutSaveWritesTheDefaultsAndASecondStartReadsThemBack()
 	{
 		string save = Path.Combine(dataDir, "playerManagerData.txt");
 		File.Delete(save);
@@ -44,6 +44,11 @@ public class ProgressTests : Harness
 		File.WriteAllText(save, first.Replace("\"numPaperclips\":200", "\"numPaperclips\":345"));
 		StartHost();
 		Assert.Contains("\"numPaperclips\":345", File.ReadAllText(save));
+
+		// A save cut short, as by an interrupted write, is replaced by the defaults.
+		File.WriteAllText(save, first.Substring(0, first.Length / 2));
+		StartHost();
+		Assert.Equal(first, File.ReadAllText(save));
 	}
 
 	[Fact]
