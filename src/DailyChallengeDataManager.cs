@@ -143,10 +143,18 @@ public class DailyChallengeDataManager
 			catch
 			{
 				// On a read failure the version key is dropped so the next load falls back to
-				// resources. text stays null for this pass.
+				// resources.
 				PlayerPrefsWrapper.DeleteKey(Helpers.GetLiveDataVersionString());
 			}
 			
+			// A file that could not be read or is cut short before its closing table line is
+			// dropped; with the key deleted, the retry takes the resource branch.
+			if (text == null || text.IndexOf("</Table>") == -1)
+			{
+				PlayerPrefsWrapper.DeleteKey(Helpers.GetLiveDataVersionString());
+				isChallengesLoaded = false;
+				return LoadChallenges();
+			}
 			stringReader = new StringReader(text);
 		}
 		else

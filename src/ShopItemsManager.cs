@@ -205,10 +205,11 @@ public class ShopItemsManager
 				// OLD FILE NO LONGER AVAILABLE
 				PlayerPrefsWrapper.DeleteKey(Helpers.GetLiveDataVersionString());
 			}
-			if (data == null)
+			// A file cut short before its closing table line is dropped like an unreadable one.
+			if (data == null || data.IndexOf("</Table>") == -1)
 			{
-				// The key was deleted in the catch, so the retry takes the built-in branch and
-				// cannot repeat.
+				// With the key deleted, the retry takes the built-in branch and cannot repeat.
+				PlayerPrefsWrapper.DeleteKey(Helpers.GetLiveDataVersionString());
 				isItemListLoaded = false;
 				return LoadItemsList();
 			}

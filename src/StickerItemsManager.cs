@@ -291,7 +291,14 @@ public class StickerItemsManager
                 PlayerPrefsWrapper.DeleteKey(Helpers.GetLiveDataVersionString());
             }
 
-            // If the read failed, readtext is null here and the StringReader constructor throws.
+            // A file that could not be read or is cut short before its closing table line is
+            // dropped; with the key deleted, the retry takes the bundled resource branch.
+            if (readtext == null || readtext.IndexOf("</Table>") == -1)
+            {
+                PlayerPrefsWrapper.DeleteKey(Helpers.GetLiveDataVersionString());
+                isItemListLoaded = false;
+                return LoadItemsList();
+            }
             reader = new StringReader(readtext);
         }
         else

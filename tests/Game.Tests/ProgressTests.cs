@@ -66,6 +66,12 @@ public class ProgressTests : Harness
 	[Fact]
 	public void TheShopCatalogueAnswersPerRunnerAndCategory()
 	{
+		// A downloaded catalogue cut short before its end gives way to the built-in one.
+		string builtIn = ((UnityEngine.TextAsset)UnityEngine.Resources.Load("ShopItems/ShopItems", typeof(UnityEngine.TextAsset))).text;
+		File.WriteAllText(PreHelpers.GetFileFolderPath() + "ShopItems.txt", builtIn.Substring(0, builtIn.Length / 2));
+		UnityEngine.PlayerPrefs.SetInt(Helpers.GetLiveDataVersionString(), 2);
+		ShopItemsManager.Reload();
+
 		List<ShopItemData> outfits = ShopItemsManager.GetItemsByCharacter(eCharacter.GIRL, "Outfits");
 		Assert.NotEmpty(outfits);
 		Assert.All(outfits, i => Assert.Equal(eCharacter.GIRL, i.character));
@@ -79,6 +85,10 @@ public class ProgressTests : Harness
 	[Fact]
 	public void AStickerIsAwardedForAStageAndAFullRowPaysItsRewardSticker()
 	{
+		// A live data version whose sticker file is missing gives way to the built-in album.
+		UnityEngine.PlayerPrefs.SetInt(Helpers.GetLiveDataVersionString(), 2);
+		StickerItemsManager.Reload();
+
 		int quantity = 0;
 		bool isNew = false;
 		PlayerManager.AddSticker(eGameStage.STAGE_02);
@@ -103,6 +113,9 @@ public class ProgressTests : Harness
 	[Fact]
 	public void TodaysChallengesComeFromTheTableAndAreDoneWhenTheirTargetsAreReached()
 	{
+		// A live data version whose challenges file is missing gives way to the built-in table.
+		UnityEngine.PlayerPrefs.SetInt(Helpers.GetLiveDataVersionString(), 2);
+		DailyChallengeDataManager.Reload();
 		DailyChallengeManager.Init();
 		List<DailyChallengeData> today = DailyChallengeManager.ChallengeData;
 		Assert.Equal(4, today.Count);
