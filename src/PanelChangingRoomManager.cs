@@ -333,6 +333,8 @@ public class PanelChangingRoomManager : MonoBehaviour
 	void Start () 
 	{
 		m_bInitialised = true;
+		// The page is set first, since SetupCharacter picks the worn item from its list.
+		SetSelectedPage(ePage.Outfits);
 		// The saved index may be out of range or belong to a locked character. SetupCharacter
 		// clamps it.
 		SetupCharacter(PlayerPrefsWrapper.GetInt("MainMenu_SelectedCharacter"));
@@ -342,7 +344,6 @@ public class PanelChangingRoomManager : MonoBehaviour
 			m_CurtainObject = GameObject.Find("pfbCurtain");
 		}
 		
-		SetSelectedPage(ePage.Outfits);
 		SetupGUI(true, true);
 		// This must run after SetupCharacter, because it skins the newly created model object.
 		CharacterSkinner.UpdateSkin(m_SelectedCharacterObj, m_SelectedCharacterInfo.id);

@@ -155,6 +155,11 @@ public class ShopTests : Harness
 		Assert.Equal(eItemState.OWNED, PlayerManager.GetShopItemState("BOY_BOARD_02"));
 		Assert.Equal(150, PlayerManager.GetPaperclips());
 		Assert.Contains("BOY_BOARD_02", PlayerManager.GetWornItems(eCharacter.BOY));
+
+		// Opened again, the room shows the outfits with the worn, owned one picked.
+		Run("tap btnChangingRoom", "wait 2");
+		Assert.True(Shown("sprPurchased"));
+		Assert.False(Shown("btnChangingRoomBuy"));
 	}
 
 	[Fact]
