@@ -336,8 +336,9 @@ public class DailyChallengeManager
 		TimeSpan span = value.Subtract(baseTime);
 		int day = span.Days;
 		
-		// "dd/MM/yyyy" must match the keys used by the challenge data.
-		curDateString = value.Date.ToString( "dd/MM/yyyy" );
+		// "dd/MM/yyyy" must match the keys used by the challenge data, so the slash is kept
+		// whatever the device's date separator.
+		curDateString = value.Date.ToString( "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture );
 
 		if( PlayerPrefsWrapper.HasKey( "DailyChallengeDate" ) == false )
 		{

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -116,10 +118,28 @@ public class ProgressTests : Harness
 		// A live data version whose challenges file is missing gives way to the built-in table.
 		UnityEngine.PlayerPrefs.SetInt(Helpers.GetLiveDataVersionString(), 2);
 		DailyChallengeDataManager.Reload();
+
+		// A table with a row for today, found by its date on a device whose date separator is a dot.
+		string table = ((UnityEngine.TextAsset)UnityEngine.Resources.Load("Challenges/Challenges", typeof(UnityEngine.TextAsset))).text;
+		string date = DateTime.Now.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+		string row = "<Row>\n" + string.Concat(new object[] { date, 300, "LEAF_DAILY", 7, "OWL_DAILY", 2, "TRICK_JUMP_DAILY", 10, "STAGE_SINGLE", 2 }
+			.Select(cell => "<Cell><Data ss:Type=\"String\">" + cell + "</Data></Cell>\n")) + "</Row>\n";
+		File.WriteAllText(PreHelpers.GetFileFolderPath() + "Challenges.txt", table.Replace("</Table>", row + "</Table>"));
+		UnityEngine.PlayerPrefs.SetInt(Helpers.GetLiveDataVersionString(), 2);
+		DailyChallengeDataManager.Reload();
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo dotted = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		dotted.DateTimeFormat.DateSeparator = ".";
+		CultureInfo.CurrentCulture = dotted;
 		DailyChallengeManager.Init();
+		CultureInfo.CurrentCulture = culture;
+		UnityEngine.PlayerPrefs.DeleteKey(Helpers.GetLiveDataVersionString());
+		DailyChallengeDataManager.Reload();
+
 		List<DailyChallengeData> today = DailyChallengeManager.ChallengeData;
 		Assert.Equal(4, today.Count);
 		DailyChallengeData leaves = today.Single(c => c.Id == eDailyChallengeType.LEAF_DAILY);
+		Assert.Equal(7, leaves.Target);
 		PlayerManager.UpdateDailyChallengeData(leaves.Target - 1, 0, 0, 0, 0, 0, 0, false);
 		DailyChallengeManager.CheckDailyChallenge();
 		Assert.False(leaves.IsCompleted);
