@@ -14,6 +14,7 @@ public class PanelAdvertsManager : MonoBehaviour
 	public UIPanelManager m_PanelManager;
 	
 	private bool m_bButtonPressed;
+	private bool m_bPanelActive;
 	private eButton m_ButtonIndex;
 	
 	private bool m_bSoundFXStatus;
@@ -295,6 +296,7 @@ public class PanelAdvertsManager : MonoBehaviour
 		if(bActive == true)
 		{
 			m_bButtonPressed = false;
+			m_bPanelActive = true;
 			
 			m_MainPanelObject.SetActive(true);
 			m_PanelManager.BringIn("Adverts");
@@ -303,6 +305,7 @@ public class PanelAdvertsManager : MonoBehaviour
 		}
 		else
 		{			
+			m_bPanelActive = false;
 			m_PanelManager.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
 		}
 	}
@@ -480,7 +483,7 @@ public class PanelAdvertsManager : MonoBehaviour
 	void Update() 
 	{
 		//Escape KeyCode.Escape
-		if(Input.GetKeyDown(KeyCode.Escape) )
+		if(m_bPanelActive && Input.GetKeyDown(KeyCode.Escape) )
 		{
 			OnBackButtonPressed();
 		}

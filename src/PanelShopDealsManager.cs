@@ -22,6 +22,7 @@ public class PanelShopDealsManager : MonoBehaviour
 	public GameObject[]		m_IAPButtons;
 
 	private	bool			m_bButtonPressed;
+	private	bool			m_bPanelActive;
 	private	eButton			m_ButtonIndex;
 	
 	
@@ -166,6 +167,7 @@ public class PanelShopDealsManager : MonoBehaviour
 		if(bActive)
 		{
 			m_bButtonPressed = false;
+			m_bPanelActive = true;
 			m_MainPanelObject.SetActive(true);
 			m_PanelManager.BringIn("ShopDeals");
 			foreach(GameObject btn in m_IAPButtons)
@@ -175,6 +177,7 @@ public class PanelShopDealsManager : MonoBehaviour
 		}
 		else
 		{
+			m_bPanelActive = false;
 			m_PanelManager.Dismiss(UIPanelManager.MENU_DIRECTION.Forwards);
 			foreach(GameObject btn in m_IAPButtons)
 			{
@@ -189,7 +192,7 @@ public class PanelShopDealsManager : MonoBehaviour
 	
 	private void Update()
 	{
-		if(Input.GetKeyDown(KeyCode.Escape))
+		if(m_bPanelActive && Input.GetKeyDown(KeyCode.Escape))
 		{
 			OnBackButtonPressed();
 		}
