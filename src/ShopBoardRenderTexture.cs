@@ -80,10 +80,10 @@ public class ShopBoardRenderTexture : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The texture is released and destroyed on every disable, but it is created only in Awake, so
-	/// enabling the object again has no texture to draw into.
+	/// The texture is created only in Awake, so it is released and destroyed with the object, not
+	/// on a disable that an enable would follow.
 	/// </summary>
-	private void OnDisable()
+	private void OnDestroy()
 	{		
 		m_RenderTex.Release();
 		Destroy(m_RenderTex);
