@@ -102,7 +102,7 @@ public class PanelStatsManager : MonoBehaviour
 			
 			// Each item is made active while it is filled in, so its components can be set up,
 			// then put back to its previous active state.
-			bool bActive=stat.gameObject.activeInHierarchy;			
+			bool bActive=stat.gameObject.activeSelf;			
 			stat.gameObject.SetActive(true);
 		
             StatListItem statListItem = stat.GetComponent(typeof(StatListItem)) as StatListItem;
