@@ -136,9 +136,10 @@ public class DailyChallengeDataManager
 			string text = null;
 			try
 			{
-				StreamReader reader = new StreamReader(filePath);
-				text = reader.ReadToEnd();
-				reader.Close();
+				using (StreamReader reader = new StreamReader(filePath))
+				{
+					text = reader.ReadToEnd();
+				}
 			}
 			catch
 			{

@@ -1895,8 +1895,8 @@ public class PlayerManager
         // Read errors and parse errors propagate to the caller.
         StreamReader streamReader = new StreamReader(Filename);
 		string jsonText = streamReader.ReadToEnd();
-		ParseJSON(jsonText);
 		streamReader.Close();
+		ParseJSON(jsonText);
 	}
 	/// <summary>
 	/// Saves the JSON.

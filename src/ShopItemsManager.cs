@@ -196,9 +196,10 @@ public class ShopItemsManager
 			string data = null;
 			try
 			{
-				var sr = new StreamReader(filename);
-				data = sr.ReadToEnd();
-				sr.Close();
+				using (var sr = new StreamReader(filename))
+				{
+					data = sr.ReadToEnd();
+				}
 			}
 			catch
 			{

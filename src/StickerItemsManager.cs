@@ -282,9 +282,10 @@ public class StickerItemsManager
 
             try
             {
-                StreamReader strReader = new StreamReader(path);
-                readtext = strReader.ReadToEnd();
-                strReader.Close();
+                using (StreamReader strReader = new StreamReader(path))
+                {
+                    readtext = strReader.ReadToEnd();
+                }
             }
             catch
             {
