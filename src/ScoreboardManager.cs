@@ -275,7 +275,7 @@ public class ScoreboardManager : MonoBehaviour
 				
 			}
 		}
-		else
+		else if(registrationStage==eRegistrationStage.Idle)
 		{
 		    // An already registered player gets the success event at once, with no network call.
 		    registrationStage=eRegistrationStage.Idle;
