@@ -104,6 +104,7 @@ public class DailyChallengeItem : MonoBehaviour {
 			return 7;
 		}
 		case eDailyChallengeType.BONUS_LEAVES_SINGLE:
+		case eDailyChallengeType.BONUS_LEAVES_DAILY:
 		{
 			return 8;
 		}
