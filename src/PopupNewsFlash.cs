@@ -396,6 +396,7 @@ public class PopupNewsFlash : MonoBehaviour
 		{
 			Debug.Log("Game Data updated error: " + GameDataWWW.error);
 		}
+		GameDataWWW.Dispose();
 	}
    	#endregion
    	
@@ -412,17 +413,19 @@ public class PopupNewsFlash : MonoBehaviour
 				WWW imagewww = new WWW(URL1 + "?r=" + UnityEngine.Random.Range((int)1e3, (int)999999));	
 				yield return imagewww;
 						
-				if(string.IsNullOrEmpty(imagewww.error) && imagewww.texture != null)
+				Image1 = string.IsNullOrEmpty(imagewww.error) ? imagewww.texture : null;
+				if(Image1 != null)
 				{	
-					byte[] bytes = imagewww.texture.EncodeToPNG();
+					byte[] bytes = Image1.EncodeToPNG();
 					Helpers.WriteAllBytes(Helpers.GetFileFolderPath() + "gfx1.png", bytes);
 					
-	            	(Spr1.GetComponent(typeof(MeshRenderer)) as MeshRenderer).material.mainTexture = imagewww.texture;
+	            	(Spr1.GetComponent(typeof(MeshRenderer)) as MeshRenderer).material.mainTexture = Image1;
 				}
 				else
 				{
 					bErrors = true;
 				}
+				imagewww.Dispose();
 			}
 			
 			Texture2D Image2 = null;
@@ -431,17 +434,19 @@ public class PopupNewsFlash : MonoBehaviour
 				WWW imagewww = new WWW(URL2 + "?r=" + UnityEngine.Random.Range((int)1e3, (int)999999));	
 				yield return imagewww;
 		        
-				if(string.IsNullOrEmpty(imagewww.error) && imagewww.texture != null)
+				Image2 = string.IsNullOrEmpty(imagewww.error) ? imagewww.texture : null;
+				if(Image2 != null)
 				{	
-					byte[] bytes = imagewww.texture.EncodeToPNG();
+					byte[] bytes = Image2.EncodeToPNG();
 					Helpers.WriteAllBytes(Helpers.GetFileFolderPath() + "gfx2.png", bytes);
 					
-	           		(Spr2.GetComponent(typeof(MeshRenderer)) as MeshRenderer).material.mainTexture = imagewww.texture;
+	           		(Spr2.GetComponent(typeof(MeshRenderer)) as MeshRenderer).material.mainTexture = Image2;
 				}
 				else
 				{
 					bErrors = true;
 				}
+				imagewww.Dispose();
 			}	
         }
 		else
