@@ -92,6 +92,11 @@ public class AirBalloonManager : MonoBehaviour
 		this.thisTransform = base.transform;
 	}
 
+	private void OnEnable()
+	{
+		this.gameManager = GameManager.instance;
+	}
+
 	private void OnDisable()
 	{
 		this.gameManager = null;
