@@ -154,6 +154,9 @@ public class PaperPlaneManager : MonoBehaviour
 	{
 		isPaused = paused;
 
+		if (currentAnimation == null)
+			return;
+
 		if (isPaused)
 		{
 			// pause plane animation
