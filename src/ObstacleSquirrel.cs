@@ -32,13 +32,12 @@ public class ObstacleSquirrel : ObstacleObject
 
             switch (animStartLocation)
             {
-                // The impact side is the opposite of the start side, unlike the raccoon.
                 case eLeftMidRight.LEFT:
-                    animationSquirrel.CrossFade("AcornRightImpact", 0.1f);
+                    animationSquirrel.CrossFade("AcornLeftImpact", 0.1f);
                     break;
 
                 case eLeftMidRight.RIGHT:
-                    animationSquirrel.CrossFade("AcornLeftImpact", 0.1f);
+                    animationSquirrel.CrossFade("AcornRightImpact", 0.1f);
                     break;
             }
         }

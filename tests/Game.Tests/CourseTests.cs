@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -213,6 +214,37 @@ public class CourseTests : Harness
 		Assert.False(Game.IsGameActive);
 		Assert.Contains(UnityEngine.Object.FindObjectsOfType<TriggerAnimal>(), squirrel =>
 			new[] { "WalkLeftImpact", "WalkRightImpact", "AcornLeftImpact", "AcornRightImpact" }.Any(clip => Playing(squirrel.GetComponent<Animation>(), clip)));
+
+		// A critter squirrel at its acorn takes the impact on the side it came from.
+		StartRun(new[] { "pfbPlatformCritters" });
+		foreach (ObstacleManager critters in GameObject.Find("Course").GetComponentsInChildren<ObstacleManager>(true).Concat(InfiniteObjectGenerator.instance.platforms[0].GetComponentsInChildren<ObstacleManager>(true)))
+		{
+			critters.prefabs = critters.prefabs.Where(p => p.GetComponent<ObstacleSquirrel>() != null).ToArray();
+		}
+		WaitUntil(() => !UnityEngine.Object.FindObjectsOfType<ObstacleRaccoon>().Any(r => r.transform.position.z > -2f), 5f);
+		Dictionary<Animation, string> sides = new Dictionary<Animation, string>();
+		for (float t = 0f; t < 10f && Game.IsGameActive; t += 0.05f)
+		{
+			foreach (Animation squirrel in UnityEngine.Object.FindObjectsOfType<ObstacleSquirrel>().Select(s => s.GetComponentInChildren<Animation>()))
+			{
+				foreach (string side in new[] { "Left", "Right" }.Where(side => Playing(squirrel, side + "OffScreenIdle") || Playing(squirrel, "Acorn" + side + "Idle")))
+				{
+					sides[squirrel] = side;
+				}
+			}
+			if (Runner.Position.x < 2.2f)
+			{
+				shell.Hold("right", 0.05f);
+			}
+			else
+			{
+				shell.Wait(0.05f);
+			}
+		}
+
+		Assert.False(Game.IsGameActive);
+		Animation hit = sides.Keys.Single(a => a != null && (Playing(a, "AcornLeftImpact") || Playing(a, "AcornRightImpact")));
+		Assert.True(Playing(hit, "Acorn" + sides[hit] + "Impact"));
 	}
 
 	[Fact]
