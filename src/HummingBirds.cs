@@ -9,7 +9,7 @@ public class HummingBirds : MonoBehaviour
 {
 	private Animation thisAnimation;
 	private float timer = 0.0f;
-	private bool isHidden = true;
+	private bool isHidden = false;
 
 	public static HummingBirds instance = null;
 

@@ -382,6 +382,16 @@ public class CourseTests : Harness
 	}
 
 	[Fact]
+	public void TheHummingBirdsStartHiddenAndFlyAtTheCountdown()
+	{
+		EngineLoop.Load("LoadingScreen");
+		Animation birds = HummingBirds.instance.GetComponent<Animation>();
+		Run("wait 0.05");
+		Assert.True(Playing(birds, "Hidden"));
+		WaitUntil(() => Playing(birds, "FlyAnim"), 10f);
+	}
+
+	[Fact]
 	public void InATimeTrialTheEndTransitionCompletesTheTrial()
 	{
 		DailyChallengeManager.Init();
