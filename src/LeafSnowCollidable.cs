@@ -83,7 +83,7 @@ public class LeafSnowCollidable : MonoBehaviour
 		RaycastHit hitInfo;
 		// Only the platform layer is hit, so the pickup snaps to the track surface and tilts to
 		// its normal.
-		if( Physics.Raycast( thisTransform.localPosition, -thisTransform.up, out hitInfo, Mathf.Infinity, ( 1 << platformLayer ) ) == true )
+		if( Physics.Raycast( thisTransform.position, -thisTransform.up, out hitInfo, Mathf.Infinity, ( 1 << platformLayer ) ) == true )
 		{
 			// stick it to the top of the object we are colliding with and align the child to the surface normal
 			thisTransform.localPosition = new Vector3 ( 0, ( -hitInfo.distance ), 0 );
