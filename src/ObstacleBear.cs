@@ -46,9 +46,9 @@ public class ObstacleBear : ObstacleObject
     //--------------------------------------------------------------------------------------------
     public void OnSwipePlayerEvent()
     {
-        // The bear can swipe only when it is upright and not already watching or swiping. A
-        // sleeping bear only snores.
-        if (currentState != eState.ASLEEP_IDLE && currentState != eState.UPRIGHT_LOOK_AT_PLAYER && currentState != eState.UPRIGHT_SWIPE)
+        // The bear can swipe only when it is upright and not already swiping. A sleeping bear
+        // only snores.
+        if (currentState != eState.ASLEEP_IDLE && currentState != eState.UPRIGHT_SWIPE)
         {
             currentState = eState.UPRIGHT_SWIPE;
             particleAlert.Play();
@@ -66,7 +66,7 @@ public class ObstacleBear : ObstacleObject
     //--------------------------------------------------------------------------------------------
     public void OnWatchPlayerEvent()
     {
-        // Same gate as the swipe: a watching or swiping bear is not sent back to watching.
+        // A watching or swiping bear is not sent back to watching.
         if (currentState != eState.ASLEEP_IDLE && currentState != eState.UPRIGHT_LOOK_AT_PLAYER && currentState != eState.UPRIGHT_SWIPE)
         {
             currentState = eState.UPRIGHT_LOOK_AT_PLAYER;
@@ -97,6 +97,7 @@ public class ObstacleBear : ObstacleObject
         {
             doOnce = true;
             currentState = eState.UPRIGHT_IMPACT;
+            animAnimal.Play(animUprightImpact);
         }
         else if (currentState == eState.UPRIGHT_SWIPE && other.gameObject.layer == playerLayer && collideWithPlayer)
         {
