@@ -31,11 +31,12 @@ public class ObstacleAnimal : ObstacleObject
 
     public eAnimal animalType = eAnimal.NULL;
     /// <summary>
-    /// Replaced in PostEnable only when the player controller exists and its speed is above
-    /// MIN_SPEED. The random jitter is added every time that controller exists, so repeated enables
-    /// keep shifting it.
+    /// Back to its first value on each enable, then replaced in PostEnable only when the player
+    /// controller exists and its speed is above MIN_SPEED. The random jitter is added every time
+    /// that controller exists.
     /// </summary>
     private int viewDistance = 50;
+    private int defaultViewDistance;
     public float speedNormal = 3.5f;
     public float speedScared = 4.5f;
     /// <summary>
@@ -117,6 +118,9 @@ public class ObstacleAnimal : ObstacleObject
         if (SoundFXManager.instance != null)
             SoundFXManager.instance.PlaySound("AcornHit");
 
+        if (currentState == eState.DEAD)
+            return;
+
         ManagerSpecialAbility.BarkEvent -= OnScareEvent;
         currentState = eState.SCARED;
         animAnimal.CrossFade(animScaredTurn, 0.1f);
@@ -185,6 +189,7 @@ public class ObstacleAnimal : ObstacleObject
         // call.
         base.Awake();
         platformLayer = LayerMask.NameToLayer("Platform");
+        defaultViewDistance = viewDistance;
 
         // Get component references
         targetStartLeft = thisTransform.FindChild("StartLeft");
@@ -218,6 +223,7 @@ public class ObstacleAnimal : ObstacleObject
     {
         base.OnEnable();
         currentState = eState.OFF_SCREEN;
+        viewDistance = defaultViewDistance;
         // The delay lets spawners place and parent the object before PostEnable reads start
         // markers and subscribes to barks.
         Invoke("PostEnable", 0.1f);
@@ -226,6 +232,10 @@ public class ObstacleAnimal : ObstacleObject
     //--------------------------------------------------------------------------------------------
     private void PostEnable()
     {
+        // A call left from an enable that a disable has since ended does nothing.
+        if (!isActiveAndEnabled)
+            return;
+
         // Subscribed here instead of in OnEnable, so a bark in the first 0.1 s does not scare the
         // animal.
         ManagerSpecialAbility.BarkEvent += OnScareEvent;
