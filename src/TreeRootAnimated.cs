@@ -11,17 +11,19 @@ public class TreeRootAnimated : MonoBehaviour {
 	private bool isInitialised = false;
 	
 	public int viewDistance = 50;
+	private int defaultViewDistance;
 	
 	void Awake(){
 		thisTransform = transform;
 		thisAnimation = gameObject.GetComponent<Animation>();
+		defaultViewDistance = viewDistance;
 	}
 
 	void OnEnable(){
 		isInitialised = false;
 		thisAnimation.Play("Hidden");
-		// viewDistance is not reset on enable, so the last value stays until the speed check 0.1 s
-		// later changes it.
+		// viewDistance goes back to its first value, and the speed check 0.1 s later may raise it.
+		viewDistance = defaultViewDistance;
 		Invoke("PostEnable", 0.1f);
 	}
 	
@@ -30,7 +32,7 @@ public class TreeRootAnimated : MonoBehaviour {
 			int currSpeed = (int)PlayerController_EMS.instance.ForwardSpeedTableValue();
 			if(currSpeed > MIN_SPEED){
 				// Grows by 8 per whole speed unit above 15. Speed 20 gives 50 + 5 * 8 = 90. At 15
-				// or below, the value is left as it was.
+				// or below, the first value stays.
 				viewDistance = MIN_VIEW_DISTANCE + ((currSpeed - MIN_SPEED) * 8);
 			}
 		}	
