@@ -14,6 +14,7 @@ public class ScrollingTexture : MonoBehaviour
     private float offset2;
     private float startTime;
     private float pauseTime;
+    private bool isStarted;
 
     /// <summary>
     /// This is static, so one pause or Reset affects every instance.
@@ -35,12 +36,16 @@ public class ScrollingTexture : MonoBehaviour
 
         if (scrollSpeed2 == 0)
             offset2 = 0;
+
+        if (isStarted && GameManager.instance != null)
+            GameManager.instance.onPauseGame += new GameManager.PauseHandler(OnPauseGameEvent);
     }
 
     void Start()
     {
         if (GameManager.instance != null)
             GameManager.instance.onPauseGame += new GameManager.PauseHandler(OnPauseGameEvent);
+        isStarted = true;
     }
 
     void OnDisable()

@@ -18,6 +18,7 @@ public class TweakCurveShader : MonoBehaviour
     private float pauseTime;
 
     private bool isJustStarting = true;
+    private bool isStarted;
     #endregion
 
     #region Accessors
@@ -57,11 +58,14 @@ public class TweakCurveShader : MonoBehaviour
     private void OnEnable()
     {
         Reset();
+        if (isStarted)
+            GameManager.instance.onPauseGame += OnPauseGameEvent;
     }
 
     void Start()
     {
         GameManager.instance.onPauseGame += OnPauseGameEvent;
+        isStarted = true;
     }
 
     private void OnDisable()
