@@ -66,6 +66,13 @@ public class BridgeSpireManager : MonoBehaviour
 	private void Init()
 	{
 		this.probability = Mathf.Clamp(this.probability, 0, 100);
+		// A percent chance: 100 always places a prefab and 0 never does.
+		if (UnityEngine.Random.Range(0, 100) >= this.probability)
+		{
+			this.currentItem = null;
+			this.isInitialised = true;
+			return;
+		}
 		// The integer Range excludes its maximum, so any prefab index can be chosen. The prefabs
 		// array must not be empty.
 		this.currentItem = CFX_SpawnSystem.GetNextObject(this.prefabs[UnityEngine.Random.Range(0, this.prefabs.Length)], false);

@@ -93,8 +93,9 @@ public class LeafManager : MonoBehaviour
 
 		for( int i = 0; i < leafNodes.Length; i++ )
 		{
-			// Roll is 0 to 99. Probability 100 passes on 1 to 99, and 0 never passes.
-			if( Random.Range( 0, 100 ) > 100 - leafProbability )
+			// Roll is 0 to 99, so the probability is a percent chance: 100 always passes and 0
+			// never does.
+			if( Random.Range( 0, 100 ) < leafProbability )
 			{
 				LeafObject leaf = new LeafObject();
 				// The max is exclusive, so defaults give 3 to 14.

@@ -64,8 +64,9 @@ public class LeafSnowflakeManager : MonoBehaviour
 		
 		for( int i = 0; i < nodes.Length; i++ )
 		{
-			// Roll is 1 to 99. Probability 100 always spawns, and 0 never does.
-			if( Random.Range( 1, 100 ) > 100 - probability )
+			// Roll is 0 to 99, so the probability is a percent chance: 100 always spawns and 0
+			// never does.
+			if( Random.Range( 0, 100 ) < probability )
 			{
 				// The prefab is picked uniformly, so prefabs must not be empty.
 				GameObject go = Instantiate( prefabs[Random.Range( 0, prefabs.Length )] ) as GameObject;
