@@ -109,9 +109,9 @@ public class FeatherManager : MonoBehaviour
 
 			for( int i = 0; i < nodes.Length; i++ )
 			{
-				// The roll is 1 to 99 because the max is exclusive. Probability 100 always spawns,
-				// 0 never does, and 50 passes on 51 to 99.
-				if( Random.Range( 1, 100 ) > 100 - probability )
+				// The roll is 0 to 99 because the max is exclusive, so the probability is a percent
+				// chance: 100 always spawns, 0 never does, and 50 passes on 0 to 49.
+				if( Random.Range( 0, 100 ) < probability )
 				{
 					GameObject go = Instantiate( pfbFeather ) as GameObject;
 					go.transform.parent = nodes[i];
@@ -122,6 +122,8 @@ public class FeatherManager : MonoBehaviour
 					items.Add( go );
 
 					GameManager.instance.IncFeathersAvailable();
+					if( GameManager.instance.NumFeathersAvailable >= GameManager.instance.MaxFeathersPerStage )
+						break;
 				}
 			}
 		}
