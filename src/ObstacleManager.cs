@@ -73,8 +73,8 @@ public class ObstacleManager : MonoBehaviour
         // loop on instantiate
         for (int i = 0; i < nodes.Length; i++)
         {
-            // On random chance
-            if (Random.Range(1, 100) > (100 - probability))
+            // On random chance: a percent, so 100 always places one and 0 never does
+            if (Random.Range(0, 100) < probability)
             {
                 // create
                 GameObject newItem = Instantiate(prefabs[Random.Range(0, prefabs.Length)]) as GameObject;

@@ -180,11 +180,14 @@ public class RunTests : Harness
 		WaitUntil(() => PlatformTransitionManager.instance.CurrentStageInGame == eGameStage.STAGE_02, 60f);
 		Assert.True(GameManager.instance.TimeRemainingTT > 25f);
 
-		// Each crash drops the leaves past the last full ten, whether or not the counter has caught up.
+		// Each crash drops the leaves past the last full ten, whether or not the counter has caught up
+		// (leaves the falling runner still touches count again).
 		int offTen = 0;
+		bool wasActive = true;
 		WaitUntil(() =>
 		{
-			offTen += !GameManager.instance.IsGameActive && GameManager.instance.Score % 10 != 0 ? 1 : 0;
+			offTen += wasActive && !GameManager.instance.IsGameActive && GameManager.instance.Score % 10 != 0 ? 1 : 0;
+			wasActive = GameManager.instance.IsGameActive;
 			return GameManager.instance.TimeRemainingTT == 0f;
 		}, 300f);
 		Assert.Equal(0, offTen);
