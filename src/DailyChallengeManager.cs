@@ -309,7 +309,8 @@ public class DailyChallengeManager
 
 	/// <summary>
 	/// Writes DailyChallenge0 to DailyChallenge(n-1) in the format ConvertChallengeFromString
-	/// reads.
+	/// reads. SetNewDailyChallenge blanks all four entries first, so a shorter day leaves none
+	/// stale.
 	/// </summary>
 	private static void SaveDailyChallenge()
 	{

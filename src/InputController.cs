@@ -112,7 +112,8 @@ public class InputController : MonoBehaviour {
 			this.isMFIControllerActive = true;
 		}
 		
-		// Re-enables the component after gameOver disabled it.
+		// Re-enables the component after gameOver disabled it. OnEnable then sets the game inactive,
+		// so reset() leaves input off through the countdown until startGame is called again.
 		this.enabled				= true;
 	}
 

@@ -83,8 +83,8 @@ public class StickerManager : MonoBehaviour
 
 		for(int i = 0; i < nodes.Length; i++)
 		{
-			// When a free life is available the sticker prefab is used, otherwise the free-life
-			// prefab.
+			// While the player holds a free life (IsFreeLifeAvailable) the sticker prefab is used,
+			// otherwise the free-life prefab.
 			GameObject sticker = Instantiate(GameManager.instance.IsFreeLifeAvailable ? pfbSticker : pfbFreeLife) as GameObject;
 			sticker.transform.parent = nodes[i];
 			sticker.transform.localPosition = Vector3.zero;
