@@ -344,7 +344,7 @@ using UnityEngine;
 		
 		public void OnSpecialAbilityEvent()
 		{
-			if (CharacterManager.instance.GetCharacterSelectedIndex() == 2)
+			if (CharacterManager.instance.GetCharacterSelectedIndex() == (int)eCharacter.DOG)
 			{
 				animationSpecialAbility.gameObject.SetActive(true);
 				animationSpecialAbility.Play();
@@ -579,10 +579,10 @@ using UnityEngine;
 		
 			if (jumpForce > 0.0f)
 			{
-				// For character index 4, a second press while airborne gives one extra vertical
+				// For the rocket, a second press while airborne gives one extra vertical
 				// boost. It needs jumpCount == 1 and an expired timerSpecialAbility, and it
 				// restarts that timer.
-				if (CharacterManager.instance.GetCharacterSelectedIndex() == 4)
+				if (CharacterManager.instance.GetCharacterSelectedIndex() == (int)eCharacter.ROCKET)
 				{
 					// A normal jump is allowed for up to two physics ticks after leaving the
 					// ground, which gives a short grace window after running off an edge.
@@ -1244,7 +1244,7 @@ using UnityEngine;
 				cameraController = CameraController.instance;
 				infiniteObjectGenerator = InfiniteObjectGenerator.instance;
 				
-				if (CharacterManager.instance.GetCharacterSelectedIndex() == 2)
+				if (CharacterManager.instance.GetCharacterSelectedIndex() == (int)eCharacter.DOG)
 				{
 					animationSpecialAbility = thisTransform.FindChild("pfbWoofSign").GetComponent<Animation>();
 					animationSpecialAbility.gameObject.SetActive(false);
@@ -1894,9 +1894,9 @@ using UnityEngine;
 				// restart and the reversal timer is not reset.
 				if (previousState != statePaused)
 				{
-					// Character index 3 is not reversed by this trigger. It shows the
+					// The snowman is not reversed by this trigger. It shows the
 					// special-ability GUI and effect instead, but still plays the spin.
-					if (CharacterManager.instance.GetCharacterSelectedIndex() != 3)
+					if (CharacterManager.instance.GetCharacterSelectedIndex() != (int)eCharacter.SNOWMAN)
 					{
 						isInputReversed = true;
 						
@@ -2094,7 +2094,7 @@ using UnityEngine;
 			else if (!isExitingState)
 			{
 				// jumpCount rises each time a jump or falling clip ends in the air. The extra jump
-				// for character index 4 only fires when the count is exactly 1.
+				// for the rocket only fires when the count is exactly 1.
 				if (!thisAnimation.isPlaying)
 				{
 					jumpCount++;
@@ -2239,7 +2239,7 @@ using UnityEngine;
 					lastTargetDirection = 0;
 					isStandPending = false;
 					
-					if (CharacterManager.instance.GetCharacterSelectedIndex() != 5)
+					if (CharacterManager.instance.GetCharacterSelectedIndex() != (int)eCharacter.PENGZ)
 					{
 						// The duck height is always half of the height stored in Initialise, never
 						// half of the current height. For example, a default height of 2 gives 1,
@@ -2299,9 +2299,9 @@ using UnityEngine;
 				isExitingState = false;
 				
 				// The exit code restores the default height and puts the center at half of it,
-				// undoing the shrink. Character index 5 skips both the shrink and the restore, so
+				// undoing the shrink. PENGZ skips both the shrink and the restore, so
 				// the two checks must stay matched.
-				if (CharacterManager.instance.GetCharacterSelectedIndex() != 5)
+				if (CharacterManager.instance.GetCharacterSelectedIndex() != (int)eCharacter.PENGZ)
 				{
 					thisCapsuleCollider.height = defaultCapsuleHeight;
 					Vector3 center = thisCapsuleCollider.center;
