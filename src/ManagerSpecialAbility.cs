@@ -28,9 +28,9 @@ public class ManagerSpecialAbility : MonoBehaviour
 		instance = this;
 
 		guiContainer = gameObject;
-		btnDogBark = ( guiContainer.transform.FindChild("btnBark") as Transform ).gameObject;
-		sprRocketJump = ( guiContainer.transform.FindChild("sprDoubleJump") as Transform ).gameObject;
-		sprSnowmanReversed = ( guiContainer.transform.FindChild("sprReversed") as Transform ).gameObject;
+		btnDogBark = guiContainer.transform.FindChild("btnBark").gameObject;
+		sprRocketJump = guiContainer.transform.FindChild("sprDoubleJump").gameObject;
+		sprSnowmanReversed = guiContainer.transform.FindChild("sprReversed").gameObject;
 
 		posGuiOnScreen = guiContainer.transform.localPosition;
 		posGuiOffScreen = new Vector3(posGuiOnScreen.x + 250.0f, posGuiOnScreen.y, posGuiOnScreen.z);
