@@ -92,7 +92,7 @@ public class PlayerController_EMSX : MonoBehaviour
     private WheelCollider[] wheels;
     private int ticksOffGround;
 
-    private int lastTicksOfGround;
+    private int lastTicksOffGround;
 
     private eLeftMidRight lastTriggerEntered;
 
@@ -175,7 +175,7 @@ public class PlayerController_EMSX : MonoBehaviour
         isStumbling = false;
         ticksOffGround = 0;
 
-        lastTicksOfGround = 0;
+        lastTicksOffGround = 0;
 
         thisRigidbody.useGravity = true;
         pauseCollisionParticlePlaying = false;
@@ -268,7 +268,7 @@ public class PlayerController_EMSX : MonoBehaviour
             ticksOffGround++;
             // This keeps the airtime count after ticksOffGround is reset on landing, so
             // DelayedLandingNoJump can tell a real drop from a bump.
-            lastTicksOfGround = ticksOffGround;
+            lastTicksOffGround = ticksOffGround;
         }
         else
         {
@@ -603,13 +603,13 @@ public class PlayerController_EMSX : MonoBehaviour
     void DelayedLandingNoJump()
     {
         // Plays the landing sound only after more than two physics ticks in the air.
-        if (gameManager.IsGameOver == false && lastTicksOfGround > 2)
+        if (gameManager.IsGameOver == false && lastTicksOffGround > 2)
         {
             if (SoundFXManager.instance != null)
             {
                 SoundFXManager.instance.PlaySound("LandAfterJump");
             }
-            lastTicksOfGround = 0;
+            lastTicksOffGround = 0;
         }
 
     }
