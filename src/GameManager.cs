@@ -110,7 +110,7 @@ public class GameManager : MonoBehaviour
 
     private List<int> stageDistances = new List<int>();
     private int[] stickersDropped = new int[5];
-    private int[] stickersCollectected = new int[5];
+    private int[] stickersCollected = new int[5];
 
     // TIME TRIAL VARIABLES
     private float timerTT;
@@ -324,7 +324,7 @@ public class GameManager : MonoBehaviour
             // Three ticks of 1.5 seconds each come before startGame.
             countdownCounter = 3;
             countdownTimer = 1.5f;
-            GameObject countdown = Instantiate(pfbCountdown) as GameObject;
+            GameObject countdown = Instantiate(pfbCountdown);
 
             CloudManager.instance.Show();
             HummingBirds.instance.Show();
@@ -452,7 +452,7 @@ public class GameManager : MonoBehaviour
             Destroy(character);
 
         // Initialise player
-        character = Instantiate(pfbCharacter) as GameObject;
+        character = Instantiate(pfbCharacter);
         CharacterSkinner.UpdateSkin(character, CharacterManager.instance.GetCharacterSelectedID());
 
         // The controller singleton is read after the new character is created, so it points at the
@@ -673,7 +673,7 @@ public class GameManager : MonoBehaviour
 		public bool IsStickerCollected()
 		{
 			for (int i = 0; i < stickersDropped.Length; i++)
-				if (stickersCollectected[i] != 0)
+				if (stickersCollected[i] != 0)
 					return true;
 
 			return false;
@@ -854,7 +854,7 @@ public class GameManager : MonoBehaviour
             // drop used.
             stage = Mathf.Clamp(stage, 1, maxStage);
 
-            stickersCollectected[stage - 1] = 1;
+            stickersCollected[stage - 1] = 1;
             GameMenuRight.instance.OnStickerCollected();
         }
 
@@ -1185,7 +1185,7 @@ public class GameManager : MonoBehaviour
             for (int i = 0; i < stickersDropped.Length; i++)
             {
                 stickersDropped[i] = 0;
-                stickersCollectected[i] = 0;
+                stickersCollected[i] = 0;
             }
         }
     }
@@ -1228,7 +1228,7 @@ public class GameManager : MonoBehaviour
             for (int i = 0; i < stickersDropped.Length; i++)
             {
                 stickersDropped[i] = 0;
-                stickersCollectected[i] = 0;
+                stickersCollected[i] = 0;
             }
         }
 
@@ -1417,8 +1417,8 @@ public class GameManager : MonoBehaviour
         GameMenuRight.instance.OnGameOver();
 
 		// Collected Stickers
-		for (int i = 0; i < stickersCollectected.Length; i++)
-			if (stickersCollectected[i] != 0)
+		for (int i = 0; i < stickersCollected.Length; i++)
+			if (stickersCollected[i] != 0)
 				PlayerManager.AddSticker((eGameStage)(i + 1));
 
         if (forceReturnToMainMenu)
