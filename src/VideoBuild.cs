@@ -10,8 +10,8 @@ public class VideoBuild : MonoBehaviour {
 	int oldLayer;
 
 	GameObject objCharacter;
-	GameObject objCamera1;
-	GameObject objCamera2;
+	GameObject objContainerLeft;
+	GameObject objContainerRight;
 
 	void Start () {
 		bActive = false;
@@ -20,14 +20,14 @@ public class VideoBuild : MonoBehaviour {
 	void Update () {
 		// Lookup is retried every frame until both references are found, so C has no effect before
 		// then. With several players, the last one found is used.
-		if(objCharacter == null || objCamera1 == null){
-			PlayerController_EMS [] _objs = Object.FindObjectsOfType(typeof(PlayerController_EMS)) as PlayerController_EMS [];
-			foreach(PlayerController_EMS _obj in _objs){
-				objCharacter = (_obj as PlayerController_EMS).gameObject;
+		if(objCharacter == null || objContainerLeft == null){
+			PlayerController_EMS [] players = Object.FindObjectsOfType(typeof(PlayerController_EMS)) as PlayerController_EMS [];
+			foreach(PlayerController_EMS player in players){
+				objCharacter = player.gameObject;
 				oldLayer = objCharacter.layer;
 			}
-			objCamera1 = GameObject.Find("UIContainerLeft") as GameObject;
-			objCamera2 = GameObject.Find("UiContainerRight") as GameObject;
+			objContainerLeft = GameObject.Find("UIContainerLeft");
+			objContainerRight = GameObject.Find("UiContainerRight");
 
 		}else{
 			if(Input.GetKeyDown(KeyCode.C)){
@@ -46,13 +46,13 @@ public class VideoBuild : MonoBehaviour {
 				SetLayerRecursively(objCharacter, 1);
 
 				// Only direct children named exactly "Container" are toggled.
-				foreach(Transform child in objCamera1.transform){
+				foreach(Transform child in objContainerLeft.transform){
 					if(child.gameObject.name == "Container"){
 						child.gameObject.SetActive(false);
 					}
 				}
 
-				foreach(Transform child in objCamera2.transform){
+				foreach(Transform child in objContainerRight.transform){
 					if(child.gameObject.name == "Container"){
 						child.gameObject.SetActive(false);
 					}
@@ -63,12 +63,12 @@ public class VideoBuild : MonoBehaviour {
 				GameManager.instance.GodMode = false;
 
 				SetLayerRecursively(objCharacter, oldLayer);
-				foreach(Transform child in objCamera1.transform){
+				foreach(Transform child in objContainerLeft.transform){
 					if(child.gameObject.name == "Container"){
 						child.gameObject.SetActive(true);
 					}
 				}
-				foreach(Transform child in objCamera2.transform){
+				foreach(Transform child in objContainerRight.transform){
 					if(child.gameObject.name == "Container"){
 						child.gameObject.SetActive(true);
 					}
