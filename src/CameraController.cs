@@ -329,9 +329,9 @@ public class CameraController : MonoBehaviour
 	public void transitionHeight( float amount )
 	{
 		// Position and target move together, so the gap stays the same and nothing smooths back.
-		Vector3 temp = thisTransform.position;
-		temp.y -= amount;
-		thisTransform.position = temp;
+		Vector3 position = thisTransform.position;
+		position.y -= amount;
+		thisTransform.position = position;
 		currentTarget.y -= amount;
 	}
 

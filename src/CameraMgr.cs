@@ -185,13 +185,13 @@ public class CameraMgr : MonoBehaviour
 		m_BackButtonCurPos = Mathf.Lerp(m_BackButtonCurPos, m_BackButtonDestPos, BACK_BUTTON_POS_SPEED);
 		if (m_GenericBackButtonCmp != null)
 		{
-			foreach (UIButton i in m_GenericBackButtonsCmp)
+			foreach (UIButton backButton in m_GenericBackButtonsCmp)
 			{
 				// Only the current back button is shown. The others are parked at x = 100, the
 				// position the current one has when fully hidden.
-				if (i != m_GenericBackButtonCmp)
+				if (backButton != m_GenericBackButtonCmp)
 				{
-					i.gameObject.transform.localPosition = new Vector3(100, 100, 0);
+					backButton.gameObject.transform.localPosition = new Vector3(100, 100, 0);
 				}
 			}
 			// 0 gives x = 100 (hidden) and 1 gives x = -100 (shown).
