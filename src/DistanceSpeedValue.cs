@@ -48,8 +48,7 @@ public class DistanceSpeedValue {
 	/// True for the same distances where getSpeed does not return 0 for being out of range.
 	/// </summary>
 	public bool withinDistance(float distance){
-		bool withinDistance = (distance >= startDistance && (!this.useEndDistance || (this.useEndDistance && distance <= endDistance)));
-		return withinDistance;
+		return (distance >= startDistance && (!this.useEndDistance || (this.useEndDistance && distance <= endDistance)));
 	}
 
 	public void WriteToConsole(){

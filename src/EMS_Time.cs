@@ -47,9 +47,9 @@ public class EMS_Time : MonoBehaviour
             index = 0;
         }
         averageDelta = 0f;
-        foreach (float num in deltaTimes)
+        foreach (float sample in deltaTimes)
         {
-            averageDelta += num;
+            averageDelta += sample;
         }
         averageDelta *= multiplier;
     }

@@ -5,14 +5,14 @@ public class InfiniteRunnerStarterPackUtility : MonoBehaviour
     // General Utilities
 
 
-    public static void ActiveRecursively(Transform obj, bool active)
+    public static void ActiveRecursively(Transform root, bool active)
     {
         // Children are handled depth first, before the object itself.
-        foreach (Transform child in obj)
+        foreach (Transform child in root)
         {
             ActiveRecursively(child, active);
         }
-        obj.gameObject.SetActive(active);
+        root.gameObject.SetActive(active);
     }
 
 
