@@ -29,17 +29,13 @@ public class AnimatedTextureExtendedUV : MonoBehaviour
 		// With fps 10, totalCells 4 and colCount 4 at time 2.35: 23 % 4 = 3, which is column 3 of
 		// row 0, offset (0.75, 0.75). Rows count down from the top. rowNumber and colNumber shift
 		// the starting cell.
-		int num = (int)(Time.time * (float)fps);
-		num %= totalCells;
-		float x = 1f / (float)colCount;
-		float y = 1f / (float)rowCount;
-		Vector2 vector = new Vector2(x, y);
-		int num2 = num % colCount;
-		int num3 = num / colCount;
-		float x2 = ((float)num2 + colNumber) * vector.x;
-		float y2 = 1f - vector.y - ((float)num3 + rowNumber) * vector.y;
-		Vector2 value = new Vector2(x2, y2);
-		base.GetComponent<Renderer>().material.SetTextureOffset("_MainTex", value);
-		base.GetComponent<Renderer>().material.SetTextureScale("_MainTex", vector);
+		int cell = (int)(Time.time * fps);
+		cell %= totalCells;
+		Vector2 cellSize = new Vector2(1f / colCount, 1f / rowCount);
+		int column = cell % colCount;
+		int row = cell / colCount;
+		Vector2 cellOffset = new Vector2(((float)column + colNumber) * cellSize.x, 1f - cellSize.y - ((float)row + rowNumber) * cellSize.y);
+		base.GetComponent<Renderer>().material.SetTextureOffset("_MainTex", cellOffset);
+		base.GetComponent<Renderer>().material.SetTextureScale("_MainTex", cellSize);
 	}
 }

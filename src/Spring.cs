@@ -52,33 +52,32 @@ public class Spring
 
 	public void Update()
 	{
-		float num = 0f;
-		float num2;
-		float num3 = Time.deltaTime;
+		float elapsed = 0f;
+		float remaining;
+		float deltaTime = Time.deltaTime;
 		// Fixed 1/60 s substeps, with the last one taking the remainder. For deltaTime 0.04 this
 		// gives 0.0167, 0.0167 and 0.0067.
-		float num4 = 0.016666668f;
+		float maxStep = 0.016666668f;
 		do
 		{
-			num += num4;
-			float num5 = (num <= num3) ? num4 : (num3 - (num - num4));
-			float num6 = this.m_Current - this.m_Target;
+			elapsed += maxStep;
+			float step = (elapsed <= deltaTime) ? maxStep : (deltaTime - (elapsed - maxStep));
+			float offset = this.m_Current - this.m_Target;
 			// Damping is driven by how far the target moved at the last SetTarget, scaled by the
 			// substep.
-			float num7 = (this.m_OldTarget - this.m_Target) * num5;
-			float num8 = Mathf.Abs(num6);
+			float targetMove = (this.m_OldTarget - this.m_Target) * step;
+			float distance = Mathf.Abs(offset);
 			// Within 0.0001 of the target nothing moves.
-			if (num8 > 0.0001f)
+			if (distance > 0.0001f)
 			{
-				float num9 = this.m_SpringKs * (this.m_SpringL - num8);
-				float num10 = this.m_SpringKd * num7;
-				float num11 = num9 + num10;
-				float num12 = num6 * (num11 * num5);
-				this.m_Current += num12;
+				float springForce = this.m_SpringKs * (this.m_SpringL - distance);
+				float dampingForce = this.m_SpringKd * targetMove;
+				float force = springForce + dampingForce;
+				this.m_Current += offset * (force * step);
 			}
-			num2 = ((num5 < num4) ? 0f : Mathf.Abs(num - num3));
+			remaining = ((step < maxStep) ? 0f : Mathf.Abs(elapsed - deltaTime));
 		}
-		while (num2 > 0.0001f);
+		while (remaining > 0.0001f);
 	}
 
 	public void Clear()
