@@ -65,11 +65,10 @@ public class AirBalloonManager : MonoBehaviour
 			this.balloon.localPosition = this.currentTargets.start.position;
 			this.moveStartedAt = Time.time;
 			this.moveBy = this.currentTargets.end.position - this.currentTargets.start.position;
-			float magnitude = this.moveBy.magnitude;
 			// Speed is path length over animDuration. For example, 60 units over 30 s gives moveBy
 			// of 2 units per second, applied each frame with deltaTime.
-			float num = magnitude / this.animDuration;
-			this.moveBy = this.moveBy.normalized * num;
+			float speed = this.moveBy.magnitude / this.animDuration;
+			this.moveBy = this.moveBy.normalized * speed;
 			this.balloon.gameObject.SetActive(true);
 			this.isBalloonActive = true;
 		}
@@ -134,22 +133,22 @@ public class AirBalloonManager : MonoBehaviour
 					this.isBalloonActive = false;
 				}
 			}
-			bool flag = false;
-			float b = 0f;
+			bool validHeight = false;
+			float newHeight = 0f;
 			RaycastHit raycastHit = default(RaycastHit);
 			// Casts straight down from this object. With no hit, the height stays where it is.
 			if (Physics.Raycast(this.thisTransform.position, -Vector3.up, out raycastHit, float.PositiveInfinity, this.platformLayer) && raycastHit.distance != this.defaultBalloonHeight)
 			{
-				flag = true;
+				validHeight = true;
 				this.currentTargetY = raycastHit.point.y + this.defaultBalloonHeight;
 				// With t = 0.1, SmoothStep closes 2.8% of the gap each frame (3·0.01 − 2·0.001 =
 				// 0.028), so the easing speed depends on frame rate.
-				b = Mathf.SmoothStep(this.thisTransform.position.y, this.currentTargetY, this.ySmoothStep);
+				newHeight = Mathf.SmoothStep(this.thisTransform.position.y, this.currentTargetY, this.ySmoothStep);
 			}
-			if (flag)
+			if (validHeight)
 			{
 				// X and Z are always forced to 0, and only the height varies.
-				this.thisTransform.position = new Vector3(0f, b, 0f);
+				this.thisTransform.position = new Vector3(0f, newHeight, 0f);
 			}
 		}
 	}
