@@ -74,8 +74,8 @@ public class BackgroundManager : MonoBehaviour
 		this.currentStep = this.numSteps;
 		// Reset passes 0 steps, which makes these infinite. START never enters the fade branch
 		// that reads them.
-		this.stepDuration = this.duration / (float)this.numSteps;
-		this.stepAlpha = 1f / (float)this.numSteps;
+		this.stepDuration = this.duration / this.numSteps;
+		this.stepAlpha = 1f / this.numSteps;
 		this.sky01.localPosition = new Vector3(this.curveShader.TargetCurveX * -this.offsetSky, this.sky01.localPosition.y, this.sky01.localPosition.z);
 		this.sky02.localPosition = new Vector3(this.curveShader.TargetCurveX * -this.offsetSky, this.sky02.localPosition.y, this.sky02.localPosition.z);
 		// Each stage writes its texture to the sky that is not in front. This holds only while
@@ -204,9 +204,9 @@ public class BackgroundManager : MonoBehaviour
 					this.currentStep = 0;
 					this.currentAlpha = 0f;
 					this.timer = 0f;
-					Color color2 = this.currentMaterial.GetColor("_Color");
-					color2 = new Color(color2.r, color2.g, color2.b, this.currentAlpha);
-					this.currentMaterial.SetColor("_Color", color2);
+					Color color = this.currentMaterial.GetColor("_Color");
+					color = new Color(color.r, color.g, color.b, this.currentAlpha);
+					this.currentMaterial.SetColor("_Color", color);
 					// The two skies trade start positions, so the one now visible takes the faded
 					// sky's slot before the faded one is hidden.
 					if (this.currentSky == this.sky01)

@@ -64,7 +64,7 @@ public class LightManager : MonoBehaviour {
 		numSteps = transSteps;
 		currentStep = numSteps;
 		// Seconds per step; with a duration of 2 and 4 steps each step lasts 0.5 seconds.
-		timer = duration / (float)numSteps;
+		timer = duration / numSteps;
 		
 		// find next stage data
 		for(int i = 0; i < stageData.Length; i++) {
@@ -215,7 +215,7 @@ public class LightManager : MonoBehaviour {
 					// flare jump to the next blend point.
 					currentStep--;
 					if(currentStep >= 0) {
-						timer = duration / (float)numSteps;
+						timer = duration / numSteps;
 						
 						// Blend fraction grows per step; with 4 steps, currentStep 3,2,1,0 gives t
 						// of 0.25, 0.5, 0.75 and 1.
