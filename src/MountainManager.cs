@@ -30,7 +30,7 @@ public class MountainManager : MonoBehaviour {
 	/// <summary>
 	/// Set while a delayed spawn is pending, so midpoint calls do not spawn on top of it.
 	/// </summary>
-	private bool queCreateMountains = false;			// when the level is trying to change phases, let's wait for the mountains we have to finish first
+	private bool queueCreateMountains = false;			// when the level is trying to change phases, let's wait for the mountains we have to finish first
 	private bool isPaused = false;
 	
 	// handling mountains
@@ -63,7 +63,7 @@ public class MountainManager : MonoBehaviour {
 		currentStage = eGameStage.NULL;
 		isPaused = false;
 		ignoreCreateMountains = false;
-		queCreateMountains = false;
+		queueCreateMountains = false;
 		
 		// destroy any mountains and reset
 		if(listMountains != null && listMountains.Count > 0) {
@@ -154,7 +154,7 @@ public class MountainManager : MonoBehaviour {
 		objectPool = CFX_SpawnSystem.instance;
 		playerController = PlayerController_EMS.instance;
 		ignoreCreateMountains = false;
-		queCreateMountains = false;
+		queueCreateMountains = false;
 		isPaused = false;
 	}
 	
@@ -215,7 +215,7 @@ public class MountainManager : MonoBehaviour {
 	private void CreateMountains() {
 		if(ignoreCreateMountains)
 			return;
-		if(queCreateMountains)
+		if(queueCreateMountains)
 			return;
 		
 		if(!GameManager.instance.IsGameActive)
@@ -235,31 +235,31 @@ public class MountainManager : MonoBehaviour {
 		int randomMountains = Random.Range(0, 3);
 		// Chooses which of the first two paths to start with, so paths must hold at least two
 		// entries; with two mountains they take different paths.
-		int rand = Random.Range(0, 100) < 50 ? 0 : 1;
-		int randBin = -1;
+		int pathIndex = Random.Range(0, 100) < 50 ? 0 : 1;
+		int prefabIndex = -1;
 		
 		if(randomMountains == 0) {
-			queCreateMountains = true;
-			StartCoroutine(QueCreateMountains(10.0f));
+			queueCreateMountains = true;
+			StartCoroutine(QueueCreateMountains(10.0f));
 		}
 		else if(numPrefabsAvailable > 0) {
 			for(int i = 0; i < randomMountains; i++) {		
 				// Rerolls to avoid the same prefab twice in a row, unless only one prefab is
 				// available.
 				do {
-					randBin = Random.Range(0, numPrefabsAvailable);
-				}while(randBin == lastMountainType && numPrefabsAvailable > 1);
+					prefabIndex = Random.Range(0, numPrefabsAvailable);
+				}while(prefabIndex == lastMountainType && numPrefabsAvailable > 1);
 
-				GameObject m = CFX_SpawnSystem.GetNextObject(mountainPrefabs[randBin], false);
+				GameObject m = CFX_SpawnSystem.GetNextObject(mountainPrefabs[prefabIndex], false);
 				m.transform.parent = thisTransform;
 				m.SetActive(true);
 				
-				Mountain path = m.GetComponent<Mountain>();
-				path.Init(paths[rand]);
+				Mountain mountain = m.GetComponent<Mountain>();
+				mountain.Init(paths[pathIndex]);
 				listMountains.Add(m);
 				
-				lastMountainType = randBin;
-				rand = rand == 0 ? 1 : 0;
+				lastMountainType = prefabIndex;
+				pathIndex = pathIndex == 0 ? 1 : 0;
 			}
 		}
 		
@@ -274,11 +274,11 @@ public class MountainManager : MonoBehaviour {
 		ignoreCreateMountains = false;
 	}
 	
-	private IEnumerator QueCreateMountains(float waitTime) {
+	private IEnumerator QueueCreateMountains(float waitTime) {
 		yield return new WaitForSeconds(waitTime);
 		
 		ignoreCreateMountains = false;
-		queCreateMountains = false;
+		queueCreateMountains = false;
 		CreateMountains();
 	}
 	#endregion
