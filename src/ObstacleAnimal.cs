@@ -304,7 +304,7 @@ public class ObstacleAnimal : ObstacleObject
                 {
                     // For the dog character, the special ability prompt shows when the animal is
                     // 2.5 times farther away than its view distance. Example: 80 gives 200.
-                    specialAbilityDistance = (float)viewDistance * 2.5f;
+                    specialAbilityDistance = viewDistance * 2.5f;
                 }
                 else
                 {

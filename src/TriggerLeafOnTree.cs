@@ -32,8 +32,8 @@ public class TriggerLeafOnTree : MonoBehaviour
             {
                 // Picks one of ten variants, formatted "01" to "10", since the upper bound of the
                 // int Range is exclusive.
-                string value = Random.Range(1, 11).ToString("00");
-                SoundFXManager.instance.PlaySound("LeafHit" + value);
+                string index = Random.Range(1, 11).ToString("00");
+                SoundFXManager.instance.PlaySound("LeafHit" + index);
             }
         }
     }

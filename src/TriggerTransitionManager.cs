@@ -21,7 +21,7 @@ public class TriggerTransitionManager : MonoBehaviour
         isBonusActive = false;
         // If the feather target is already met on enable, the bonus shows at once. Otherwise this
         // waits for the manager's event.
-        if ((int)GameManager.instance.GameMode == (int)eGameMode.KID)
+        if (GameManager.instance.GameMode == eGameMode.KID)
         {
             if (GameManager.instance.NumFeathersCollected >= GameManager.instance.MaxFeathersPerStage)
             {
@@ -37,7 +37,7 @@ public class TriggerTransitionManager : MonoBehaviour
     private void OnDisable()
     {
         // Unsubscribing is harmless even when the handler already removed itself.
-        if ((int)GameManager.instance.GameMode == (int)eGameMode.KID)
+        if (GameManager.instance.GameMode == eGameMode.KID)
         {
             GameManager.ActivateBonusLeavesEvent -= OnActivateBonusLeavesEvent;
         }
@@ -52,7 +52,7 @@ public class TriggerTransitionManager : MonoBehaviour
                 PlatformTransitionManager.instance.OnTriggerHit(stage);
                 PlayerController_EMS.instance.OnStageTransitionEvent();
 
-                if ((int)GameManager.instance.GameMode == (int)eGameMode.KID)
+                if (GameManager.instance.GameMode == eGameMode.KID)
                 {
                     if (bonusLeaves != null)
                     {
