@@ -1966,34 +1966,30 @@ public class PlayerManager
 		List<JSON> tempAchievementItemList = new List<JSON>();
 		foreach (PlayerAchievementItemData item in achievementItemList)
 		{
-			JSON tItem = item;
-			tempAchievementItemList.Add (tItem);
+			tempAchievementItemList.Add (item);
 		}
 		json["playerachievementItemList"] = tempAchievementItemList;
 
 		List<JSON> tempStickerItemList = new List<JSON>();
 		foreach (PlayerStickerItemData item in stickerItemList)
 		{
-			JSON tItem = item;
-			tempStickerItemList.Add (tItem);
+			tempStickerItemList.Add (item);
 		}
 		json["playerstickerItemList"] = tempStickerItemList;
 
 		List<JSON> tempShopItemList = new List<JSON>();
 		foreach (PlayerShopItemData item in shopItemList)
 		{
-			JSON tItem = item;
-			tempShopItemList.Add (tItem);
+			tempShopItemList.Add (item);
 		}
 		json["playershopItemList"] = tempShopItemList;
 
-		List<JSON> tempCostumeList = new List<JSON>();
+		List<JSON> tempCostumeJsonList = new List<JSON>();
 		foreach (PlayerCostumeData item in costumeList)
 		{
-			JSON tItem = item;
-			tempCostumeList.Add (tItem);
+			tempCostumeJsonList.Add (item);
 		}
-		json["playerCostumeList"] = tempCostumeList;
+		json["playerCostumeList"] = tempCostumeJsonList;
         return json.serialized;
 	}
 	
