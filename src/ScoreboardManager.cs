@@ -127,8 +127,7 @@ public class ScoreboardManager : MonoBehaviour
 			case eRegistrationStage.LoggingInToFacebook:
 				// The login result is polled each frame; only a failed login is signalled by an
 				// event.
-				bool bSessionValid=Prime31.FacebookCombo.isSessionValid();
-                if (bSessionValid)
+                if (Prime31.FacebookCombo.isSessionValid())
 				{
 				    if (bVerbose) {Debug.Log("ScoreboardManager: Update->SessionValid");}	
 					registrationStage=eRegistrationStage.GettingFacebookUserInfo;
@@ -259,8 +258,7 @@ public class ScoreboardManager : MonoBehaviour
 		{
 			if(registrationStage==eRegistrationStage.Idle)
 			{
-				bool bSessionValid=Prime31.FacebookCombo.isSessionValid();
-                if (!bSessionValid)
+                if (!Prime31.FacebookCombo.isSessionValid())
 					{
 						string[] readPermissions = new string[] { "email", "user_friends" };
 						Prime31.FacebookCombo.loginWithReadPermissions(readPermissions);
@@ -357,7 +355,7 @@ public class ScoreboardManager : MonoBehaviour
 	{
 		
 		
-		string gameModeString=(GameMode==1)?"Checkpoint Challenge": "Endless Runner";
+		string gameModeString=(GameMode==(int)eGameMode.TIME_TRIAL)?"Checkpoint Challenge": "Endless Runner";
 
 		// Analytics events go out even for unregistered players; the leaderboard save comes only
 		// after the registration check.
