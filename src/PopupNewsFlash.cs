@@ -98,7 +98,7 @@ public class PopupNewsFlash : MonoBehaviour
 		Debug.Log("Requesting news flash");
 		if(NewsRequestWWW == null)
 		{
-            NewsRequestWWW = new WWW("https://news.example/android/newsinfo.txt?r=" + UnityEngine.Random.Range((int)1e3, (int)999999));
+            NewsRequestWWW = new WWW("https://news.example/android/newsinfo.txt?r=" + UnityEngine.Random.Range((int)1e3, 999999));
         }
     }
     
@@ -217,7 +217,7 @@ public class PopupNewsFlash : MonoBehaviour
 			{
 				sprTextHeavy1.SetActive(true);
 				txtTextHeavyText1.gameObject.SetActive(true);
-				txtTextHeavyText2.gameObject.SetActive(true);;		
+				txtTextHeavyText2.gameObject.SetActive(true);		
 				
 				string Text1 = newsData.ToString("text1");
 				string Text2 = newsData.ToString("text2");	
@@ -410,7 +410,7 @@ public class PopupNewsFlash : MonoBehaviour
 			Texture2D Image1 = null;
 			if(URL1 != null)
 			{
-				WWW imagewww = new WWW(URL1 + "?r=" + UnityEngine.Random.Range((int)1e3, (int)999999));	
+				WWW imagewww = new WWW(URL1 + "?r=" + UnityEngine.Random.Range((int)1e3, 999999));	
 				yield return imagewww;
 						
 				Image1 = string.IsNullOrEmpty(imagewww.error) ? imagewww.texture : null;
@@ -431,7 +431,7 @@ public class PopupNewsFlash : MonoBehaviour
 			Texture2D Image2 = null;
 			if(URL2 != null)
 			{
-				WWW imagewww = new WWW(URL2 + "?r=" + UnityEngine.Random.Range((int)1e3, (int)999999));	
+				WWW imagewww = new WWW(URL2 + "?r=" + UnityEngine.Random.Range((int)1e3, 999999));	
 				yield return imagewww;
 		        
 				Image2 = string.IsNullOrEmpty(imagewww.error) ? imagewww.texture : null;
