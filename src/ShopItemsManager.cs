@@ -220,15 +220,15 @@ public class ShopItemsManager
 		{
 			string itemsListFile = "ShopItems/ShopItems";
 		
-			TextAsset itemList = (TextAsset)Resources.Load(itemsListFile, typeof(TextAsset));
+			TextAsset itemsListAsset = (TextAsset)Resources.Load(itemsListFile, typeof(TextAsset));
 
-			if (itemList == null) 
+			if (itemsListAsset == null) 
 			{
 				Debug.Log(itemsListFile + " file not found.");
 				return false;
 			}
 
-			reader = new StringReader(itemList.text);
+			reader = new StringReader(itemsListAsset.text);
 		}
 
 		if (itemList==null) itemList = new List<ShopItemData>(64);
@@ -237,8 +237,8 @@ public class ShopItemsManager
 
 		// Parse the file
 		string itemData = "";
-		string data2 = "";
-		const int NUM_COLLUMS = 13;
+		string line = "";
+		const int NUM_COLUMNS = 13;
 		int dataIndex = 0;
 		int itemIndex = 0;
 		int start, end, endX;
@@ -246,9 +246,9 @@ public class ShopItemsManager
 		// go past first 6 rows of junk
 		for(int i = 0; i < 6;)
 		{				
-			data2 = reader.ReadLine();
+			line = reader.ReadLine();
 			
-			start = data2.IndexOf("<Row");
+			start = line.IndexOf("<Row");
 			if(start != -1)
 				i++;				
 		}	
@@ -260,23 +260,23 @@ public class ShopItemsManager
 			dataIndex = 0;
 
 			//read the first item - need to check if it's at the <Row> end tag though
-			data2 = reader.ReadLine();		
+			line = reader.ReadLine();		
 			// A value line such as <Cell><Data x="1">abc</Data></Cell> yields "abc", the text
 			// after the second tag.
-			endX = data2.IndexOf("><");
+			endX = line.IndexOf("><");
 			
 			//if at <Row> tag, skip
 			if(endX != -1)
 			{			
 				//try and read the data
-				start = data2.IndexOf(">", endX+2);
+				start = line.IndexOf(">", endX+2);
 				if(start != -1)
 				{
-					end = data2.IndexOf("<", start);
+					end = line.IndexOf("<", start);
 					if(end != -1)
 					{	
 						//read the item data into the string and add the item to the list
-						itemData = data2.Substring(start+1, (end - start)-1);
+						itemData = line.Substring(start+1, (end - start)-1);
 						// A row is kept only if its first column holds a value; otherwise the scan
 						// below skips it.
 						itemList.Add(new ShopItemData());
@@ -291,20 +291,20 @@ public class ShopItemsManager
 			if(itemAdded)
 			{
 				//read all the other items until we reach the end </Row> tag
-				while(dataIndex < NUM_COLLUMS)
+				while(dataIndex < NUM_COLUMNS)
 				{
-					data2 = reader.ReadLine();
+					line = reader.ReadLine();
 				
-					endX = data2.IndexOf("><");
+					endX = line.IndexOf("><");
 					if(endX != -1)
 					{
-						start = data2.IndexOf(">", endX+2);
+						start = line.IndexOf(">", endX+2);
 						if(start != -1)
 						{
-							end = data2.IndexOf("<", start);
+							end = line.IndexOf("<", start);
 							if(end != -1)
 							{
-								itemData = data2.Substring(start+1, (end - start)-1);
+								itemData = line.Substring(start+1, (end - start)-1);
 
 								UpdateItemData(itemIndex, dataIndex, itemData);
 							}
@@ -321,14 +321,14 @@ public class ShopItemsManager
 			//read through the rest of the tags to the start of the next item
 			while(true)
 			{				
-				data2 = reader.ReadLine();
+				line = reader.ReadLine();
 	
-				start = data2.IndexOf("<Row");
+				start = line.IndexOf("<Row");
 				if(start != -1)
 					break;			
 
 				// The only exit from parsing: the file must end with a line containing "Table>".
-				start = data2.IndexOf("Table>");
+				start = line.IndexOf("Table>");
 				if(start != -1)
 				{
 					reader.Dispose();
