@@ -18,8 +18,7 @@ public sealed class DailyChallengeData
 		
 		// Description holds a lookup key, e.g. LEAF_DAILY gives "LEAF_DAILY_DESC", not display
 		// text.
-		string desc = Id + "_DESC";
-		Description = desc;
+		Description = Id + "_DESC";
 		
 		IsCompleted = isComplete;
 	}

@@ -179,7 +179,7 @@ public class DailyChallengeDataManager
 		int maxdataIndex = 10;
 		int dataindex   = 0;
 		int itemIndex   = 0;
-		int rowIndex 	= 0;
+		int headerRows 	= 0;
 		
 		//Skip the header rows, up to the 5th row
 		while(true)
@@ -188,10 +188,10 @@ public class DailyChallengeDataManager
 			int rowindex = readin.IndexOf("<Row");
 			if(rowindex != -1)
 			{
-				rowIndex++;
+				headerRows++;
 			}
 			
-			if(rowIndex == 5)
+			if(headerRows == 5)
 				break;
 		}
 

@@ -61,7 +61,7 @@ public class DailyChallengeManager
 
 		// are we done?
 		bool allComplete = true;
-		bool inprogress = false;
+		bool newlyCompleted = false;
 		// Items already completed are never rechecked, so a completion holds even after the run
 		// counters restart.
 		foreach( DailyChallengeData item in dailyChallengeItems )
@@ -71,7 +71,7 @@ public class DailyChallengeManager
 				if( CheckChallenge( item ) == true )
 				{
 					item.IsCompleted = true;
-					inprogress = true;
+					newlyCompleted = true;
 				}
 				else
 				{
@@ -81,11 +81,11 @@ public class DailyChallengeManager
 		}
 
 		// do we need to save ?
-		if(inprogress == true)
+		if(newlyCompleted == true)
 			SaveDailyChallenge();
 
 		// True when this pass completed something, or when no challenge is still outstanding.
-		return (inprogress || allComplete);
+		return (newlyCompleted || allComplete);
 	}
 
 	/// <summary>
