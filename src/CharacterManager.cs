@@ -23,20 +23,17 @@ public class CharacterManager : MonoBehaviour
 	{
 		// The stored value is the eCharacter id cast to int, not a position in the characters
 		// array.
-		int index = PlayerPrefsWrapper.GetInt("MainMenu_SelectedCharacter", 0);
-		return index;
+		return PlayerPrefsWrapper.GetInt("MainMenu_SelectedCharacter", 0);
 	}
 	
 	public GameObject GetCharacterSelected(eLocation location)
 	{
-		int index = PlayerPrefsWrapper.GetInt("MainMenu_SelectedCharacter", 0);
-		return GetCharacterPrefab((eCharacter)index, location);
+		return GetCharacterPrefab((eCharacter)PlayerPrefsWrapper.GetInt("MainMenu_SelectedCharacter", 0), location);
 	}
 	
 	public eCharacter GetCharacterSelectedID()
 	{
-		int index = PlayerPrefsWrapper.GetInt("MainMenu_SelectedCharacter", 0);
-		return (eCharacter)index;
+		return (eCharacter)PlayerPrefsWrapper.GetInt("MainMenu_SelectedCharacter", 0);
 	}
 	
 	/// <summary>
