@@ -27,7 +27,7 @@ public class GameMenuMid : MonoBehaviour
     Color colourRed = new Color(236.0f/255.0f, 76.0f/255.0f, 76.0f/255.0f);
     Color colourGrey = new Color(0.7f, 0.7f, 0.7f);
 
-    float timerTansitionBonus;
+    float timerTransitionBonus;
 
     public static GameMenuMid instance = null;
 
@@ -187,7 +187,7 @@ public class GameMenuMid : MonoBehaviour
 
         // Update counts this down and slides the banner off once it reaches zero, roughly 4
         // seconds after it appears.
-        timerTansitionBonus = 4.0f;
+        timerTransitionBonus = 4.0f;
 
         if(SoundFXManager.instance != null)
         {
@@ -204,7 +204,7 @@ public class GameMenuMid : MonoBehaviour
         guiMessageTop.GetComponent<PackedSprite>().PlayAnim("Bonus");
         LeanTween.moveLocal(guiMessageTop, posMessageTopOnScreen, 0.3f).setEase(LeanTweenType.easeOutQuad).setUseEstimatedTime(true);
 
-        timerTansitionBonus = 4.0f;
+        timerTransitionBonus = 4.0f;
 
         if(SoundFXManager.instance != null)
         {
@@ -246,7 +246,7 @@ public class GameMenuMid : MonoBehaviour
 
         // Enabling the component clears any pending banner countdown and the stored tween id, so
         // stale state from a previous session cannot fire.
-        this.timerTansitionBonus = 0.0f;
+        this.timerTransitionBonus = 0.0f;
         this.tweenGameTimerId = -1;
 
         guiContainer.SetActive(true);
@@ -313,25 +313,25 @@ public class GameMenuMid : MonoBehaviour
                     // shown as 01:15:45. The third field is hundredths, not milliseconds.
                     int minutes = (int)(time / 60);
                     int seconds = (int)(time % 60);
-                    int milliseconds = (int)((time * 100) % 100);
+                    int hundredths = (int)((time * 100) % 100);
 
-                    txtGameTimer.Text = minutes.ToString("00")+ ":" + seconds.ToString("00") + ":" + milliseconds.ToString("00");
+                    txtGameTimer.Text = minutes.ToString("00")+ ":" + seconds.ToString("00") + ":" + hundredths.ToString("00");
 
                     OnTimerUpdate(time);
                 }
             }
         }
 
-        // Bonus tansition
-        if(timerTansitionBonus > 0.0f)
+        // Bonus transition
+        if(timerTransitionBonus > 0.0f)
         {
             // This uses scaled delta time while the tweens use estimated real time, so the banner
             // countdown halts whenever the time scale is zero.
-            timerTansitionBonus -= Time.deltaTime;
-            if(timerTansitionBonus <= 0.0f)
+            timerTransitionBonus -= Time.deltaTime;
+            if(timerTransitionBonus <= 0.0f)
             {
                 // The value is clamped to zero so the slide-off fires only once.
-                timerTansitionBonus = 0.0f;
+                timerTransitionBonus = 0.0f;
 
                 OnTransitionBonusOffEvent();
             }
