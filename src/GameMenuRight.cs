@@ -68,23 +68,23 @@ public class GameMenuRight : MonoBehaviour
 	{
 		instance = this;
 
-		guiContainer = ( transform.FindChild("Container") as Transform ).gameObject;
-		guiSpecialAbility = ( guiContainer.transform.FindChild("ContainerSpecialAbility") as Transform ).GetComponent<ManagerSpecialAbility>();
-		guiPaperclips = ( guiContainer.transform.FindChild("sprPaperclipsBg") as Transform ).gameObject;
-		guiStickers = ( guiContainer.transform.FindChild("sprStickersBg") as Transform ).gameObject;
+		guiContainer = transform.FindChild("Container").gameObject;
+		guiSpecialAbility = guiContainer.transform.FindChild("ContainerSpecialAbility").GetComponent<ManagerSpecialAbility>();
+		guiPaperclips = guiContainer.transform.FindChild("sprPaperclipsBg").gameObject;
+		guiStickers = guiContainer.transform.FindChild("sprStickersBg").gameObject;
 		txtPaperclips = guiPaperclips.GetComponentInChildren<SpriteText>();
-		txtDistance = ( guiContainer.transform.FindChild ("txtDistance") as Transform ).GetComponent<SpriteText> ();
+		txtDistance = guiContainer.transform.FindChild ("txtDistance").GetComponent<SpriteText> ();
 
-		guiContainerAccelerometer = ( guiContainer.transform.FindChild("ContainerAccelerometer") as Transform ).gameObject;
+		guiContainerAccelerometer = guiContainer.transform.FindChild("ContainerAccelerometer").gameObject;
 
-		guiContainerModeNormal = ( guiContainer.transform.FindChild("ContainerModeNormal") as Transform ).gameObject;
-       		txtLeafSnowflakeCounter = ( guiContainerModeNormal.transform.FindChild("txtLeafSnowflakeCounter") as Transform ).GetComponent<SpriteText>();
-		sprLeafSnowflake = ( guiContainerModeNormal.transform.FindChild("sprLeafSnowflake") as Transform ).GetComponent<PackedSprite>();
-		sprFreeLife = ( guiContainerModeNormal.transform.FindChild("sprFreeLife") as Transform ).GetComponent<PackedSprite>();
+		guiContainerModeNormal = guiContainer.transform.FindChild("ContainerModeNormal").gameObject;
+       		txtLeafSnowflakeCounter = guiContainerModeNormal.transform.FindChild("txtLeafSnowflakeCounter").GetComponent<SpriteText>();
+		sprLeafSnowflake = guiContainerModeNormal.transform.FindChild("sprLeafSnowflake").GetComponent<PackedSprite>();
+		sprFreeLife = guiContainerModeNormal.transform.FindChild("sprFreeLife").GetComponent<PackedSprite>();
 		txtBest = sprLeafSnowflake.gameObject.GetComponentInChildren<SpriteText>();
 
-		guiContainerModeTimeTrial = ( guiContainer.transform.FindChild("ContainerModeTimeTrial") as Transform ).gameObject;
-		sprLeafCounterTT = ( guiContainerModeTimeTrial.transform.FindChild("sprLeafCounterTT") as Transform ).GetComponent<PackedSprite>();
+		guiContainerModeTimeTrial = guiContainer.transform.FindChild("ContainerModeTimeTrial").gameObject;
+		sprLeafCounterTT = guiContainerModeTimeTrial.transform.FindChild("sprLeafCounterTT").GetComponent<PackedSprite>();
 
 		// Slot positions come from the scene layout: the paperclip panel's editor position is the
 		// top slot and the sticker panel's is the middle slot. Both panels then start 250 units to
@@ -321,7 +321,7 @@ public class GameMenuRight : MonoBehaviour
 	/// </summary>
 	public int OnLeavesDroppedTT()
 	{
-		int retVal = 0;
+		int leavesDropped = 0;
 
 		if( GameManager.instance != null )
 		{
@@ -329,14 +329,14 @@ public class GameMenuRight : MonoBehaviour
 			{
 				sprLeafCounterTT.PlayAnim(0);
 
-				retVal = leafSnowflakeTarget % 10;
-				leafSnowflakeTarget -= retVal;
+				leavesDropped = leafSnowflakeTarget % 10;
+				leafSnowflakeTarget -= leavesDropped;
 				leafSnowflakeCount = leafSnowflakeTarget;
 				timerLeaf = 0;
 			}
 		}
 
-		return retVal;
+		return leavesDropped;
 	}
 
 	public void OnShowSpecialAbilityGui()
