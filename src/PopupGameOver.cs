@@ -216,7 +216,7 @@ public class PopupGameOver : MonoBehaviour
 		// The character is built once and kept for later game overs. Its menu animation controller
 		// is disabled so the celebrate and fail clips played below are not overridden.
 		if (character == null && DataManager.instance != null) {
-			character = (GameObject) Instantiate(CharacterManager.instance.GetCharacterSelected(eLocation.MAIN_MENU));
+			character = Instantiate(CharacterManager.instance.GetCharacterSelected(eLocation.MAIN_MENU));
 			character.GetComponent<MainMenuCharacterAnimController>().enabled = false;
 			character.transform.parent = characterContainer.transform;
 			character.transform.localPosition = Vector3.zero;
@@ -331,7 +331,7 @@ public class PopupGameOver : MonoBehaviour
 			sprHighScoreIcon.PlayAnim();
 			
 			// The character exists only if DataManager.instance was non-null when it was created
-			// above. Otherwise this line and line 357 would dereference null.
+			// above. Otherwise this line and the HighscoreFailLoop line below would dereference null.
 			character.GetComponent<Animation>().Play("HighscoreCelebrateLoop");
 			
 			if (SoundFXManager.instance != null) {
@@ -349,18 +349,18 @@ public class PopupGameOver : MonoBehaviour
 			
 			if (ScoreboardManager.instance != null) {
 				if (ScoreboardManager.instance.IsPlayerRegistered()) {
-					int numContinuesInt = 0;
+					int continuesBucket = 0;
 					
 					// Continues are bucketed before submission. 0, 1 and 2 become 1, 2 and 3. More
 					// than 10 becomes 4. 3 to 10 leave the value at 0. The same mapping is
 					// repeated in OnRegistrationSuccessEvent.
 					if (GameManager.instance.NumContinues > 10) {
-						numContinuesInt = 4;
+						continuesBucket = 4;
 					} else {
 						switch (GameManager.instance.NumContinues) {
-							case 0: { numContinuesInt = 1; break; }
-							case 1: { numContinuesInt = 2; break; }
-							case 2: { numContinuesInt = 3; break; }
+							case 0: { continuesBucket = 1; break; }
+							case 1: { continuesBucket = 2; break; }
+							case 2: { continuesBucket = 3; break; }
 						}
 					}
 					
@@ -369,7 +369,7 @@ public class PopupGameOver : MonoBehaviour
 													CharacterManager.instance.GetCharacterSelectedIndex(),
 													(int)PlatformTransitionManager.instance.CurrentStageInGame,
 													GameManager.instance.Distance,
-													numContinuesInt);
+													continuesBucket);
 					
 					// Counted only when a submission was actually made, that is, when the player
 					// is registered.
@@ -424,17 +424,17 @@ public class PopupGameOver : MonoBehaviour
 				// Time-trial bonus rate. The multiplier is one plus the number of whole thousands
 				// in the score, read as a percent. Example: 2500 gives 2 + 1 = 3, so 2500 * 3 /
 				// 100 = 75 bonus.
-				int minus2Thousand = score - (score % 1000);
-				int add1Thousand = (minus2Thousand / 1000) + 1;
-				multiplier = add1Thousand;
+				int scoreToThousand = score - (score % 1000);
+				int thousandsPlusOne = (scoreToThousand / 1000) + 1;
+				multiplier = thousandsPlusOne;
 			} else {
 				// Endless bonus rate. The multiplier is ten times one plus the number of whole
 				// hundreds in the score, read as a percent. Example: 350 gives (3 + 1) * 10 = 40,
 				// so 350 * 40 / 100 = 140. A score of 650 gives 455, which the clamp below cuts to
 				// 200.
-				int minus2Hundred = score - (score % 100);
-				int add1Hundred = (minus2Hundred / 100) + 1;
-				multiplier = add1Hundred * 10.0f;
+				int scoreToHundred = score - (score % 100);
+				int hundredsPlusOne = (scoreToHundred / 100) + 1;
+				multiplier = hundredsPlusOne * 10.0f;
 			}
 			
 			int bonusPaperclips = (int)(score * (multiplier / 100.0f));
@@ -585,7 +585,7 @@ public class PopupGameOver : MonoBehaviour
 		// The rating prompt is offered only when no daily challenge popup opened and the run
 		// reached COTTAGE or a later stage. The analytics hit is sent even when UniRate is absent
 		// or already rated.
-		if (!isShowingOtherPopup && (int)stage >= (int)eGameStage.COTTAGE) {
+		if (!isShowingOtherPopup && stage >= eGameStage.COTTAGE) {
 			if (UniRate.Instance != null) {
 				if (!UniRate.Instance.ratedThisVersion) {
 					UniRate.Instance.ShowPrompt();
@@ -1108,15 +1108,15 @@ public class PopupGameOver : MonoBehaviour
 			isAddSocialAwardQueued = true;
 		}
 		
-		int numContinuesInt = 0;
+		int continuesBucket = 0;
 		
 		if (GameManager.instance.NumContinues > 10) {
-			numContinuesInt = 4;
+			continuesBucket = 4;
 		} else {
 			switch (GameManager.instance.NumContinues) {
-				case 0: { numContinuesInt = 1; break; }
-				case 1: { numContinuesInt = 2; break; }
-				case 2: { numContinuesInt = 3; break; }
+				case 0: { continuesBucket = 1; break; }
+				case 1: { continuesBucket = 2; break; }
+				case 2: { continuesBucket = 3; break; }
 			}
 		}
 		
@@ -1127,7 +1127,7 @@ public class PopupGameOver : MonoBehaviour
 											CharacterManager.instance.GetCharacterSelectedIndex(),
 											(int)PlatformTransitionManager.instance.CurrentStageInGame,
 											GameManager.instance.Distance,
-											numContinuesInt);
+											continuesBucket);
 		
 		// Returns to the tab that asked for registration. Any other tab leaves the connect tab
 		// showing.
@@ -1282,8 +1282,7 @@ public class PopupGameOver : MonoBehaviour
 				item = (UIListItem) scrollListGlobalStages.CreateItem(pfbItemGlobalStage);
 				
 				if (i < curNumStages) {
-					string stageNumberText = i.ToString("00");
-					item.Text = "STAGE " + stageNumberText;
+					item.Text = "STAGE " + i.ToString("00");
 				} else {
 					item.Text = string.Empty;
 				}
@@ -1292,8 +1291,7 @@ public class PopupGameOver : MonoBehaviour
 			for (int i = 1; i <= curNumStages; i++) {
 				item = (UIListItem) scrollListGlobalStages.CreateItem(pfbItemGlobalStage);
 				
-				string stageNumberText = i.ToString("00");
-				item.Text = "STAGE " + stageNumberText;
+				item.Text = "STAGE " + i.ToString("00");
 			}
 		}
 	}
@@ -1322,13 +1320,13 @@ public class PopupGameOver : MonoBehaviour
 		
 		if (ScoreboardManager.instance != null) {
 			if (ScoreboardManager.instance.IsPlayerRegistered()) {
-				int stageValues = currentGlobalStage;
+				int stageFilter = currentGlobalStage;
 				
 				if (GameManager.instance.GameMode == eGameMode.TIME_TRIAL ||
 					GameManager.instance.GameMode == eGameMode.FREE_MODE) {
 					// The last time-trial entry queries stage value 12 instead of its position.
 					if (currentGlobalStage == curNumStages) {
-						stageValues = 12;
+						stageFilter = 12;
 					}
 				}
 				
@@ -1339,7 +1337,7 @@ public class PopupGameOver : MonoBehaviour
 														 ScoreboardManager.eScoreTime.AllTime,
 														 1,
 														 10,
-														 stageValues);
+														 stageFilter);
 			} else {
 				// do nothing - registration needed
 			}
