@@ -45,9 +45,9 @@ public class PopupUnlockChallenge : MonoBehaviour
         	sprUnlocked.SetActive(false);
         	int leavesNeededForUnlock = Convert.ToInt32(SettingsManager.GetSettingsItem("LEAVES_NEEDED_FOR_CHALLENGE_UNLOCK", -1));
         	txtHeader.Text = TextManager.GetText("POPUP_CHALLENGE_LOCKED_TITLE");
-			string tempString = TextManager.GetText("POPUP_CHALLENGE_LOCKED_INFO");
-			tempString = tempString.Replace("(NumLeaves)", (leavesNeededForUnlock - PlayerManager.TotalLeaves).ToString());
-			txtInfo.Text = tempString;
+			string infoText = TextManager.GetText("POPUP_CHALLENGE_LOCKED_INFO");
+			infoText = infoText.Replace("(NumLeaves)", (leavesNeededForUnlock - PlayerManager.TotalLeaves).ToString());
+			txtInfo.Text = infoText;
 		}
 	}
 	

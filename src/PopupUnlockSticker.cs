@@ -31,7 +31,7 @@ public class PopupUnlockSticker : MonoBehaviour {
 	private GameObject guiElements;
 	#endregion
 	
-	public void Show(eCharacter Character, string Category, string Texture2D)
+	public void Show(eCharacter Character, string Category, string TextureName)
 	{
 		if(BlockInputEvent != null)
 		{
@@ -52,11 +52,9 @@ public class PopupUnlockSticker : MonoBehaviour {
 			txtInfo.Text = TextManager.GetText("POPUP_STICKER_BOARDUNLOCKINFO");
 			curSnowboardObj = (GameObject)Instantiate(pfb3DBoard, new Vector3(-0.5f, -0.5f, 10001.6f), Quaternion.Euler(new Vector3(0, 0, 338)));
 			
-			UnityEngine.Texture2D tex = CharacterSkinner.GetTexture(Character, Category, Texture2D);
-			matSnowboardUnlocks.mainTexture = tex;
+			matSnowboardUnlocks.mainTexture = CharacterSkinner.GetTexture(Character, Category, TextureName);
 			
-			int layer = LayerMask.NameToLayer("CoinMagnet");
-			SetLayerRecursively(curSnowboardObj, layer);
+			SetLayerRecursively(curSnowboardObj, LayerMask.NameToLayer("CoinMagnet"));
 			
 			sprGenericOutfit.SetActive(false);
 			break;
@@ -119,10 +117,10 @@ public class PopupUnlockSticker : MonoBehaviour {
     }
     #endregion
     
-    private void SetLayerRecursively(GameObject Obj, int newLayer) 
+    private void SetLayerRecursively(GameObject target, int newLayer) 
 	{
-		Obj.layer = newLayer;
-		foreach(Transform child in Obj.transform) 
+		target.layer = newLayer;
+		foreach(Transform child in target.transform) 
 		{			
 			SetLayerRecursively(child.gameObject, newLayer);
 		}
