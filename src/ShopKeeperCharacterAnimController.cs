@@ -42,8 +42,8 @@ public class ShopKeeperCharacterAnimController : MonoBehaviour
 		this.m_AnimTimer -= Time.deltaTime;
 		if (this.m_AnimTimer < 0f)
 		{
-			string text = string.Empty;
-			bool flag = false;
+			string animName = string.Empty;
+			bool pickNewAnim = false;
 			switch (this.m_AnimMode)
 			{
 			// Snooze runs in stages. 0 loops MenuSnooze three times with the sleep sound, 1 wakes
@@ -73,99 +73,99 @@ public class ShopKeeperCharacterAnimController : MonoBehaviour
 					}
 					break;
 				case 2:
-					flag = true;
+					pickNewAnim = true;
 					break;
 				}
 				break;
 			case ShopKeeperCharacterAnimController.eAnimMode.Idling:
-				flag = true;
+				pickNewAnim = true;
 				break;
 			case ShopKeeperCharacterAnimController.eAnimMode.Gesturing:
-				flag = true;
+				pickNewAnim = true;
 				break;
 			case ShopKeeperCharacterAnimController.eAnimMode.Paperclip:
-				flag = true;
+				pickNewAnim = true;
 				break;
 			case ShopKeeperCharacterAnimController.eAnimMode.Scratch:
-				flag = true;
+				pickNewAnim = true;
 				break;
 			case ShopKeeperCharacterAnimController.eAnimMode.LookAbout:
 				if (SoundFXManager.instance != null)
 				{
 					SoundFXManager.instance.PlaySound("ShopKeeperHmm");
 				}
-				flag = true;
+				pickNewAnim = true;
 				break;
 			case ShopKeeperCharacterAnimController.eAnimMode.Hiding:
-				flag = true;
+				pickNewAnim = true;
 				break;
 			case ShopKeeperCharacterAnimController.eAnimMode.Steps:
-				flag = true;
+				pickNewAnim = true;
 				break;
 			}
-			if (flag)
+			if (pickNewAnim)
 			{
 				// The integer Range excludes its maximum, so this yields 0..7 and one case always
 				// sets the clip name.
 				switch (UnityEngine.Random.Range(0, 8))
 				{
 				case 0:
-					text = "MenuSnoozeStart";
+					animName = "MenuSnoozeStart";
 					this.m_AnimMode = ShopKeeperCharacterAnimController.eAnimMode.Snoozing;
-					this.m_AnimTimer = base.GetComponent<Animation>()[text].length;
+					this.m_AnimTimer = base.GetComponent<Animation>()[animName].length;
 					break;
 				case 1:
-					text = "MenuIdle";
+					animName = "MenuIdle";
 					this.m_AnimMode = ShopKeeperCharacterAnimController.eAnimMode.Idling;
-					this.m_AnimTimer = base.GetComponent<Animation>()[text].length * 3f;
+					this.m_AnimTimer = base.GetComponent<Animation>()[animName].length * 3f;
 					break;
 				case 2:
-					text = "MenuGestures";
+					animName = "MenuGestures";
 					this.m_AnimMode = ShopKeeperCharacterAnimController.eAnimMode.Gesturing;
-					this.m_AnimTimer = base.GetComponent<Animation>()[text].length;
+					this.m_AnimTimer = base.GetComponent<Animation>()[animName].length;
 					break;
 				case 3:
-					text = "MenuPaperClip";
+					animName = "MenuPaperClip";
 					this.m_AnimMode = ShopKeeperCharacterAnimController.eAnimMode.Paperclip;
-					this.m_AnimTimer = base.GetComponent<Animation>()[text].length;
+					this.m_AnimTimer = base.GetComponent<Animation>()[animName].length;
 					break;
 				case 4:
-					text = "MenuScratch";
+					animName = "MenuScratch";
 					this.m_AnimMode = ShopKeeperCharacterAnimController.eAnimMode.Scratch;
-					this.m_AnimTimer = base.GetComponent<Animation>()[text].length;
+					this.m_AnimTimer = base.GetComponent<Animation>()[animName].length;
 					break;
 				case 5:
-					text = "MenuLookAbout";
+					animName = "MenuLookAbout";
 					this.m_AnimMode = ShopKeeperCharacterAnimController.eAnimMode.LookAbout;
-					this.m_AnimTimer = base.GetComponent<Animation>()[text].length;
+					this.m_AnimTimer = base.GetComponent<Animation>()[animName].length;
 					break;
 				case 6:
-					text = "ShopHiding";
+					animName = "ShopHiding";
 					this.m_AnimMode = ShopKeeperCharacterAnimController.eAnimMode.Hiding;
-					this.m_AnimTimer = base.GetComponent<Animation>()[text].length;
+					this.m_AnimTimer = base.GetComponent<Animation>()[animName].length;
 					break;
 				case 7:
-					text = "MenuSteps";
+					animName = "MenuSteps";
 					this.m_AnimMode = ShopKeeperCharacterAnimController.eAnimMode.Steps;
-					this.m_AnimTimer = base.GetComponent<Animation>()[text].length;
+					this.m_AnimTimer = base.GetComponent<Animation>()[animName].length;
 					break;
 				}
 				// A different clip gets a 0.2 s crossfade with the timer shortened to match. The
 				// same clip twice in a row is rewound and replayed from its first frame at full
 				// length.
-				if (this.m_LastAnimName != text)
+				if (this.m_LastAnimName != animName)
 				{
 					this.m_AnimTimer -= 0.2f;
 					this.m_AnimStage = 0;
-					base.GetComponent<Animation>().CrossFade(text, 0.2f);
+					base.GetComponent<Animation>().CrossFade(animName, 0.2f);
 				}
 				else
 				{
 					this.m_AnimStage = 0;
-					base.GetComponent<Animation>().Rewind(text);
-					base.GetComponent<Animation>().Play(text);
+					base.GetComponent<Animation>().Rewind(animName);
+					base.GetComponent<Animation>().Play(animName);
 				}
-				this.m_LastAnimName = text;
+				this.m_LastAnimName = animName;
 			}
 		}
 	}
