@@ -42,10 +42,6 @@ public class PanelAudioManager : MonoBehaviour
 
 	private PanelAudioManager.eButton m_ButtonIndex;
 
-	public PanelAudioManager()
-	{
-	}
-
 	private void Awake()
 	{
 		PanelAudioManager.instance = this;
@@ -207,27 +203,27 @@ public class PanelAudioManager : MonoBehaviour
 		}
 		// The truncated rate can land just off the target: a fixedDeltaTime near 1/60 may read as
 		// 59 or 61. It is snapped to 60 or 30 before the toggle.
-		int num = (int)(1f / Time.fixedDeltaTime);
-		if (num == 59 || num == 61)
+		int physicsFps = (int)(1f / Time.fixedDeltaTime);
+		if (physicsFps == 59 || physicsFps == 61)
 		{
-			num = 60;
+			physicsFps = 60;
 		}
-		if (num == 29 || num == 31)
+		if (physicsFps == 29 || physicsFps == 31)
 		{
-			num = 30;
+			physicsFps = 30;
 		}
 		// Any rate other than 30 becomes 30, and 30 becomes 60. For example, the default 50 Hz
 		// goes to 30 on the first press.
-		if (num == 30)
+		if (physicsFps == 30)
 		{
-			num = 60;
+			physicsFps = 60;
 		}
 		else
 		{
-			num = 30;
+			physicsFps = 30;
 		}
-		Time.fixedDeltaTime = 1f / (float)num;
-		(this.m_btnPhysics.GetComponent(typeof(SpriteText)) as SpriteText).Text = "Physics FPS: " + num;
+		Time.fixedDeltaTime = 1f / physicsFps;
+		(this.m_btnPhysics.GetComponent(typeof(SpriteText)) as SpriteText).Text = "Physics FPS: " + physicsFps;
 	}
 
 	public void OnButtonPressedQualityDebug()
@@ -236,10 +232,10 @@ public class PanelAudioManager : MonoBehaviour
 		{
 			SoundFXManager.instance.PlaySound("BtnSingleClick");
 		}
-		int num = QualitySettings.GetQualityLevel();
+		int qualityLevel = QualitySettings.GetQualityLevel();
 		// Cycles through levels 0 to 5 and wraps back to 0. That range matches the six names in
 		// GetQualityText.
-		if (num < 5)
+		if (qualityLevel < 5)
 		{
 			QualitySettings.IncreaseLevel(true);
 		}
@@ -247,8 +243,8 @@ public class PanelAudioManager : MonoBehaviour
 		{
 			QualitySettings.SetQualityLevel(0, true);
 		}
-		num = QualitySettings.GetQualityLevel();
-		string qualityText = this.GetQualityText(num);
+		qualityLevel = QualitySettings.GetQualityLevel();
+		string qualityText = this.GetQualityText(qualityLevel);
 		(this.m_btnQuality.GetComponent(typeof(SpriteText)) as SpriteText).Text = "Quality: " + qualityText;
 	}
 
@@ -385,16 +381,16 @@ public class PanelAudioManager : MonoBehaviour
 			string qualityText = this.GetQualityText(qualityLevel);
 			(this.m_btnQuality.GetComponent(typeof(SpriteText)) as SpriteText).Text = "Quality: " + qualityText;
 			// The same snapping as the physics button, but display only; nothing is toggled here.
-			int num = (int)(1f / Time.fixedDeltaTime);
-			if (num == 59 || num == 61)
+			int physicsFps = (int)(1f / Time.fixedDeltaTime);
+			if (physicsFps == 59 || physicsFps == 61)
 			{
-				num = 60;
+				physicsFps = 60;
 			}
-			if (num == 29 || num == 31)
+			if (physicsFps == 29 || physicsFps == 31)
 			{
-				num = 30;
+				physicsFps = 30;
 			}
-			(this.m_btnPhysics.GetComponent(typeof(SpriteText)) as SpriteText).Text = "Physics FPS: " + num;
+			(this.m_btnPhysics.GetComponent(typeof(SpriteText)) as SpriteText).Text = "Physics FPS: " + physicsFps;
 		}
 	}
 
