@@ -296,7 +296,7 @@ public class PanelHomeManager : MonoBehaviour
 		DailyChallengeManager.Init();
 
 		bool bHalloween = Helpers.IsHalloween();
-		int LevelScore = 0;
+		int MusicIndex = 0;
 		if (bHalloween)
 		{
 			m_BackdropStandard.SetActive(false);
@@ -304,7 +304,7 @@ public class PanelHomeManager : MonoBehaviour
 			{
 				m_BackdropHalloween.SetActive(true);
 			}
-			LevelScore = 2;
+			MusicIndex = 2;
 		}
 		else
 		{
@@ -313,14 +313,14 @@ public class PanelHomeManager : MonoBehaviour
 			{
 				m_BackdropHalloween.SetActive(false);
 			}
-			LevelScore = 0;
+			MusicIndex = 0;
 		}
 		this.LoadShadowMaps(bHalloween);
 
 		// Start music
 		if(MusicManager.instance != null)
 		{
-			MusicManager.instance.PlayMusic(LevelScore);
+			MusicManager.instance.PlayMusic(MusicIndex);
 			MusicManager.instance.FadeMusicIn();
 		}
 	}
@@ -435,8 +435,8 @@ public class PanelHomeManager : MonoBehaviour
 			}
 		}
 
-		int AnimNum2 = (int)(m_Timer * 3.0f) % 4;
-		m_toggleDailyChallenge.PlayAnim(0 + AnimNum2);
+		int DailyChallengeAnimNum = (int)(m_Timer * 3.0f) % 4;
+		m_toggleDailyChallenge.PlayAnim(0 + DailyChallengeAnimNum);
 		
 		if(PlayerManager.AdvertsOn == false)
 		{
