@@ -52,7 +52,7 @@ public class PanelLeaderboardManager : MonoBehaviour
 	{
 		PanelLeaderboardManager.instance = this;
 		m_bServerBusy = false;
-		m_CurrentPage = 1;
+		m_CurrentPage = (int)ScoreboardManager.eScoreIndex.GLOBAL;
 		m_CurrentStage = 1;
 	}
 	
@@ -69,7 +69,7 @@ public class PanelLeaderboardManager : MonoBehaviour
 
 		// m_CurrentMode is never reset, so this label matches whatever mode was chosen before the
 		// panel was last disabled.
-		if(m_CurrentMode == 0)
+		if(m_CurrentMode == eGameMode.NORMAL)
 		{
 			m_radioBtnModeText.Text = TextManager.GetText("MAINMENU_GAMEMODE_NORMAL_SHORT");
 		}
@@ -305,7 +305,7 @@ public class PanelLeaderboardManager : MonoBehaviour
 
 		m_scrollListLeaderboard.ClearList(true);
 		
-		bool bTimeTrial = false;
+		bool bGlobal = false;
 		bool bFriends = false;
 		// Any page that is not the friend page counts as the world page, which is the one that
 		// shows the stage controls.
@@ -315,14 +315,14 @@ public class PanelLeaderboardManager : MonoBehaviour
 		}
 		else
 		{
-			bTimeTrial = true;
+			bGlobal = true;
 		}
 		
-		m_btnPrevStage.SetActive(bTimeTrial);
-		m_btnNextStage.SetActive(bTimeTrial);
-		m_sprCurStage.SetActive(bTimeTrial);
+		m_btnPrevStage.SetActive(bGlobal);
+		m_btnNextStage.SetActive(bGlobal);
+		m_sprCurStage.SetActive(bGlobal);
 		
-		if(bTimeTrial == true)
+		if(bGlobal == true)
 		{
 			PackedSprite sprStageNum = (PackedSprite)m_sprCurStage.GetComponent(typeof(PackedSprite));
 			sprStageNum.PlayAnim(this.m_CurrentStage - 1);
@@ -332,7 +332,7 @@ public class PanelLeaderboardManager : MonoBehaviour
 		{
 			if(m_CurrentPage == (int)ScoreboardManager.eScoreIndex.FRIEND)
 			{
-				if((int)m_CurrentMode == 0)
+				if(m_CurrentMode == eGameMode.NORMAL)
 				{
 					GoogleAnalytics.Client.SendScreenHit("Leaderboard-Friends-Normal");
 				}
@@ -350,7 +350,7 @@ public class PanelLeaderboardManager : MonoBehaviour
 			
 			if(m_CurrentPage == (int)ScoreboardManager.eScoreIndex.GLOBAL)
 			{
-				if((int)m_CurrentMode == 0)
+				if(m_CurrentMode == eGameMode.NORMAL)
 				{
 					GoogleAnalytics.Client.SendScreenHit("Leaderboard-World-Normal");
 				}
