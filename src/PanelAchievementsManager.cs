@@ -75,25 +75,25 @@ public class PanelAchievementsManager : MonoBehaviour
 			bool previousState = listItem.transform.gameObject.activeInHierarchy;
 			listItem.transform.gameObject.SetActive(true);
 			AchievementListItem itemScript = listItem.GetComponent(typeof(AchievementListItem)) as AchievementListItem;
-			string t_text = string.Empty;
+			string t_title = string.Empty;
 			string t_desc = string.Empty;
 			
-			int t_multiplier = 0;
-			t_text = TextManager.GetText("ACH_TITLE_" + (i+1));
+			int t_sprIndex = 0;
+			t_title = TextManager.GetText("ACH_TITLE_" + (i+1));
 			t_desc = TextManager.GetText("ACH_DESC_" + (i+1));
 			if (PlayerManager.HasAchievement("ACH_" + (i+1)) == true)
 			{
 				t_desc = TextManager.GetText("ACH_DONE_" + (i+1));
 				// Each achievement uses two slots, 2i and 2i+1, and the odd slot marks it as
 				// earned.
-				t_multiplier = (2*i) + 1;
+				t_sprIndex = (2*i) + 1;
 			}
 			else
 			{
-				t_multiplier = (2*i) + 0;
+				t_sprIndex = (2*i) + 0;
 			}
 			
-			itemScript.Setup(t_text, t_desc, t_multiplier);
+			itemScript.Setup(t_title, t_desc, t_sprIndex);
 			listItem.transform.gameObject.SetActive(previousState);
 			
 		}

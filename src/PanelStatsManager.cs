@@ -109,43 +109,43 @@ public class PanelStatsManager : MonoBehaviour
 	
 			string StatName=string.Empty;
 			string StatValue=string.Empty;
-			int StatDescriptionSound=0;
+			int StatSprIndex=0;
             switch (i)
             {
 			case 0:
 				StatName=TextManager.GetText("STATS_NUMRUNS");
 				// The run count adds the normal and TT run totals together.
 				StatValue=(PlayerManager.TotalRuns+PlayerManager.TotalRunsTT).ToString();
-				StatDescriptionSound=0;
+				StatSprIndex=0;
                 break;
 			case 1:
 				StatName=TextManager.GetText("STATS_LONGESTRUN");
 				StatValue=PlayerManager.LongestRun.ToString();
-				StatDescriptionSound=1;
+				StatSprIndex=1;
                 break;
 			case 2:
 				StatName=TextManager.GetText("STATS_TOTALLEAVES");
 				StatValue=PlayerManager.TotalLeaves.ToString();
-				StatDescriptionSound=2;
+				StatSprIndex=2;
                 break;
 			case 3:
 				StatName=TextManager.GetText("STATS_TOTALTRICKS");
 				StatValue=PlayerManager.TotalTricks.ToString();
-				StatDescriptionSound=3;
+				StatSprIndex=3;
                 break;
 			case 4:
 				StatName=TextManager.GetText("STATS_NUMCHARS");
 				
 				// CharsUsed holds one bit per character used; for example 0b1011 gives 3, shown as
 				// "3/7".
-				int NumCharUnlocked=NumberOfSetBits(PlayerManager.CharsUsed);
-				StatValue=NumCharUnlocked.ToString()+"/7";
-				StatDescriptionSound=4;
+				int NumCharsUsed=NumberOfSetBits(PlayerManager.CharsUsed);
+				StatValue=NumCharsUsed.ToString()+"/7";
+				StatSprIndex=4;
                 break;
 			    
             }
 
-			statListItem.Setup(0,StatName,StatValue,StatDescriptionSound);
+			statListItem.Setup(0,StatName,StatValue,StatSprIndex);
 
 			stat.gameObject.SetActive(bActive);
 		}
