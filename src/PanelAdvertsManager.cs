@@ -362,12 +362,12 @@ public class PanelAdvertsManager : MonoBehaviour
 			bChecked = true;
 		}
 		
-		UIListItemContainer m_ListItemContainer = (UIListItemContainer) m_ScrollList.CreateItem(m_pfbEarnCoinsScrollItem);
+		UIListItemContainer ListItem = (UIListItemContainer) m_ScrollList.CreateItem(m_pfbEarnCoinsScrollItem);
 		
-		bool wasActive = m_ListItemContainer.transform.gameObject.activeInHierarchy;
-		m_ListItemContainer.transform.gameObject.SetActive(true);
+		bool wasActive = ListItem.transform.gameObject.activeInHierarchy;
+		ListItem.transform.gameObject.SetActive(true);
 		
-		PackedSprite[] Sprites = m_ListItemContainer.GetComponentsInChildren<PackedSprite>();
+		PackedSprite[] Sprites = ListItem.GetComponentsInChildren<PackedSprite>();
 		foreach(PackedSprite sprite in Sprites)
 		{
 			if(sprite.name == "sprIcon")
@@ -407,7 +407,7 @@ public class PanelAdvertsManager : MonoBehaviour
 			}
 		}
 		
-		UIButton[] Buttons = m_ListItemContainer.GetComponentsInChildren<UIButton>();
+		UIButton[] Buttons = ListItem.GetComponentsInChildren<UIButton>();
 		foreach(UIButton button in Buttons)
 		{
 			if(button.name == "btnActivate")
@@ -417,7 +417,7 @@ public class PanelAdvertsManager : MonoBehaviour
 			}
 		}
 		
-		SpriteText[] Labels = m_ListItemContainer.GetComponentsInChildren<SpriteText>();
+		SpriteText[] Labels = ListItem.GetComponentsInChildren<SpriteText>();
 		foreach(SpriteText label in Labels)
 		{
 			if(label.name == "txtOffer")
@@ -471,7 +471,7 @@ public class PanelAdvertsManager : MonoBehaviour
 			}
 		}
 		
-		m_ListItemContainer.transform.gameObject.SetActive(wasActive);
+		ListItem.transform.gameObject.SetActive(wasActive);
 	}
 	
 	void Start()
