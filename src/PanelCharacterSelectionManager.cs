@@ -358,18 +358,18 @@ public class PanelCharacterSelectionManager : MonoBehaviour {
 		
 		foreach( CharacterManager.Character CharData in CharacterManager.instance.characters )
 		{
-			GameObject pfbPlayer = GameObject.Instantiate( CharData.pfbMenu,  CharacterIndicator.transform.position, CharacterIndicator.transform.rotation ) as GameObject;
+			GameObject PlayerModel = GameObject.Instantiate( CharData.pfbMenu,  CharacterIndicator.transform.position, CharacterIndicator.transform.rotation ) as GameObject;
 			
 			Vector3 CharPos = CharacterIndicator.transform.position;
 			CharPos.x -= 5.0f;
 			CharacterIndicator.transform.position = CharPos;
 			
 			CharacterObject PlayerObject = new CharacterObject();
-			PlayerObject.SetGameObject( pfbPlayer );
+			PlayerObject.SetGameObject( PlayerModel );
 			
 			m_CharacterList.Add( PlayerObject );
 			
-			CharacterSkinner.UpdateSkin( pfbPlayer, CharData.id );
+			CharacterSkinner.UpdateSkin( PlayerModel, CharData.id );
 		}
 		
 		m_CurrentCharacterIndex			= 0.0f;
