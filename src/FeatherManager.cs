@@ -113,7 +113,7 @@ public class FeatherManager : MonoBehaviour
 				// chance: 100 always spawns, 0 never does, and 50 passes on 0 to 49.
 				if( Random.Range( 0, 100 ) < probability )
 				{
-					GameObject go = Instantiate( pfbFeather ) as GameObject;
+					GameObject go = Instantiate( pfbFeather );
 					go.transform.parent = nodes[i];
 					go.transform.localPosition = Vector3.zero;
 					go.transform.localRotation = Quaternion.identity;

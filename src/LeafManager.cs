@@ -100,7 +100,7 @@ public class LeafManager : MonoBehaviour
 				LeafObject leaf = new LeafObject();
 				// The max is exclusive, so defaults give 3 to 14.
 				leaf.triggerDistance = Random.Range( leafNearTrigger, leafFarTrigger );
-				leaf.obj = Instantiate( leaf01 ) as GameObject;
+				leaf.obj = Instantiate( leaf01 );
 				leaf.obj.transform.parent = leafNodes[i];
 				leaf.obj.transform.localPosition = Vector3.zero;
 				leaf.obj.SetActive( true );

@@ -69,7 +69,7 @@ public class LeafSnowflakeManager : MonoBehaviour
 			if( Random.Range( 0, 100 ) < probability )
 			{
 				// The prefab is picked uniformly, so prefabs must not be empty.
-				GameObject go = Instantiate( prefabs[Random.Range( 0, prefabs.Length )] ) as GameObject;
+				GameObject go = Instantiate( prefabs[Random.Range( 0, prefabs.Length )] );
 				go.transform.parent = nodes[i];
 				go.transform.localPosition = Vector3.zero;
 				go.transform.localRotation = Quaternion.identity;

@@ -77,7 +77,7 @@ public class ObstacleManager : MonoBehaviour
             if (Random.Range(0, 100) < probability)
             {
                 // create
-                GameObject newItem = Instantiate(prefabs[Random.Range(0, prefabs.Length)]) as GameObject;
+                GameObject newItem = Instantiate(prefabs[Random.Range(0, prefabs.Length)]);
                 newItem.transform.parent = nodes[i];
                 newItem.transform.localPosition = Vector3.zero;
                 newItem.transform.localRotation = Quaternion.identity;

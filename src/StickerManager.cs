@@ -85,7 +85,7 @@ public class StickerManager : MonoBehaviour
 		{
 			// While the player holds a free life (IsFreeLifeAvailable) the sticker prefab is used,
 			// otherwise the free-life prefab.
-			GameObject sticker = Instantiate(GameManager.instance.IsFreeLifeAvailable ? pfbSticker : pfbFreeLife) as GameObject;
+			GameObject sticker = Instantiate(GameManager.instance.IsFreeLifeAvailable ? pfbSticker : pfbFreeLife);
 			sticker.transform.parent = nodes[i];
 			sticker.transform.localPosition = Vector3.zero;
 			sticker.transform.localRotation = Quaternion.identity;
